@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to ConstructionTask beyond a separate type.
+/// </summary>
+public class ConstructionWorkTask : ConstructionTask {
+}

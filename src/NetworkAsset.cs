@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+using RayFire;
+
+public class NetworkAsset
+{
+	public NetworkAsset()
+	{
+		
+	}
+}

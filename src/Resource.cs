@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Ties a scene object to its ResourcesObject data asset.
+/// </summary>
+public class Resource : MonoBehaviour {
+
+    public ResourcesObject resourceObject;
+
+}

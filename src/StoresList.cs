@@ -1,0 +1,10 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Asset that lists every ProductsStore.
+/// </summary>
+public class StoresList : ScriptableObject {
+
+    public List<ProductsStore> allStores;
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Mg.Events;
+public class TextUpdater : MonoBehaviour
+{
+	public Text percentage;
+	public Text taskName;
+	public string eventName;
+	MgEventIntFloatTask eventInstance;
+
+	/// <summary>
+	/// Paired with OnDisable so a disabled updater gets no progress events.
+	/// </summary>
+	void OnEnable(){
+		EventsManager.OnConstructionProgress += UpdateText;
+	}
+
+	void OnDisable(){
+		EventsManager.OnConstructionProgress -= UpdateText;
+	}
+
+
+	void UpdateText (int i, float f, ConstructionTask ct)
+	{
+		// f is a 0–1 fraction truncated to whole percent, so 0.999 shows 99%.
+		percentage.text = ((int)(f * 100)) + "%";
+		if (taskName.text != ct.taskName) {
+			taskName.text = ct.taskName;
+		}
+	}
+}

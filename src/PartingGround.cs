@@ -526,7 +526,7 @@ public class PartingGround : Ground {
     /// <param name="worldSpacePosition">world space hit position.</param>
     /// <param name="coll">collider that is mannaging fragment of ground.</param>
     /// <returns>index of touched vert.</returns>
-    public virtual int GetClosestIndex2D(Vector3 worldSpacePosition, MeshCollider coll) {
+    public virtual int GetClosestIndex2D(Vector3 worldSpacePosition, MeshCollider coll = null) {
         Vector3 pos = transform.InverseTransformPoint(worldSpacePosition);
         int fragInd = GetFragmentIndex(pos);
         if (fragInd < 0) {
@@ -689,6 +689,8 @@ public class PartingGround : Ground {
     }
 
     /// <summary> Update "Hm" coordinate or Z in collider verts </summary>
+    public void UpdateColliders() { UpdateColliders(updateAllColliders); }
+
     public virtual void UpdateColliders(bool updateAllColliders) {
         if (points == null || points.Length == 0) {
             return;

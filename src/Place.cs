@@ -195,7 +195,7 @@ public class Place : MonoBehaviour {
     /// <returns>The product spawn point.</returns>
     /// <param name="prod">Prod.</param>
     /// <param name="getOnlyActive">If set to <c>true</c> get only active.</param>
-    public StoreSpawnPoint GetProductSpawnPoint(Product prod, bool getOnlyActive) {
+    public StoreSpawnPoint GetProductSpawnPoint(Product prod, bool getOnlyActive = false) {
         for (int i = 0; i < productSpawnPoints.Length; i++) {
             for (int k = 0; k < productSpawnPoints[i].products.Length; k++) {
                 if (productSpawnPoints[i].products[k] == prod) {

@@ -11,7 +11,7 @@ public class ProductData : GameObjectData
     /// Saved as its int value, so reordering or inserting members changes what existing saves load
     /// as.
     /// </summary>
-    public enum ProductLocation { STORE, WAREHOUSE, ON_MAP, QUEST };
+    public enum ProductLocation { STORE, WAREHOUSE, ON_MAP, QUEST, NONE = STORE, SHOP = STORE };
 
     private Product m_product;
     [SerializeField]

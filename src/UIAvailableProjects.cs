@@ -407,12 +407,12 @@ public class UIAvailableProjects : UIPanel
 			{
 				if ((bool)uIAvailableProjectsTab)
 				{
-					// Turns every tab off, then back on only for the PROJECT tab, so each new
-					// selection opens on the project tab.
-					uIAvailableProjectsTab.ValueChanged(state: false);
-					if (uIAvailableProjectsTab.type == UIAvailableProjectsTab.TabType.PROJECT)
+					// Turns every tab off, then back on only for the STAGE tab, so each new
+					// selection opens on the stages tab.
+					uIAvailableProjectsTab.ValueChanged(false);
+					if (uIAvailableProjectsTab.type == UIAvailableProjectsTab.AvailableProjectsTabType.STAGE)
 					{
-						uIAvailableProjectsTab.ValueChanged(state: true);
+						uIAvailableProjectsTab.ValueChanged(true);
 					}
 				}
 			}

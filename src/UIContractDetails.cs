@@ -98,7 +98,7 @@ public class UIContractDetails : UIPanel
 					if(!buildingProject.ignoreTerrainType){
 						for(int l=0; l<tasksCount; l++){
 							if(buildingProject.phases[j].tasks.Count > l){
-								if(buildingProject.phases[j].tasks[l].activePlotTypes != Plot.PlotType.NONE){
+								if(buildingProject.phases[j].tasks[l].activePlotTypes != PlotObject.ParcelType.None){
 									hideProject = false;
 								}
 							}

@@ -311,7 +311,7 @@ public class UILotDetails : UIPanel
         foreach (UIAvailableProjectsTab b in a)
         {
             b.ValueChanged(false);
-            if (b.type == UIAvailableProjectsTab.Type.Products)
+            if (b.type == UIAvailableProjectsTab.AvailableProjectsTabType.PRODUCT)
             {
                 b.ValueChanged(true);
             }

@@ -1,0 +1,72 @@
+// Game event asset: Event with one string argument (e.g. "VehicleUiCategory"). Same pattern as MgEventBuildingBoolTask.
+using UnityEngine;
+
+public class MgEventString : MgEvent {
+		
+	public delegate void StringFunction(string text);
+	/// <summary>
+	/// Null until the first Add and after the last Remove; Run and GetListenersCount treat null as
+	/// no listeners.
+	/// </summary>
+	private StringFunction ev;
+	
+	public MgEventString Add (StringFunction b){
+		if (showLog) Debug.Log("Event " + name + " --- Add(VoidFunction b)");
+		// Adding a handler twice registers it twice and it runs twice; Remove takes out one
+		// occurrence, and removing an absent handler changes nothing.
+		ev += b;
+		return this;
+	}
+	public MgEventString Remove (StringFunction b){
+		if (showLog) Debug.Log("Event " + name + " --- Remove(VoidFunction b)");
+		ev -= b;
+		return this;
+	}
+	
+	public void Run (string text){
+		if (showLog) Debug.Log("Event " + name + " --- Run()");
+		if (!isLocked){
+			if (ev != null){
+				if (showLog) {
+					int count = ev.GetInvocationList().Length;
+					Debug.Log("Calling event " + name + " for " + count + " listeners...");
+				}
+				// Listeners run in the order added. If one throws, the rest are skipped and the
+				// exception reaches the caller of Run.
+				ev(text);
+				if (showLog) Debug.Log("Event " + name + " successful called");
+			} else {
+				if (showLog) Debug.Log("Event " + name + " will be not called - no listeners");
+			}
+		} else {
+			if (showLog) Debug.Log("Event " + name + " is locked - it will not be called");
+		}
+	}
+	public int RunAndReturnListenersCount (string text){
+		if (showLog) Debug.Log("Event " + name + " --- RunAndReturnListenersCount()");
+		// The count is taken before Run, so it is returned even when the event is locked and
+		// nothing ran, and ignores listeners added or removed during the call.
+		int retValue = GetListenersCount();
+		Run(text);
+		return retValue;
+	}
+	public override int GetListenersCount (){
+		if (showLog) Debug.Log("Event " + name + " --- GetListenersCount()");
+		return ev == null ? 0 : ev.GetInvocationList().Length;
+	}
+	
+	public static MgEventString operator +(MgEventString a, StringFunction b){
+		// A null event or null handler yields null, so "e += null" sets the caller's reference to
+		// null instead of leaving it unchanged.
+		if (a != null && b != null) { //make sure a is not null, because an 'event' is never null!
+			return a.Add(b);
+		}
+		return null;
+	}
+	public static MgEventString operator -(MgEventString a, StringFunction b){
+		if (a != null && b != null) { 
+			return a.Remove(b);
+		}
+		return null;
+	}
+}

@@ -1,0 +1,158 @@
+// Stand-in for UnityEngine.EventSystems: EventSystem (selection), event data, UIBehaviour, the handler interfaces and ExecuteEvents.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+	/// <summary>Base of the UI widgets: the messages Unity sends, overridable.</summary>
+	public abstract class UIBehaviour : MonoBehaviour
+	{
+		protected UIBehaviour() { }
+		protected virtual void Awake() { }
+		protected virtual void OnEnable() { }
+		protected virtual void Start() { }
+		protected virtual void OnDisable() { }
+		protected virtual void OnDestroy() { }
+		protected virtual void OnRectTransformDimensionsChange() { }
+		public virtual bool IsActive() { return isActiveAndEnabled; }
+		public bool IsDestroyed() { return this == null; }
+	}
+
+	public class EventSystem : UIBehaviour
+	{
+		static readonly List<EventSystem> s_EventSystems = new List<EventSystem>();
+
+		[NonSerialized] GameObject m_CurrentSelected;
+		[NonSerialized] bool m_SelectionGuard;
+		[NonSerialized] BaseEventData m_DummyData;
+
+		/// <summary>The first enabled EventSystem, as in Unity.</summary>
+		public static EventSystem current
+		{
+			get { return s_EventSystems.Count > 0 ? s_EventSystems[0] : null; }
+			set
+			{
+				int index = s_EventSystems.IndexOf(value);
+				if (index >= 0) { s_EventSystems.RemoveAt(index); s_EventSystems.Insert(0, value); }
+			}
+		}
+
+		public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
+		public bool alreadySelecting { get { return m_SelectionGuard; } }
+
+		BaseEventData baseEventDataCache { get { return m_DummyData ?? (m_DummyData = new BaseEventData(this)); } }
+
+		public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, baseEventDataCache); }
+
+		/// <summary>Deselects the old object (IDeselectHandler) and selects the new one (ISelectHandler).</summary>
+		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+		{
+			if (m_SelectionGuard)
+			{
+				Debug.LogError("Attempting to select " + selected + "while already selecting an object.");
+				return;
+			}
+			m_SelectionGuard = true;
+			try
+			{
+				if (selected == m_CurrentSelected) return;
+				ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.deselectHandler);
+				m_CurrentSelected = selected;
+				ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.selectHandler);
+			}
+			finally { m_SelectionGuard = false; }
+		}
+
+		protected override void OnEnable()
+		{
+			base.OnEnable();
+			if (!s_EventSystems.Contains(this)) s_EventSystems.Add(this);
+		}
+
+		protected override void OnDisable()
+		{
+			s_EventSystems.Remove(this);
+			base.OnDisable();
+		}
+	}
+
+	public abstract class AbstractEventData
+	{
+		protected bool m_Used;
+		public virtual void Reset() { m_Used = false; }
+		public virtual void Use() { m_Used = true; }
+		public virtual bool used { get { return m_Used; } }
+	}
+
+	public class BaseEventData : AbstractEventData
+	{
+		readonly EventSystem m_EventSystem;
+		public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
+		public GameObject selectedObject
+		{
+			get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
+			set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
+		}
+	}
+
+	public class PointerEventData : BaseEventData
+	{
+		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+
+		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { button = InputButton.Left; }
+
+		public GameObject pointerEnter { get; set; }
+		public GameObject pointerPress { get; set; }
+		public GameObject rawPointerPress { get; set; }
+		public GameObject pointerDrag { get; set; }
+		public bool eligibleForClick { get; set; }
+		public int pointerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 delta { get; set; }
+		public Vector2 pressPosition { get; set; }
+		public Vector2 scrollDelta { get; set; }
+		public float clickTime { get; set; }
+		public int clickCount { get; set; }
+		public bool dragging { get; set; }
+		public InputButton button { get; set; }
+		public Camera enterEventCamera { get; set; }
+		public Camera pressEventCamera { get; set; }
+		public bool IsPointerMoving() { return delta.sqrMagnitude > 0f; }
+	}
+
+	public interface IEventSystemHandler { }
+	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
+	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+
+	/// <summary>Sends an event to the handlers on a GameObject (active and enabled components only), as Unity's input module does.</summary>
+	public static class ExecuteEvents
+	{
+		public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+
+		public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
+		public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
+
+		/// <summary>Calls <paramref name="functor"/> on every handler of T on <paramref name="target"/>; true if there was one.</summary>
+		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+		{
+			var handlers = new List<T>();
+			if (target != null && target.activeInHierarchy)
+				foreach (var c in target.GetComponents<Component>())
+					if (c is T h && (!(c is Behaviour b) || b.isActiveAndEnabled)) handlers.Add(h);
+			foreach (var h in handlers)
+			{
+				try { functor(h, eventData); }
+				catch (Exception e) { Engine.Report(e); }
+			}
+			return handlers.Count > 0;
+		}
+	}
+}

@@ -188,7 +188,7 @@ public static class Host
 	{
 		var targets = new List<GameObject> { self.gameObject };
 		if (self.attachedRigidbody != null && self.attachedRigidbody.gameObject != self.gameObject) targets.Add(self.attachedRigidbody.gameObject);
-		object arg = trigger ? (object)other : new Collision(other);
+		object arg = trigger ? (object)other : new Collision(self, other);
 		foreach (var go in targets)
 			foreach (var mb in go.GetComponents<MonoBehaviour>())
 				if (mb.isActiveAndEnabled) Engine.Send(mb, (trigger ? "OnTrigger" : "OnCollision") + phase, arg);

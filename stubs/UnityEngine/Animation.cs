@@ -86,7 +86,6 @@ namespace UnityEngine
 
 		internal RuntimeAnimatorController m_Controller;
 		internal float m_Speed = 1f;
-		internal bool m_ApplyRootMotion;
 		[NonSerialized] Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 		[NonSerialized] Dictionary<string, int> m_Ints = new Dictionary<string, int>();
 		[NonSerialized] Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
@@ -96,13 +95,11 @@ namespace UnityEngine
 
 		public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; m_Layers.Clear(); } }
 		public float speed { get { return m_Speed; } set { Advance(); m_Speed = value; } }
-		public bool applyRootMotion { get { return m_ApplyRootMotion; } set { m_ApplyRootMotion = value; } }
 
 		// ---- parameters: time runs up to each change with the old values ----
 		public void SetFloat(string name, float value) { Advance(); m_Floats[name] = value; }
 		public float GetFloat(string name) { return m_Floats.TryGetValue(name, out float v) ? v : 0f; }
 		public void SetInteger(string name, int value) { Advance(); m_Ints[name] = value; }
-		public int GetInteger(string name) { return m_Ints.TryGetValue(name, out int v) ? v : 0; }
 		public void SetBool(string name, bool value) { Advance(); m_Bools[name] = value; }
 		public bool GetBool(string name) { return m_Bools.TryGetValue(name, out bool v) && v; }
 		public void SetTrigger(string name) { Advance(); m_Triggers.Add(name); Advance(); }
@@ -229,7 +226,6 @@ namespace UnityEngine
 		[NonSerialized] string m_Playing;
 
 		public bool isPlaying { get { return m_Playing != null; } }
-		public bool IsPlaying(string name) { return m_Playing == name; }
 		public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer) { m_Playing = animation; return true; }
 		public void Stop() { m_Playing = null; }
 	}

@@ -255,7 +255,6 @@ namespace UnityEngine
 		readonly ContactPoint[] m_Contacts;
 
 		/// <summary>A collision with <paramref name="other"/> whose receiving collider is not known (contacts name no thisCollider).</summary>
-		internal Collision(Collider other) : this(null, other) { }
 
 		/// <summary>The collision as seen by <paramref name="self"/>: the other collider, one contact at the point of <paramref name="other"/> nearest to self.</summary>
 		internal Collision(Collider self, Collider other)

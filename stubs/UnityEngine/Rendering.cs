@@ -158,7 +158,6 @@ namespace UnityEngine
 		internal Dictionary<int, float> m_Floats = new Dictionary<int, float>();
 		internal Dictionary<int, Color> m_Colors = new Dictionary<int, Color>();
 		internal Dictionary<int, Vector4> m_Vectors = new Dictionary<int, Vector4>();
-		internal Dictionary<int, Texture> m_Textures = new Dictionary<int, Texture>();
 
 		internal ShaderValues Clone()
 		{
@@ -166,11 +165,9 @@ namespace UnityEngine
 			{
 				m_Floats = new Dictionary<int, float>(m_Floats),
 				m_Colors = new Dictionary<int, Color>(m_Colors),
-				m_Vectors = new Dictionary<int, Vector4>(m_Vectors),
-				m_Textures = new Dictionary<int, Texture>(m_Textures)
+				m_Vectors = new Dictionary<int, Vector4>(m_Vectors)
 			};
 		}
-		internal void Clear() { m_Floats.Clear(); m_Colors.Clear(); m_Vectors.Clear(); m_Textures.Clear(); }
 		internal static T Get<T>(Dictionary<int, T> d, int id, T fallback) { return d.TryGetValue(id, out T v) ? v : fallback; }
 	}
 
@@ -197,7 +194,7 @@ namespace UnityEngine
 		public void SetFloat(int nameID, float value) { m_Values.m_Floats[nameID] = value; }
 		public int GetInt(string name) { return (int)GetFloat(name); }
 		public void SetInt(string name, int value) { SetFloat(name, value); }
-		public Color GetColor(string name) { return ShaderValues.Get(m_Values.m_Colors, Shader.PropertyToID(name), new Color(0f, 0f, 0f, 0f)); }
+		Color GetColor(string name) { return ShaderValues.Get(m_Values.m_Colors, Shader.PropertyToID(name), new Color(0f, 0f, 0f, 0f)); }
 		public void SetColor(string name, Color value) { m_Values.m_Colors[Shader.PropertyToID(name)] = value; }
 		/// <summary>Texture offsets are kept as vectors under "NAME_ST" (scale in x,y; offset in z,w), as Unity does.</summary>
 		public Vector2 GetTextureOffset(string name)
@@ -216,10 +213,6 @@ namespace UnityEngine
 	public sealed class MaterialPropertyBlock
 	{
 		internal ShaderValues m_Values = new ShaderValues();
-		public bool isEmpty { get { return m_Values.m_Floats.Count + m_Values.m_Colors.Count + m_Values.m_Vectors.Count + m_Values.m_Textures.Count == 0; } }
-		public void Clear() { m_Values.Clear(); }
-		public void SetFloat(string name, float value) { m_Values.m_Floats[Shader.PropertyToID(name)] = value; }
-		public float GetFloat(string name) { return ShaderValues.Get(m_Values.m_Floats, Shader.PropertyToID(name), 0f); }
 		public void SetColor(string name, Color value) { m_Values.m_Colors[Shader.PropertyToID(name)] = value; }
 	}
 
@@ -249,7 +242,6 @@ namespace UnityEngine
 		public int antiAliasing { get { return m_AntiAliasing; } set { m_AntiAliasing = value; } }
 		public bool Create() { m_Created = true; return true; }
 		public void Release() { m_Created = false; }
-		public bool IsCreated() { return m_Created; }
 	}
 
 	public sealed class Sprite : Object
@@ -386,13 +378,8 @@ namespace UnityEngine
 	public sealed class LineRenderer : Renderer
 	{
 		internal List<Vector3> m_Positions = new List<Vector3>();
-		internal bool m_UseWorldSpace = true;
-		internal float m_StartWidth = 1f, m_EndWidth = 1f;
 
 		public int positionCount { get { return m_Positions.Count; } set { SetVertexCount(value); } }
-		public bool useWorldSpace { get { return m_UseWorldSpace; } set { m_UseWorldSpace = value; } }
-		public float startWidth { get { return m_StartWidth; } set { m_StartWidth = value; } }
-		public float endWidth { get { return m_EndWidth; } set { m_EndWidth = value; } }
 
 		public void SetVertexCount(int count)
 		{
@@ -407,8 +394,6 @@ namespace UnityEngine
 			else Debug.LogError("LineRenderer.SetPosition index out of bounds!");
 		}
 		public Vector3 GetPosition(int index) { return index >= 0 && index < m_Positions.Count ? m_Positions[index] : Vector3.zero; }
-		public void SetPositions(Vector3[] positions) { for (int i = 0; i < positions.Length && i < m_Positions.Count; i++) m_Positions[i] = positions[i]; }
-		public void SetWidth(float start, float end) { m_StartWidth = start; m_EndWidth = end; }
 	}
 
 	// ---- cameras, lights, projectors ----
@@ -419,19 +404,14 @@ namespace UnityEngine
 		internal float m_OrthographicSize = 5f;
 		internal float m_NearClipPlane = 0.3f;
 		internal float m_FarClipPlane = 1000f;
-		internal int m_CullingMask = -1;
 		internal float m_Depth;
-		internal RenderTexture m_TargetTexture;
 		internal float[] m_LayerCullDistances = new float[32];
 
 		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
 		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
 		public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-		public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
-		public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
 		public float depth { get { return m_Depth; } set { m_Depth = value; } }
-		public RenderTexture targetTexture { get { return m_TargetTexture; } set { m_TargetTexture = value; } }
 		/// <summary>32 per-layer distances; a copy goes in and out, as in Unity.</summary>
 		public float[] layerCullDistances
 		{
@@ -449,46 +429,20 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public static Camera[] allCameras
-		{
-			get
-			{
-				var list = new List<Camera>();
-				foreach (Camera c in FindObjectsOfType(typeof(Camera))) if (c != null && c.isActiveAndEnabled) list.Add(c);
-				return list.ToArray();
-			}
-		}
 
-		// Pinhole model over the target (the render texture or the screen).
-		public int pixelWidth { get { return m_TargetTexture != null ? m_TargetTexture.width : Screen.width; } }
-		public int pixelHeight { get { return m_TargetTexture != null ? m_TargetTexture.height : Screen.height; } }
-		public float aspect { get { return pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; } }
+		// Pinhole model over the screen.
+		static int pixelWidth { get { return Screen.width; } }
+		static int pixelHeight { get { return Screen.height; } }
+		static float aspect { get { return pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; } }
 		float HalfHeightAt(float distance) { return m_Orthographic ? m_OrthographicSize : distance * Mathf.Tan(m_FieldOfView * 0.5f * Mathf.Deg2Rad); }
 
-		public Vector3 WorldToViewportPoint(Vector3 position)
-		{
-			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-			float hh = HalfHeightAt(local.z);
-			if (Mathf.Abs(hh) < 1e-12f) return new Vector3(0.5f, 0.5f, local.z);
-			float hw = hh * aspect;
-			return new Vector3(0.5f + local.x / hw * 0.5f, 0.5f + local.y / hh * 0.5f, local.z);
-		}
-		public Vector3 ViewportToWorldPoint(Vector3 position)
+		Vector3 ViewportToWorldPoint(Vector3 position)
 		{
 			float hh = HalfHeightAt(position.z), hw = hh * aspect;
 			Vector3 local = new Vector3((position.x - 0.5f) * 2f * hw, (position.y - 0.5f) * 2f * hh, position.z);
 			return transform.position + transform.rotation * local;
 		}
-		public Vector3 WorldToScreenPoint(Vector3 position)
-		{
-			Vector3 v = WorldToViewportPoint(position);
-			return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
-		}
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			return ViewportToWorldPoint(new Vector3(position.x / Mathf.Max(1, pixelWidth), position.y / Mathf.Max(1, pixelHeight), position.z));
-		}
-		public Ray ViewportPointToRay(Vector3 position)
+		Ray ViewportPointToRay(Vector3 position)
 		{
 			Vector3 near = ViewportToWorldPoint(new Vector3(position.x, position.y, m_NearClipPlane));
 			Vector3 dir = m_Orthographic ? transform.forward : near - transform.position;
@@ -524,13 +478,11 @@ namespace UnityEngine
 	public struct LOD
 	{
 		public float screenRelativeTransitionHeight;
-		public float fadeTransitionWidth;
 		public Renderer[] renderers;
 		public LOD(float screenRelativeTransitionHeight, Renderer[] renderers)
 		{
 			this.screenRelativeTransitionHeight = screenRelativeTransitionHeight;
 			this.renderers = renderers;
-			fadeTransitionWidth = 0f;
 		}
 	}
 
@@ -542,8 +494,6 @@ namespace UnityEngine
 		internal bool m_Enabled = true;
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public int lodCount { get { return m_Lods.Length; } }
-		public Vector3 localReferencePoint { get { return m_LocalReferencePoint; } set { m_LocalReferencePoint = value; } }
 		public float size { get { return m_Size; } set { m_Size = value; } }
 		public LOD[] GetLODs() { return (LOD[])m_Lods.Clone(); }
 		public void SetLODs(LOD[] lods) { m_Lods = lods == null ? new LOD[0] : (LOD[])lods.Clone(); }
@@ -572,28 +522,14 @@ namespace UnityEngine
 		public BoundingSphere(Vector3 pos, float rad) { position = pos; radius = rad; }
 	}
 
-	public struct CullingGroupEvent
-	{
-		internal int m_Index;
-		internal bool m_IsVisible, m_WasVisible;
-		public int index { get { return m_Index; } }
-		public bool isVisible { get { return m_IsVisible; } }
-		public bool wasVisible { get { return m_WasVisible; } }
-		public bool hasBecomeVisible { get { return m_IsVisible && !m_WasVisible; } }
-		public bool hasBecomeInvisible { get { return !m_IsVisible && m_WasVisible; } }
-	}
-
 	/// <summary>Visibility of bounding spheres against the target camera's view volume, answered when asked.</summary>
 	public class CullingGroup : IDisposable
 	{
-		public delegate void StateChanged(CullingGroupEvent sphere);
-
 		BoundingSphere[] m_Spheres = new BoundingSphere[0];
 		int m_Count;
 		Transform m_ReferencePoint;
 
 		public Camera targetCamera { get; set; }
-		public StateChanged onStateChanged { get; set; }
 
 		public void SetBoundingSpheres(BoundingSphere[] array) { m_Spheres = array ?? new BoundingSphere[0]; }
 		public void SetBoundingSphereCount(int count) { m_Count = count; }
@@ -605,7 +541,7 @@ namespace UnityEngine
 			if (cam == null || !cam.isActiveAndEnabled) return false;
 			return cam.SeesSphere(m_Spheres[index].position, m_Spheres[index].radius);
 		}
-		public void Dispose() { m_Spheres = new BoundingSphere[0]; m_Count = 0; targetCamera = null; m_ReferencePoint = null; onStateChanged = null; }
+		public void Dispose() { m_Spheres = new BoundingSphere[0]; m_Count = 0; targetCamera = null; m_ReferencePoint = null; }
 	}
 
 	// ---- global settings and gizmos ----

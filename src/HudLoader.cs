@@ -6,5 +6,7 @@ public class HudLoader  : MonoBehaviour
     {
         // Additive loading keeps the current scene and adds the HUD scene's objects next to it.
         Application.LoadLevelAdditive("GameHUD");
+        GameController.getInstance().isGUILoaded = true;
+        GameController.getInstance().Init();
     }
 }

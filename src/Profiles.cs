@@ -25,6 +25,7 @@ public class Profiles : MonoBehaviour
 	};
 
 	public const string FileExtension = ".profile";
+	const string CloudIdExtension = ".cloud";
 
 	private List<Profile> profiles;
 
@@ -84,6 +85,7 @@ public class Profiles : MonoBehaviour
 		profile.profileData.saveDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm");
 		WriteProfile(profile);
 		Remember(profile);
+		SaveToCloud(profile);
 	}
 
 	/// <summary>
@@ -109,8 +111,7 @@ public class Profiles : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Brings back every profile kept in the cloud. The cloud is an outside service that is not
-	/// present, so it holds no copies and nothing is restored.
+	/// Brings back every profile kept in the cloud (CloudStorage, where every save also goes).
 	/// </summary>
 	public void Restore()
 	{
@@ -120,7 +121,7 @@ public class Profiles : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Brings back the cloud copy of one profile, if the cloud holds one (it holds none, see Restore).
+	/// Brings back the cloud copy of one profile, if the cloud holds one.
 	/// </summary>
 	public void RestoreProfile(string profileID)
 	{
@@ -136,11 +137,28 @@ public class Profiles : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The cloud's profile copies: none, as there is no cloud service here.
+	/// The cloud's profile copies: each saved profile is listed there by its identity
+	/// (SaveProfileCloud) next to a copy of its file.
 	/// </summary>
 	List<Profile> GetCloudCopies()
 	{
-		return new List<Profile>();
+		List<Profile> copies = new List<Profile>();
+		foreach (string id in CloudStorage.Keys(CloudIdExtension))
+		{
+			SaveProfileCloud identity = CloudStorage.Load<SaveProfileCloud>(id + CloudIdExtension);
+			if (CloudStorage.Exists(id + FileExtension))
+				copies.Add(CloudStorage.Load<ProfileFile>(id + FileExtension).profile);
+			else
+				copies.Add(new Profile { profileID = identity.profileID, lastSaveID = identity.lastSaveID, userName = identity.userName, companyName = identity.companyName, userAvatar = identity.userAvatar });
+		}
+		return copies;
+	}
+
+	void SaveToCloud(Profile profile)
+	{
+		SaveProfileCloud identity = new SaveProfileCloud { profileID = profile.profileID, lastSaveID = profile.lastSaveID, userName = profile.userName, companyName = profile.companyName, userAvatar = profile.userAvatar };
+		CloudStorage.Save(identity, profile.profileID + CloudIdExtension);
+		CloudStorage.Save(new ProfileFile(profile), profile.profileID + FileExtension);
 	}
 
 	void StoreRestored(Profile copy)

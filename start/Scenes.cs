@@ -15,6 +15,8 @@ public static partial class Scenes
 	public static void Register()
 	{
 		SceneManager.Register("Menu", BuildMenu);
+		SceneManager.Register(GameSceneName, BuildGame);
+		SceneManager.Register("GameHUD", BuildHud);
 	}
 
 	// ---- building blocks ----
@@ -93,6 +95,14 @@ public static partial class Scenes
 		Label(content.transform, "Title", "Choose your company");
 		profiles.profilesList = (RectTransform)Node("List", content.transform).transform;
 		MakeButton(content.transform, "DeleteAll", "Delete all").onClick.AddPersistentListener(profiles, "DeleteAll");
+		var restore = MakeButton(content.transform, "Restore", "Restore from the cloud");
+		restore.onClick.AddPersistentListener(profiles, "RestoreProfile");
+		profiles.restorePanel = restore.gameObject;
+		profiles.restoringPanel = Label(content.transform, "Restoring", "Restoring...").gameObject;
+		profiles.restoringPanel.SetActive(false);
+		profiles.restoredPanel = Node("Restored", content.transform, false);
+		Label(profiles.restoredPanel.transform, "Message", "Your companies were restored from the cloud");
+		MakeButton(profiles.restoredPanel.transform, "Close", "OK").onClick.AddPersistentListener(profiles.restoredPanel, "SetActive", false);
 		profiles.profilePrefab = (RectTransform)Prefab(ref s_ProfileRow, BuildProfileRow).transform;
 		profiles.newProfilePrefab = (RectTransform)Prefab(ref s_NewProfileRow, () =>
 		{
@@ -130,6 +140,7 @@ public static partial class Scenes
 		create.onClick.AddPersistentListener(newProfile, "CreateProfile");
 		create.onClick.AddPersistentListener(profiles, "RefreshList");
 		create.onClick.AddPersistentListener(screens, "CloseAndOpenPanel", profiles);
+		create.onClick.AddPersistentListener(GameLoader(create.gameObject, newProfile), "Load");
 		MakeButton(form.transform, "Back", "Back").onClick.AddPersistentListener(screens, "Back");
 		var reminderWindow = Node("Reminder", form.transform, false);
 		newProfile.reminder = reminderWindow.AddComponent<ChangeModalWindow>();
@@ -139,6 +150,7 @@ public static partial class Scenes
 		useName.onClick.AddPersistentListener(reminderWindow, "SetActive", false);
 		useName.onClick.AddPersistentListener(profiles, "RefreshList");
 		useName.onClick.AddPersistentListener(screens, "CloseAndOpenPanel", profiles);
+		useName.onClick.AddPersistentListener(GameLoader(useName.gameObject, newProfile), "Load");
 		MakeButton(reminderWindow.transform, "Close", "Close").onClick.AddPersistentListener(reminderWindow, "SetActive", false);
 
 		screens.currentPanel = profiles;
@@ -156,8 +168,20 @@ public static partial class Scenes
 		ui.coins = Label(row.transform, "Coins", "");
 		ui.deleteProfile = MakeButton(row.transform, "Delete", "Delete");
 		ui.deleteProfile.onClick.AddPersistentListener(ui, "DeleteProfile");
-		ui.iCloud = Node("ICloud", row.transform, false);
+		ui.iCloud = Node("ICloud", row.transform);
+		MakeButton(ui.iCloud.transform, "Restore", "Restore").onClick.AddPersistentListener(ui, "RestoreProfile");
 		button.onClick.AddPersistentListener(ui, "SetProfile");
+		button.onClick.AddPersistentListener(GameLoader(row, null), "Load");
 		return row;
+	}
+
+	/// <summary>The LoadScene component that enters the game; with a new-profile panel it loads only for a valid name.</summary>
+	static LoadScene GameLoader(GameObject go, UINewProfile validateWith)
+	{
+		var loader = go.AddComponent<LoadScene>();
+		loader.sceneName = GameSceneName;
+		loader.validate = validateWith != null;
+		loader.newProfile = validateWith;
+		return loader;
 	}
 }

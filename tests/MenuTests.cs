@@ -15,13 +15,12 @@ public class MenuTests
 			game.Run("click " + List + "/NewProfile(Clone)", "type " + Form + "/Name Big Builders", "click " + Form + "/Create");
 
 			Assert.Single(Directory.GetFiles(Path.Combine(game.Data, "profiles")));
-			string shown = game.Run("show " + List);
-			Assert.Contains("Name  text=\"Big Builders\"", shown);
-			Assert.Contains("Coins  text=\"" + Scenes.StartCoins + "\"", shown);
 			Assert.Equal("Big Builders", GameController.getInstance().currentProfile.userName);
 
 			game.Restart();
-			Assert.Contains("Name  text=\"Big Builders\"", game.Run("show " + List));
+			string shown = game.Run("show " + List);
+			Assert.Contains("Name  text=\"Big Builders\"", shown);
+			Assert.Contains("Coins  text=\"" + Scenes.StartCoins + "\"", shown);
 		}
 	}
 
@@ -38,7 +37,7 @@ public class MenuTests
 			Assert.Empty(Directory.GetFiles(Path.Combine(game.Data, "profiles")));
 
 			game.Run("click " + Form + "/Reminder/UseName");
-			Assert.Contains("Name  text=\"Company no. 1\"", game.Run("show " + List));
+			Assert.Equal("Company no. 1", GameController.getInstance().currentProfile.userName);
 		}
 	}
 

@@ -75,14 +75,29 @@ public class GameSettings : MonoBehaviour
 		SetFloat(SoundKey, value);
 	}
 
+	public float GetMusicValue()
+	{
+		return PlayerPrefs.GetFloat(MusicKey, 1f);
+	}
+
 	public void SetMusicValue(float value)
 	{
 		SetFloat(MusicKey, value);
 	}
 
+	public float GetSensitvityValue()
+	{
+		return PlayerPrefs.GetFloat(SensitivityKey, 1f);
+	}
+
 	public void SetSensitvityValue(float value)
 	{
 		SetFloat(SensitivityKey, value);
+	}
+
+	public bool GetVibrationValue()
+	{
+		return PlayerPrefs.GetInt(VibrationKey, 1) == 1;
 	}
 
 	public void SetVibrationValue(bool value)

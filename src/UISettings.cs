@@ -79,6 +79,9 @@ public class UISettings : UIPanel
     public void OnEnable()
     {
         soundSlider.value = GameSettings.GetInstance().GetSoundValue();
+        musicSlider.value = GameSettings.GetInstance().GetMusicValue();
+        sensitivitySlider.value = GameSettings.GetInstance().GetSensitvityValue();
+        vibration.isOn = GameSettings.GetInstance().GetVibrationValue();
         bool newStatus = GameSettings.GetInstance().IsExcavatorSteeringISO();
         
         if(excavatorISO!=null)

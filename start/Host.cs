@@ -226,6 +226,11 @@ public static class Host
 			case Slider s: sb.Append("  slider=").Append(s.value.ToString(CultureInfo.InvariantCulture)); break;
 			case InputField f: sb.Append("  input=\"").Append(f.text).Append('"'); break;
 			case Button b: sb.Append(b.interactable ? "  [button]" : "  [button, disabled]"); break;
+			case Vehicle v:
+				Vector3 p = v.transform.position;
+				sb.Append(string.Format(CultureInfo.InvariantCulture, "  [vehicle at {0:0.#} {1:0.#} {2:0.#}", p.x, p.y, p.z));
+				sb.Append(GameController.getInstance() != null && GameController.getInstance().currentVehicle == v ? ", driven]" : "]");
+				break;
 		}
 	}
 }

@@ -14,6 +14,8 @@ public static partial class Scenes
 
 	public static void Register()
 	{
+		RegisterGameAssets();
+		RegisterNotificationAssets();
 		SceneManager.Register("Menu", BuildMenu);
 		SceneManager.Register(GameSceneName, BuildGame);
 		SceneManager.Register("GameHUD", BuildHud);
@@ -80,6 +82,7 @@ public static partial class Scenes
 		var controller = gc.AddComponent<GameController>();
 		controller.environmentConfiguration.startCoinsValue = StartCoins;
 		controller.environmentConfiguration.store = ScriptableObject.CreateInstance<Store>();
+		controller.environmentConfiguration.firstVehicle = FirstVehicleObject();
 
 		new GameObject("EventSystem").AddComponent<EventSystem>();
 

@@ -19,6 +19,14 @@ public sealed class Game : IDisposable
 		Host.Start(Data);
 	}
 
+	/// <summary>Creates a profile in the menu, which enters the game scene with it.</summary>
+	public void EnterWithNewProfile(string name)
+	{
+		Run("click Canvas/Profiles/Content/List/NewProfile(Clone)", "type Canvas/NewProfile/Content/Name " + name, "click Canvas/NewProfile/Content/Create", "frames 2");
+	}
+
+	public static GameController Controller { get { return GameController.getInstance(); } }
+
 	public string Run(params string[] commands)
 	{
 		string output = "";

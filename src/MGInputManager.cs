@@ -110,11 +110,6 @@ public class MGInputManager : MonoBehaviour
 		currentCategory = category ?? string.Empty;
 	}
 
-	public string GetCategory()
-	{
-		return currentCategory;
-	}
-
 	/// <summary>
 	/// The action's value in -1..1: its bound keys and Unity axis, or, without a binding, the Unity
 	/// axis of the same name.
@@ -154,11 +149,6 @@ public class MGInputManager : MonoBehaviour
 			}
 		}
 		return Mathf.Clamp(value, -1f, 1f);
-	}
-
-	public bool GetButton(string actionName)
-	{
-		return GetAxis(actionName) != 0f;
 	}
 
 	private bool IsActive(ActionBinding b)

@@ -47,20 +47,6 @@ public static partial class Scenes
 		return s_PickupObject;
 	}
 
-	/// <summary>The VehicleObject of the game scene's second vehicle.</summary>
-	public static VehicleObject SecondVehicleObject()
-	{
-		RegisterGameAssets();
-		return s_ForkliftObject;
-	}
-
-	/// <summary>The MgEventsList of the game's MgEventSystem.</summary>
-	public static MgEventsList GameEvents()
-	{
-		RegisterGameAssets();
-		return s_GameEvents;
-	}
-
 	/// <summary>The achievement catalogue (AchievementsManager.achievementsList, UIProfilePanel.achievementsList).</summary>
 	public static AchievementsList Achievements()
 	{

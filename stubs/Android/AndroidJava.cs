@@ -44,11 +44,6 @@ namespace UnityEngine
 		{
 			throw NoJava(m_ClassName, fieldName);
 		}
-
-		public T CallStatic<T>(string methodName, params object[] args)
-		{
-			throw NoJava(m_ClassName, methodName);
-		}
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject

@@ -27,8 +27,6 @@ namespace EVP
 		public bool workingHandbrake = false;
 		/// <summary>Cleared while the vehicle is paused.</summary>
 		public bool isActive = true;
-		/// <summary>Set by ChangeMask: true while the vehicle may work (inside a working zone or in working mode).</summary>
-		public bool workingMask = false;
 
 		/// <summary>Steering, -1 (left) to 1 (right), written by VehicleStandardInput.</summary>
 		[Range(-1, 1)] public float steerInput = 0.0f;
@@ -51,7 +49,6 @@ namespace EVP
 
 		public void ChangeMask(bool working)
 		{
-			workingMask = working;
 		}
 
 		/// <summary>The collider each wheel stands on, one entry per wheel; with no physics simulation no wheel touches anything, so every entry is null.</summary>

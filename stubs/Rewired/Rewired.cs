@@ -4,8 +4,7 @@ namespace Rewired
 	public enum UpdateLoopType
 	{
 		Update,
-		FixedUpdate,
-		OnGUI
+		FixedUpdate
 	}
 
 	public enum InputActionEventType

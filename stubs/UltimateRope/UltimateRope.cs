@@ -1,4 +1,4 @@
-// Stand-in for the Ultimate Rope Editor's UltimateRope component: keeps its nodes and, on Regenerate, the positions of its links along each segment; no physics, so links never break.
+// Stand-in for the Ultimate Rope Editor's UltimateRope component: keeps its nodes; Regenerate builds no links (nothing reads them) and, with no physics, no link breaks.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,8 +8,7 @@ public class UltimateRope : MonoBehaviour
 	public enum EColliderType
 	{
 		None,
-		Capsule,
-		Box
+		Capsule
 	}
 
 	/// <summary>One rope segment, from the previous node (RopeStart for the first) to goNode.</summary>
@@ -35,30 +34,8 @@ public class UltimateRope : MonoBehaviour
 	public float LinkJointBreakTorque = Mathf.Infinity;
 	public GameObject EventsObjectReceiver;
 
-	[NonSerialized] List<Vector3> m_LinkPositions = new List<Vector3>();
-
-	/// <summary>Where the links were placed by the last Regenerate, start to end.</summary>
-	public IList<Vector3> LinkPositions
-	{
-		get { return m_LinkPositions.AsReadOnly(); }
-	}
-
-	/// <summary>Rebuilds the links from the nodes: each segment gets nNumLinks links spaced evenly on the straight line to its node.</summary>
+	/// <summary>Unity rebuilds the links from the nodes; no links are kept here (nothing reads them).</summary>
 	public void Regenerate(bool bResetNonRopeObjects)
 	{
-		m_LinkPositions.Clear();
-		if (RopeStart == null)
-			return;
-		Vector3 from = RopeStart.transform.position;
-		foreach (RopeNode node in RopeNodes)
-		{
-			if (node == null || node.goNode == null)
-				break;
-			Vector3 to = node.goNode.transform.position;
-			int links = Mathf.Max(1, node.nNumLinks);
-			for (int i = 0; i < links; i++)
-				m_LinkPositions.Add(Vector3.Lerp(from, to, (i + 0.5f) / links));
-			from = to;
-		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's animation: Animator (parameters held, the state last played and its time),
+// Stand-in for Unity's animation: Animator (bool parameters held, the state last played and its time),
 // AnimatorStateInfo, and the legacy Animation component. No clips run, so no state changes by itself.
 using System;
 using System.Collections.Generic;
@@ -17,21 +17,17 @@ namespace UnityEngine
 	public sealed class Animator : Behaviour
 	{
 		internal float m_Speed = 1f;
-		[NonSerialized] Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-		[NonSerialized] Dictionary<string, int> m_Ints = new Dictionary<string, int>();
 		[NonSerialized] Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
-		[NonSerialized] HashSet<string> m_Triggers = new HashSet<string>();
 		[NonSerialized] Dictionary<int, AnimatorStateInfo> m_States = new Dictionary<int, AnimatorStateInfo>();
 
 		public float speed { get { return m_Speed; } set { m_Speed = value; } }
 
-		public void SetFloat(string name, float value) { m_Floats[name] = value; }
-		public float GetFloat(string name) { return m_Floats.TryGetValue(name, out float v) ? v : 0f; }
-		public void SetInteger(string name, int value) { m_Ints[name] = value; }
+		public void SetFloat(string name, float value) { }
+		public void SetInteger(string name, int value) { }
 		public void SetBool(string name, bool value) { m_Bools[name] = value; }
 		public bool GetBool(string name) { return m_Bools.TryGetValue(name, out bool v) && v; }
-		public void SetTrigger(string name) { m_Triggers.Add(name); }
-		public void ResetTrigger(string name) { m_Triggers.Remove(name); }
+		public void SetTrigger(string name) { }
+		public void ResetTrigger(string name) { }
 
 		public int GetLayerIndex(string layerName) { return layerName == "Base Layer" ? 0 : -1; }
 
@@ -49,13 +45,9 @@ namespace UnityEngine
 
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
-	/// <summary>The legacy Animation component: which clip is playing.</summary>
+	/// <summary>The legacy Animation component: no clips run, so Play starts nothing.</summary>
 	public sealed class Animation : Behaviour
 	{
-		[NonSerialized] string m_Playing;
-
-		public bool isPlaying { get { return m_Playing != null; } }
-		public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer) { m_Playing = animation; return true; }
-		public void Stop() { m_Playing = null; }
+		public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer) { return true; }
 	}
 }

@@ -51,7 +51,6 @@ namespace UnityEngine
 		[NonSerialized] bool m_Playing;
 		[NonSerialized] float m_StartTime;
 
-		public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
 		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
 		public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
 		public bool loop { get { return m_Loop; } set { m_Loop = value; } }

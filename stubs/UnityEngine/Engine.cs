@@ -30,7 +30,6 @@ namespace UnityEngine
 		internal static void Register(GameObject go) { s_Roots.Add(go); }
 		internal static void Unroot(GameObject go) { s_Roots.Remove(go); }
 		internal static void Reroot(GameObject go) { if (!s_Roots.Contains(go)) s_Roots.Add(go); }
-		internal static int RootIndex(GameObject go) { return s_Roots.IndexOf(go); }
 		internal static IEnumerable<GameObject> SceneRoots() { return s_Roots.Where(r => Object.IsAlive(r) && !r.m_IsAsset).ToList(); }
 		/// <summary>The root objects of the loaded scenes (active or not), in order.</summary>
 		public static IEnumerable<GameObject> AllRoots() { return SceneRoots(); }
@@ -210,8 +209,7 @@ namespace UnityEngine
 			c.m_Waiting = y;
 			c.m_WaitUntil = Time.frameCount + 1;
 			if (y is WaitForSeconds ws) c.m_WaitUntil = Time.time + ws.m_Seconds;
-			else if (y is WaitForSecondsRealtime wr) c.m_WaitUntil = Time.realtimeSinceStartup + wr.m_Seconds;
-			else if (y is IEnumerator e && !(y is CustomYieldInstruction))
+			else if (y is IEnumerator e)
 			{
 				var child = StartCoroutine(c.m_Owner, e, null);
 				c.m_Waiting = child;
@@ -224,9 +222,7 @@ namespace UnityEngine
 			if (w is WaitForEndOfFrame) return endOfFrame;
 			if (endOfFrame) return false;
 			if (w is WaitForSeconds) return Time.time >= c.m_WaitUntil - 1e-4f;
-			if (w is WaitForSecondsRealtime) return Time.realtimeSinceStartup >= c.m_WaitUntil;
 			if (w is Coroutine other) return other.m_Done;
-			if (w is CustomYieldInstruction cy) return !cy.keepWaiting;
 			if (w is AsyncOperation op) return op.isDone;
 			return Time.frameCount >= c.m_WaitUntil;
 		}
@@ -250,7 +246,6 @@ namespace UnityEngine
 			s_Invokes.Add(new Invocation { owner = owner, method = method, time = Time.time + time, repeat = repeat });
 		}
 		internal static void CancelInvoke(MonoBehaviour owner, string method) { s_Invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method)); }
-		internal static bool IsInvoking(MonoBehaviour owner, string method) { return s_Invokes.Any(i => i.owner == owner && (method == null || i.method == method)); }
 		static void RunInvokes()
 		{
 			foreach (var i in s_Invokes.ToList())

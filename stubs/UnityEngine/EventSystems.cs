@@ -15,7 +15,6 @@ namespace UnityEngine.EventSystems
 		protected virtual void OnDestroy() { }
 		protected virtual void OnRectTransformDimensionsChange() { }
 		public virtual bool IsActive() { return isActiveAndEnabled; }
-		public bool IsDestroyed() { return this == null; }
 	}
 
 	public class EventSystem : UIBehaviour
@@ -38,7 +37,6 @@ namespace UnityEngine.EventSystems
 		}
 
 		public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
-		public bool alreadySelecting { get { return m_SelectionGuard; } }
 
 		BaseEventData baseEventDataCache { get { return m_DummyData ?? (m_DummyData = new BaseEventData(this)); } }
 
@@ -78,57 +76,35 @@ namespace UnityEngine.EventSystems
 
 	public abstract class AbstractEventData
 	{
-		protected bool m_Used;
-		public virtual void Reset() { m_Used = false; }
-		public virtual void Use() { m_Used = true; }
-		public virtual bool used { get { return m_Used; } }
 	}
 
 	public class BaseEventData : AbstractEventData
 	{
-		readonly EventSystem m_EventSystem;
-		public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-		public GameObject selectedObject
-		{
-			get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
-			set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
-		}
+		public BaseEventData(EventSystem eventSystem) { }
 	}
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+		public enum InputButton { Left = 0 }
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { button = InputButton.Left; }
 
-		public GameObject pointerEnter { get; set; }
-		public GameObject pointerPress { get; set; }
-		public GameObject rawPointerPress { get; set; }
-		public GameObject pointerDrag { get; set; }
-		public bool eligibleForClick { get; set; }
 		public int pointerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
-		public Vector2 scrollDelta { get; set; }
-		public float clickTime { get; set; }
-		public int clickCount { get; set; }
-		public bool dragging { get; set; }
 		public InputButton button { get; set; }
-		public Camera enterEventCamera { get; set; }
 		public Camera pressEventCamera { get; set; }
-		public bool IsPointerMoving() { return delta.sqrMagnitude > 0f; }
 	}
 
 	public interface IEventSystemHandler { }
-	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+	public interface IPointerEnterHandler : IEventSystemHandler { }
+	public interface IPointerExitHandler : IEventSystemHandler { }
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+	public interface IBeginDragHandler : IEventSystemHandler { }
+	public interface IDragHandler : IEventSystemHandler { }
+	public interface IEndDragHandler : IEventSystemHandler { }
 	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
 	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
 

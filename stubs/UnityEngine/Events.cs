@@ -6,7 +6,6 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	/// <summary>One call wired as a scene would: a method name on a target object, with an optional fixed argument.
 	/// It is serialized, so Instantiate copies it and points target at the clone.</summary>
@@ -40,19 +39,10 @@ namespace UnityEngine.Events
 			m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, hasArgument = true, argument = argument });
 		}
 
-		public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-		public Object GetPersistentTarget(int index) { return index >= 0 && index < m_PersistentCalls.Count ? m_PersistentCalls[index].target : null; }
-		public string GetPersistentMethodName(int index) { return index >= 0 && index < m_PersistentCalls.Count ? m_PersistentCalls[index].methodName : ""; }
-
 		/// <summary>Removes the listeners added from code; scene-wired calls stay, as in Unity.</summary>
 		public void RemoveAllListeners() { m_Calls.Clear(); }
 
 		protected void AddCall(Delegate call) { if (call != null) m_Calls.Add(call); }
-		protected void RemoveCall(Delegate call)
-		{
-			int i = m_Calls.IndexOf(call);
-			if (i >= 0) m_Calls.RemoveAt(i);
-		}
 
 		/// <summary>Calls the persistent calls (by name, on the live target), then a snapshot of the runtime listeners.</summary>
 		protected Delegate[] InvokePersistent(bool dynamic, object value)
@@ -72,7 +62,6 @@ namespace UnityEngine.Events
 	{
 		public UnityEvent() { }
 		public void AddListener(UnityAction call) { AddCall(call); }
-		public void RemoveListener(UnityAction call) { RemoveCall(call); }
 		public void Invoke()
 		{
 			foreach (var d in InvokePersistent(false, null)) ((UnityAction)d)();
@@ -83,7 +72,6 @@ namespace UnityEngine.Events
 	public abstract class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 		public void Invoke(T0 arg0)
 		{
 			foreach (var d in InvokePersistent(true, arg0)) ((UnityAction<T0>)d)(arg0);

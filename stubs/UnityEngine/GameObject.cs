@@ -13,7 +13,6 @@ namespace UnityEngine
 		internal bool m_ActiveSelf = true;
 		internal bool m_DontDestroy;
 		internal bool m_IsAsset;
-		internal string m_SceneName;
 		string m_Tag = "Untagged";
 		Transform m_Transform;
 
@@ -22,7 +21,6 @@ namespace UnityEngine
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
-			m_SceneName = SceneManagement.SceneManager.CurrentSceneName;
 			bool rect = components.Contains(typeof(RectTransform));
 			m_Transform = rect ? new RectTransform() : new Transform();
 			Attach(m_Transform);
@@ -46,8 +44,6 @@ namespace UnityEngine
 				return true;
 			}
 		}
-		public bool isStatic { get; set; }
-		public SceneManagement.Scene scene { get { return new SceneManagement.Scene(transform.root.gameObject.m_SceneName); } }
 
 		/// <summary>Marks this hierarchy as an asset (a prefab): it is outside every scene and gets no messages.</summary>
 		public void MarkAsAsset() { m_IsAsset = true; m_DontDestroy = true; }
@@ -93,33 +89,17 @@ namespace UnityEngine
 		internal IEnumerable<Component> Alive() { return m_Components.Where(c => IsAlive(c)); }
 		public Component GetComponent(Type type) { return Alive().FirstOrDefault(c => type.IsInstanceOfType(c)); }
 		public T GetComponent<T>() { return (T)(object)Alive().FirstOrDefault(c => c is T); }
-		public Component GetComponent(string type) { return Alive().FirstOrDefault(c => c.GetType().Name == type); }
-		public Component[] GetComponents(Type type) { return Cast<Component>(Alive().Where(c => type.IsInstanceOfType(c)), type); }
 		public T[] GetComponents<T>() { return Alive().OfType<T>().ToArray(); }
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-		public Component GetComponentInChildren(Type type, bool includeInactive) { return (Component)GetComponentsInChildren(type, includeInactive).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Descendants(includeInactive).SelectMany(g => g.Alive().OfType<T>()).ToArray(); }
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return Cast<Component>(Descendants(includeInactive).SelectMany(g => g.Alive().Where(c => type.IsInstanceOfType(c))), type); }
 
 		public T GetComponentInParent<T>() { return GetComponentsInParent<T>(false).FirstOrDefault(); }
-		public T GetComponentInParent<T>(bool includeInactive) { return GetComponentsInParent<T>(includeInactive).FirstOrDefault(); }
-		public Component GetComponentInParent(Type type) { return Ancestors(false).SelectMany(g => g.Alive()).FirstOrDefault(c => type.IsInstanceOfType(c)); }
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
 		public T[] GetComponentsInParent<T>(bool includeInactive) { return Ancestors(includeInactive).SelectMany(g => g.Alive().OfType<T>()).ToArray(); }
 
-		static T[] Cast<T>(IEnumerable<Component> items, Type type)
-		{
-			var list = items.ToList();
-			var arr = Array.CreateInstance(type.IsSubclassOf(typeof(Component)) || type == typeof(Component) ? type : typeof(Component), list.Count);
-			for (int i = 0; i < list.Count; i++) arr.SetValue(list[i], i);
-			return (T[])(object)arr;
-		}
 		internal IEnumerable<GameObject> Descendants(bool includeInactive)
 		{
 			if (!includeInactive && !activeInHierarchy) yield break;
@@ -134,8 +114,6 @@ namespace UnityEngine
 		}
 
 		// ---- messages ----
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
@@ -143,10 +121,6 @@ namespace UnityEngine
 			foreach (var c in Alive().OfType<MonoBehaviour>().ToList())
 				any |= Engine.Send(c, methodName, value);
 			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (var g in Descendants(false).ToList()) g.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
 		}
 
 		// ---- finding ----
@@ -174,8 +148,6 @@ namespace UnityEngine
 			return null;
 		}
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.SceneRoots().SelectMany(r => r.Descendants(false)).Where(g => g.m_Tag == tag).ToArray(); }
-		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -189,31 +161,14 @@ namespace UnityEngine
 		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 		public bool CompareTag(string tag) { return m_GameObject.CompareTag(tag); }
 
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
-		public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-		public void GetComponents<T>(List<T> results) { m_GameObject.GetComponents(results); }
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
-		public Component GetComponentInChildren(Type type) { return m_GameObject.GetComponentInChildren(type); }
-		public Component GetComponentInChildren(Type type, bool includeInactive) { return m_GameObject.GetComponentInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { m_GameObject.GetComponentsInChildren(includeInactive, result); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return m_GameObject.GetComponentsInChildren(type, includeInactive); }
 		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-		public T GetComponentInParent<T>(bool includeInactive) { return m_GameObject.GetComponentInParent<T>(includeInactive); }
-		public Component GetComponentInParent(Type type) { return m_GameObject.GetComponentInParent(type); }
-		public T[] GetComponentsInParent<T>() { return m_GameObject.GetComponentsInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
-
-		public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
-		public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, options); }
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.BroadcastMessage(methodName, parameter, options); }
 	}
 
 	public class Behaviour : Component
@@ -236,9 +191,6 @@ namespace UnityEngine
 	{
 		internal bool m_Awoken, m_OnEnableCalled, m_Started;
 
-		public bool useGUILayout { get; set; }
-		public static void print(object message) { Debug.Log(message); }
-
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value)
@@ -246,7 +198,6 @@ namespace UnityEngine
 			var e = (IEnumerator)Engine.Call(this, methodName, value, true);
 			return e == null ? null : Engine.StartCoroutine(this, e, methodName);
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.m_MethodName == methodName); }
 		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.m_Routine == routine); }
 		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
@@ -255,9 +206,6 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
 		public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-		public bool IsInvoking() { return Engine.IsInvoking(this, null); }
-		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
 	}
 
 	public class YieldInstruction { }
@@ -269,19 +217,7 @@ namespace UnityEngine
 		internal object m_Waiting;
 		internal float m_WaitUntil;
 		internal bool m_Done;
-		internal Coroutine m_Parent;
 	}
 	public sealed class WaitForSeconds : YieldInstruction { internal float m_Seconds; public WaitForSeconds(float seconds) { m_Seconds = seconds; } }
-	public sealed class WaitForSecondsRealtime : YieldInstruction { internal float m_Seconds; public WaitForSecondsRealtime(float seconds) { m_Seconds = seconds; } }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public virtual void Reset() { }
-	}
-	public sealed class WaitUntil : CustomYieldInstruction { readonly Func<bool> m_P; public WaitUntil(Func<bool> predicate) { m_P = predicate; } public override bool keepWaiting { get { return !m_P(); } } }
-	public sealed class WaitWhile : CustomYieldInstruction { readonly Func<bool> m_P; public WaitWhile(Func<bool> predicate) { m_P = predicate; } public override bool keepWaiting { get { return m_P(); } } }
 }

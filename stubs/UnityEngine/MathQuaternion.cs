@@ -17,38 +17,10 @@ namespace UnityEngine
 
 		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return x;
-					case 1: return y;
-					case 2: return z;
-					case 3: return w;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					case 2: z = value; break;
-					case 3: w = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
-		}
-
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
 		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
-		public Quaternion normalized { get { return Normalize(this); } }
-		public void Normalize() { this = Normalize(this); }
 		public static Quaternion Normalize(Quaternion q)
 		{
 			float mag = (float)Math.Sqrt(Dot(q, q));
@@ -280,7 +252,6 @@ namespace UnityEngine
 		}
 		public float this[int row, int column] { get { return this[row + column * 4]; } set { this[row + column * 4] = value; } }
 
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 		public static Matrix4x4 identity { get { return new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f }; } }
 
 		/// <summary>Translation * rotation * scale.</summary>
@@ -305,21 +276,6 @@ namespace UnityEngine
 				for (int col = 0; col < 4; col++)
 					r[row, col] = a[row, 0] * b[0, col] + a[row, 1] * b[1, col] + a[row, 2] * b[2, col] + a[row, 3] * b[3, col];
 			return r;
-		}
-		public static Vector4 operator *(Matrix4x4 m, Vector4 v)
-		{
-			return new Vector4(
-				m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-				m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-				m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-				m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-		}
-
-		public Vector3 MultiplyPoint(Vector3 p)
-		{
-			Vector3 r = MultiplyPoint3x4(p);
-			float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-			return w == 0f || w == 1f ? r : r / w;
 		}
 		public Vector3 MultiplyPoint3x4(Vector3 p)
 		{

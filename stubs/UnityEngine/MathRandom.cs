@@ -8,9 +8,6 @@ namespace UnityEngine
 	{
 		static System.Random s_Rng = new System.Random();
 
-		/// <summary>Restarts the sequence from seed, so runs can repeat.</summary>
-		public static void InitState(int seed) { s_Rng = new System.Random(seed); }
-
 		/// <summary>A number in [0, 1], both ends included.</summary>
 		public static float value { get { return (float)(s_Rng.Next(0x1000001) / (double)0x1000000); } }
 
@@ -30,29 +27,6 @@ namespace UnityEngine
 				while (true)
 				{
 					Vector3 v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-					if (v.sqrMagnitude <= 1f) return v;
-				}
-			}
-		}
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				while (true)
-				{
-					Vector3 v = insideUnitSphere;
-					float sq = v.sqrMagnitude;
-					if (sq > 1e-4f) return v / (float)Math.Sqrt(sq);
-				}
-			}
-		}
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				while (true)
-				{
-					Vector2 v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
 					if (v.sqrMagnitude <= 1f) return v;
 				}
 			}
@@ -105,16 +79,6 @@ namespace UnityEngine
 		{
 			if (layer < 0 || layer >= 32) return "";
 			return s_Layers[layer] ?? "";
-		}
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string n in layerNames)
-			{
-				int layer = NameToLayer(n);
-				if (layer != -1) mask |= 1 << layer;
-			}
-			return mask;
 		}
 	}
 }

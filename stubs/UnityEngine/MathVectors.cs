@@ -37,8 +37,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void Set(float newX, float newY) { x = newX; y = newY; }
-
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
 		public float sqrMagnitude { get { return x * x + y * y; } }
 		public Vector2 normalized { get { Vector2 v = this; v.Normalize(); return v; } }
@@ -50,10 +48,7 @@ namespace UnityEngine
 		}
 
 		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
-		public static Vector2 one { get { return new Vector2(1f, 1f); } }
 		public static Vector2 up { get { return new Vector2(0f, 1f); } }
-		public static Vector2 down { get { return new Vector2(0f, -1f); } }
-		public static Vector2 left { get { return new Vector2(-1f, 0f); } }
 		public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
 		public static float Dot(Vector2 lhs, Vector2 rhs) { return lhs.x * rhs.x + lhs.y * rhs.y; }
@@ -63,24 +58,12 @@ namespace UnityEngine
 			t = Mathf.Clamp01(t);
 			return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
 		}
-		public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) { return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
-		public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-		{
-			Vector2 d = target - current;
-			float sqDist = d.sqrMagnitude;
-			if (sqDist == 0f || (maxDistanceDelta >= 0f && sqDist <= maxDistanceDelta * maxDistanceDelta)) return target;
-			return current + d / (float)Math.Sqrt(sqDist) * maxDistanceDelta;
-		}
 		public static float Angle(Vector2 from, Vector2 to)
 		{
 			float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
 			if (denominator < kEpsilonNormalSqrt) return 0f;
 			float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
 			return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-		}
-		public static float SignedAngle(Vector2 from, Vector2 to)
-		{
-			return Angle(from, to) * Mathf.Sign(from.x * to.y - from.y * to.x);
 		}
 		public static Vector2 ClampMagnitude(Vector2 vector, float maxLength)
 		{
@@ -89,15 +72,9 @@ namespace UnityEngine
 			return vector;
 		}
 		public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
-		public void Scale(Vector2 scale) { x *= scale.x; y *= scale.y; }
-		public static Vector2 Min(Vector2 a, Vector2 b) { return new Vector2(Math.Min(a.x, b.x), Math.Min(a.y, b.y)); }
-		public static Vector2 Max(Vector2 a, Vector2 b) { return new Vector2(Math.Max(a.x, b.x), Math.Max(a.y, b.y)); }
 
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-		public static Vector2 operator *(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
-		public static Vector2 operator /(Vector2 a, Vector2 b) { return new Vector2(a.x / b.x, a.y / b.y); }
-		public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
 		public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
 		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
@@ -129,32 +106,6 @@ namespace UnityEngine
 
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
-
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return x;
-					case 1: return y;
-					case 2: return z;
-					default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					case 2: z = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
-				}
-			}
-		}
-
-		public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
 
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
@@ -200,25 +151,7 @@ namespace UnityEngine
 			float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
 			return (float)Math.Acos(dot) * Mathf.Rad2Deg;
 		}
-		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-		{
-			return Angle(from, to) * Mathf.Sign(Dot(axis, Cross(from, to)));
-		}
-		public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-		{
-			float sqrMag = Dot(onNormal, onNormal);
-			if (sqrMag < Mathf.Epsilon) return zero;
-			return onNormal * Dot(vector, onNormal) / sqrMag;
-		}
-		public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal) { return vector - Project(vector, planeNormal); }
-		public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
-		{
-			float sq = vector.sqrMagnitude;
-			if (sq > maxLength * maxLength) return vector / (float)Math.Sqrt(sq) * maxLength;
-			return vector;
-		}
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-		public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
 		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
 		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
 
@@ -253,40 +186,9 @@ namespace UnityEngine
 		public float w;
 
 		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-		public Vector4(float x, float y, float z) { this.x = x; this.y = y; this.z = z; w = 0f; }
-
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return x;
-					case 1: return y;
-					case 2: return z;
-					case 3: return w;
-					default: throw new IndexOutOfRangeException("Invalid Vector4 index!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					case 2: z = value; break;
-					case 3: w = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Vector4 index!");
-				}
-			}
-		}
-
-		public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
 		public float sqrMagnitude { get { return x * x + y * y + z * z + w * w; } }
 
-		public static Vector4 operator +(Vector4 a, Vector4 b) { return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w); }
 		public static Vector4 operator -(Vector4 a, Vector4 b) { return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w); }
-		public static Vector4 operator *(Vector4 a, float d) { return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d); }
 		public static bool operator ==(Vector4 lhs, Vector4 rhs) { return (lhs - rhs).sqrMagnitude < kEpsilon * kEpsilon; }
 		public static bool operator !=(Vector4 lhs, Vector4 rhs) { return !(lhs == rhs); }
 

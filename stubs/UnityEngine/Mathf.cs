@@ -22,37 +22,8 @@ namespace UnityEngine
 		public static float Exp(float power) { return (float)Math.Exp(power); }
 
 		public static float Min(float a, float b) { return a < b ? a : b; }
-		public static float Min(params float[] values)
-		{
-			if (values.Length == 0) return 0f;
-			float m = values[0];
-			for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
-			return m;
-		}
-		public static int Min(int a, int b) { return a < b ? a : b; }
-		public static int Min(params int[] values)
-		{
-			if (values.Length == 0) return 0;
-			int m = values[0];
-			for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
-			return m;
-		}
 		public static float Max(float a, float b) { return a > b ? a : b; }
-		public static float Max(params float[] values)
-		{
-			if (values.Length == 0) return 0f;
-			float m = values[0];
-			for (int i = 1; i < values.Length; i++) if (values[i] > m) m = values[i];
-			return m;
-		}
 		public static int Max(int a, int b) { return a > b ? a : b; }
-		public static int Max(params int[] values)
-		{
-			if (values.Length == 0) return 0;
-			int m = values[0];
-			for (int i = 1; i < values.Length; i++) if (values[i] > m) m = values[i];
-			return m;
-		}
 
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static float Floor(float f) { return (float)Math.Floor(f); }
@@ -83,7 +54,6 @@ namespace UnityEngine
 		}
 
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-		public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
 		public static float LerpAngle(float a, float b, float t)
 		{
 			float delta = Repeat(b - a, 360f);
@@ -99,55 +69,9 @@ namespace UnityEngine
 		{
 			return a != b ? Clamp01((value - a) / (b - a)) : 0f;
 		}
-		public static bool Approximately(float a, float b)
-		{
-			return Abs(b - a) < Max(0.000001f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-		}
 		public static float Repeat(float t, float length)
 		{
 			return Clamp(t - Floor(t / length) * length, 0f, length);
-		}
-		public static float PingPong(float t, float length)
-		{
-			t = Repeat(t, length * 2f);
-			return length - Abs(t - length);
-		}
-		public static float DeltaAngle(float current, float target)
-		{
-			float delta = Repeat(target - current, 360f);
-			if (delta > 180f) delta -= 360f;
-			return delta;
-		}
-
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
-		{
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-		}
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
-		{
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-		}
-		/// <summary>Critically damped spring towards target (the approximation of exp Unity uses).</summary>
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			smoothTime = Max(0.0001f, smoothTime);
-			float omega = 2f / smoothTime;
-			float x = omega * deltaTime;
-			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-			float change = current - target;
-			float originalTarget = target;
-			float maxChange = maxSpeed * smoothTime;
-			change = Clamp(change, -maxChange, maxChange);
-			target = current - change;
-			float temp = (currentVelocity + omega * change) * deltaTime;
-			currentVelocity = (currentVelocity - omega * temp) * exp;
-			float output = target + (change + temp) * exp;
-			if (originalTarget - current > 0f == output > originalTarget)
-			{
-				output = originalTarget;
-				currentVelocity = deltaTime > 0f ? (output - originalTarget) / deltaTime : 0f;
-			}
-			return output;
 		}
 	}
 }

@@ -23,8 +23,6 @@ namespace UnityEngine
 
 		public TextAsset() : this("") { }
 		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? ""); }
-		/// <summary>An asset holding raw bytes (a binary file).</summary>
-		internal TextAsset(byte[] bytes) { m_Bytes = bytes ?? new byte[0]; }
 
 		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
 		public byte[] bytes { get { return (byte[])m_Bytes.Clone(); } }

@@ -9,7 +9,7 @@ using System.Reflection;
 namespace UnityEngine
 {
 	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+	public enum HideFlags { None = 0, HideAndDontSave = 61 }
 
 	public class Object
 	{
@@ -21,7 +21,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return m_Name ?? ""; } set { m_Name = value; } }
 		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() { return m_InstanceID; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 		public override bool Equals(object other) { return other is Object o ? this == o : other == null && !IsAlive(this); }
 		public override int GetHashCode() { return m_InstanceID; }
@@ -47,7 +46,6 @@ namespace UnityEngine
 		}
 		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { if (IsAlive(obj)) Engine.DestroyNow(obj); }
-		public static void DestroyObject(Object obj) { Destroy(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -68,15 +66,9 @@ namespace UnityEngine
 
 		// ---- cloning ----
 		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, null, null, false); }
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, null, null, false); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Clone(original, parent, null, null, instantiateInWorldSpace); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, position, rotation, true); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Clone(original, parent, position, rotation, true); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 	}
 
 	public class ScriptableObject : Object

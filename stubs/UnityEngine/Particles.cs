@@ -36,8 +36,6 @@ namespace UnityEngine
 		public void Play(bool withChildren) { ForEach(withChildren, ps => { ps.m_Playing = true; ps.m_Paused = false; }); }
 		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren) { ForEach(withChildren, ps => { ps.m_Playing = false; ps.m_Paused = false; }); }
-		public void Pause() { Pause(true); }
-		public void Pause(bool withChildren) { ForEach(withChildren, ps => { if (ps.m_Playing) { ps.m_Playing = false; ps.m_Paused = true; } }); }
 		/// <summary>Emits count particles at once; nothing is simulated, so they leave no trace.</summary>
 		public void Emit(int count) { }
 

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-	public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
+	public enum RigidbodyInterpolation { None = 0, Interpolate = 1 }
 	public enum ConfigurableJointMotion { Locked = 0, Limited = 1, Free = 2 }
 
 	public class Collider : Component
@@ -46,12 +46,6 @@ namespace UnityEngine
 			Bounds b = bounds;
 			return Physics.ClampToBox(position, b.min, b.max);
 		}
-		public Vector3 ClosestPoint(Vector3 position) { return ClosestPointOnBounds(position); }
-
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-		{
-			return Physics.RayBox(this, ray.origin, ray.direction, maxDistance, Vector3.zero, false, out hitInfo);
-		}
 	}
 
 	public class BoxCollider : Collider
@@ -69,11 +63,8 @@ namespace UnityEngine
 		internal float m_Radius = 0.5f;
 		internal float m_Height = 2f;
 		internal int m_Direction = 1;
-		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
 		public float radius { get { return m_Radius; } set { m_Radius = value; } }
 		public float height { get { return m_Height; } set { m_Height = value; } }
-		/// <summary>The axis of the capsule: 0 = X, 1 = Y, 2 = Z.</summary>
-		public int direction { get { return m_Direction; } set { m_Direction = value; } }
 		internal override Bounds LocalBox()
 		{
 			float d = m_Radius * 2f, h = Mathf.Max(m_Height, d);
@@ -92,12 +83,9 @@ namespace UnityEngine
 	{
 		internal Vector3 m_Center = Vector3.zero;
 		internal float m_Radius = 0.5f;
-		internal float m_Mass = 20f;
 		internal float m_MotorTorque, m_BrakeTorque, m_SteerAngle;
 
-		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
 		public float radius { get { return m_Radius; } set { m_Radius = value; } }
-		public float mass { get { return m_Mass; } set { m_Mass = value; } }
 		public float motorTorque { get { return m_MotorTorque; } set { m_MotorTorque = value; } }
 		public float brakeTorque { get { return m_BrakeTorque; } set { m_BrakeTorque = value; } }
 		public float steerAngle { get { return m_SteerAngle; } set { m_SteerAngle = value; } }
@@ -132,7 +120,6 @@ namespace UnityEngine
 		public float maxDepenetrationVelocity { get { return m_MaxDepenetrationVelocity; } set { m_MaxDepenetrationVelocity = value; } }
 
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public void MovePosition(Vector3 position) { transform.position = position; }
 		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
@@ -209,7 +196,6 @@ namespace UnityEngine
 		internal SoftJointLimit m_LinearLimit;
 		internal SoftJointLimitSpring m_LinearLimitSpring;
 		internal Quaternion m_TargetRotation = Quaternion.identity;
-		internal Vector3 m_TargetPosition;
 		internal bool m_ConfiguredInWorldSpace;
 
 		public ConfigurableJointMotion xMotion { get { return m_XMotion; } set { m_XMotion = value; } }
@@ -218,7 +204,6 @@ namespace UnityEngine
 		public SoftJointLimit linearLimit { get { return m_LinearLimit; } set { m_LinearLimit = value; } }
 		public SoftJointLimitSpring linearLimitSpring { get { return m_LinearLimitSpring; } set { m_LinearLimitSpring = value; } }
 		public Quaternion targetRotation { get { return m_TargetRotation; } set { m_TargetRotation = value; } }
-		public Vector3 targetPosition { get { return m_TargetPosition; } set { m_TargetPosition = value; } }
 		public bool configuredInWorldSpace { get { return m_ConfiguredInWorldSpace; } set { m_ConfiguredInWorldSpace = value; } }
 	}
 
@@ -230,7 +215,6 @@ namespace UnityEngine
 		internal Collider m_Collider;
 
 		public Vector3 point { get { return m_Point; } set { m_Point = value; } }
-		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
 		public float distance { get { return m_Distance; } set { m_Distance = value; } }
 		public Collider collider { get { return m_Collider; } }
 		public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
@@ -269,8 +253,6 @@ namespace UnityEngine
 
 		public Collider collider { get { return m_Collider; } }
 		public GameObject gameObject { get { return m_Collider != null ? m_Collider.gameObject : null; } }
-		public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-		public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
 		public ContactPoint[] contacts { get { return (ContactPoint[])m_Contacts.Clone(); } }
 	}
 
@@ -394,10 +376,6 @@ namespace UnityEngine
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
 		{
 			return CastNearest(origin, direction, maxDistance, Vector3.zero, layerMask, queryTriggerInteraction, out hitInfo);
-		}
-		public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			return CastNearest(ray.origin, ray.direction, maxDistance, Vector3.zero, layerMask, queryTriggerInteraction, out RaycastHit h);
 		}
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
 		{

@@ -94,15 +94,6 @@ namespace UnityEngine
 		public void RecalculateNormals() { }
 		public void MarkDynamic() { }
 		public void Optimize() { }
-		public void Clear()
-		{
-			m_Vertices = new Vector3[0];
-			m_Normals = new Vector3[0];
-			m_Uv = new Vector2[0];
-			m_Colors = new Color[0];
-			m_SubMeshes = new List<int[]> { new int[0] };
-			m_Bounds = new Bounds(Vector3.zero, Vector3.zero);
-		}
 	}
 
 	public sealed class MeshFilter : Component
@@ -132,18 +123,8 @@ namespace UnityEngine
 	// ---- materials and shaders ----
 	public sealed class Shader : Object
 	{
-		static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
 		static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
 
-		Shader(string name) { this.name = name; }
-
-		/// <summary>The shader of that name (one object per name).</summary>
-		public static Shader Find(string name)
-		{
-			if (name == null) return null;
-			if (!s_Shaders.TryGetValue(name, out Shader s)) s_Shaders[name] = s = new Shader(name);
-			return s;
-		}
 		public static int PropertyToID(string name)
 		{
 			if (!s_Ids.TryGetValue(name, out int id)) s_Ids[name] = id = s_Ids.Count + 1;
@@ -176,7 +157,6 @@ namespace UnityEngine
 		Shader m_Shader;
 		ShaderValues m_Values = new ShaderValues();
 
-		public Material(Shader shader) { m_Shader = shader; name = ""; }
 		public Material(Material source)
 		{
 			m_Shader = source.m_Shader;
@@ -185,17 +165,12 @@ namespace UnityEngine
 		}
 
 		public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 
 		public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
 		public float GetFloat(int nameID) { return ShaderValues.Get(m_Values.m_Floats, nameID, 0f); }
 		public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
 		public void SetFloat(int nameID, float value) { m_Values.m_Floats[nameID] = value; }
-		public int GetInt(string name) { return (int)GetFloat(name); }
-		public void SetInt(string name, int value) { SetFloat(name, value); }
-		Color GetColor(string name) { return ShaderValues.Get(m_Values.m_Colors, Shader.PropertyToID(name), new Color(0f, 0f, 0f, 0f)); }
-		public void SetColor(string name, Color value) { m_Values.m_Colors[Shader.PropertyToID(name)] = value; }
 		/// <summary>Texture offsets are kept as vectors under "NAME_ST" (scale in x,y; offset in z,w), as Unity does.</summary>
 		public Vector2 GetTextureOffset(string name)
 		{
@@ -231,35 +206,21 @@ namespace UnityEngine
 
 	public sealed class RenderTexture : Texture
 	{
-		internal int m_Depth;
 		internal int m_AntiAliasing = 1;
-		[NonSerialized] bool m_Created;
 
-		public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; m_Depth = depth; }
-
-		public static RenderTexture active { get; set; }
-		public int depth { get { return m_Depth; } set { m_Depth = value; } }
 		public int antiAliasing { get { return m_AntiAliasing; } set { m_AntiAliasing = value; } }
-		public bool Create() { m_Created = true; return true; }
-		public void Release() { m_Created = false; }
+		public bool Create() { return true; }
+		public void Release() { }
 	}
 
 	public sealed class Sprite : Object
 	{
-		Texture2D m_Texture;
-		Rect m_Rect;
-		Vector2 m_Pivot;
-
 		Sprite() { }
 
-		public Texture2D texture { get { return m_Texture; } }
-		public Rect rect { get { return m_Rect; } }
-		public Vector2 pivot { get { return m_Pivot; } }
-
-		/// <summary>A sprite showing <paramref name="rect"/> of <paramref name="texture"/>; the pivot is relative (0..1) as in Unity and kept in pixels.</summary>
+		/// <summary>A sprite; what it shows is not kept (nothing reads it).</summary>
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			return new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height) };
+			return new Sprite();
 		}
 	}
 
@@ -274,22 +235,6 @@ namespace UnityEngine
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		/// <summary>Nothing is drawn, so no renderer is ever seen by a camera.</summary>
 		public bool isVisible { get { return false; } }
-
-		public Material sharedMaterial
-		{
-			get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
-			set
-			{
-				if (m_Materials.Length == 0) { m_Materials = new Material[1]; m_Owned = new bool[1]; }
-				m_Materials[0] = value;
-				Owned()[0] = false;
-			}
-		}
-		public Material[] sharedMaterials
-		{
-			get { return (Material[])m_Materials.Clone(); }
-			set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); m_Owned = new bool[m_Materials.Length]; }
-		}
 
 		bool[] Owned()
 		{
@@ -371,15 +316,12 @@ namespace UnityEngine
 	public class SkinnedMeshRenderer : Renderer
 	{
 		internal Mesh m_SharedMesh;
-		public Mesh sharedMesh { get { return m_SharedMesh; } set { m_SharedMesh = value; } }
 		internal override Mesh LocalMesh() { return m_SharedMesh; }
 	}
 
 	public sealed class LineRenderer : Renderer
 	{
 		internal List<Vector3> m_Positions = new List<Vector3>();
-
-		public int positionCount { get { return m_Positions.Count; } set { SetVertexCount(value); } }
 
 		public void SetVertexCount(int count)
 		{
@@ -393,7 +335,6 @@ namespace UnityEngine
 			if (index >= 0 && index < m_Positions.Count) m_Positions[index] = position;
 			else Debug.LogError("LineRenderer.SetPosition index out of bounds!");
 		}
-		public Vector3 GetPosition(int index) { return index >= 0 && index < m_Positions.Count ? m_Positions[index] : Vector3.zero; }
 	}
 
 	// ---- cameras, lights, projectors ----
@@ -404,14 +345,11 @@ namespace UnityEngine
 		internal float m_OrthographicSize = 5f;
 		internal float m_NearClipPlane = 0.3f;
 		internal float m_FarClipPlane = 1000f;
-		internal float m_Depth;
 		internal float[] m_LayerCullDistances = new float[32];
 
 		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
-		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
 		public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-		public float depth { get { return m_Depth; } set { m_Depth = value; } }
 		/// <summary>32 per-layer distances; a copy goes in and out, as in Unity.</summary>
 		public float[] layerCullDistances
 		{
@@ -489,29 +427,12 @@ namespace UnityEngine
 	public sealed class LODGroup : Component
 	{
 		internal LOD[] m_Lods = new LOD[0];
-		internal Vector3 m_LocalReferencePoint;
-		internal float m_Size = 1f;
-		internal bool m_Enabled = true;
-
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public float size { get { return m_Size; } set { m_Size = value; } }
 		public LOD[] GetLODs() { return (LOD[])m_Lods.Clone(); }
 		public void SetLODs(LOD[] lods) { m_Lods = lods == null ? new LOD[0] : (LOD[])lods.Clone(); }
 
-		/// <summary>Fits the reference point and size to the world boxes of the LODs' renderers, in local space.</summary>
+		/// <summary>Unity fits the reference point and size to the LODs' renderers; neither is kept here (nothing reads them).</summary>
 		public void RecalculateBounds()
 		{
-			bool any = false;
-			Bounds b = new Bounds();
-			foreach (var lod in m_Lods)
-				if (lod.renderers != null)
-					foreach (var r in lod.renderers)
-						if (r != null) { if (any) b.Encapsulate(r.bounds); else { b = r.bounds; any = true; } }
-			if (!any) return;
-			m_LocalReferencePoint = transform.InverseTransformPoint(b.center);
-			Vector3 s = b.size, ls = transform.lossyScale;
-			float scale = Mathf.Max(Mathf.Abs(ls.x), Mathf.Max(Mathf.Abs(ls.y), Mathf.Abs(ls.z)));
-			m_Size = Mathf.Max(s.x, Mathf.Max(s.y, s.z)) / (scale > 0f ? scale : 1f);
 		}
 	}
 
@@ -527,13 +448,12 @@ namespace UnityEngine
 	{
 		BoundingSphere[] m_Spheres = new BoundingSphere[0];
 		int m_Count;
-		Transform m_ReferencePoint;
 
 		public Camera targetCamera { get; set; }
 
 		public void SetBoundingSpheres(BoundingSphere[] array) { m_Spheres = array ?? new BoundingSphere[0]; }
 		public void SetBoundingSphereCount(int count) { m_Count = count; }
-		public void SetDistanceReferencePoint(Transform transform) { m_ReferencePoint = transform; }
+		public void SetDistanceReferencePoint(Transform transform) { }
 		public bool IsVisible(int index)
 		{
 			if (index < 0 || index >= m_Count || index >= m_Spheres.Length) return false;
@@ -541,7 +461,7 @@ namespace UnityEngine
 			if (cam == null || !cam.isActiveAndEnabled) return false;
 			return cam.SeesSphere(m_Spheres[index].position, m_Spheres[index].radius);
 		}
-		public void Dispose() { m_Spheres = new BoundingSphere[0]; m_Count = 0; targetCamera = null; m_ReferencePoint = null; }
+		public void Dispose() { m_Spheres = new BoundingSphere[0]; m_Count = 0; targetCamera = null; }
 	}
 
 	// ---- global settings and gizmos ----
@@ -554,8 +474,6 @@ namespace UnityEngine
 	{
 		public static Color color { get; set; } = Color.white;
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
-		public static void DrawLine(Vector3 from, Vector3 to) { }
-		public static void DrawRay(Vector3 from, Vector3 direction) { }
 		public static void DrawCube(Vector3 center, Vector3 size) { }
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 	}

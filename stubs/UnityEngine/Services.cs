@@ -16,12 +16,9 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float deltaTime { get { return Step * s_TimeScale; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float unscaledDeltaTime { get { return Step; } }
 		public static float fixedDeltaTime { get { return Step; } set { } }
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
-		public static float timeSinceLevelLoad { get { return time - LevelLoadTime; } }
-		internal static float LevelLoadTime;
 		public static int frameCount { get; private set; }
 		public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = Mathf.Max(0f, value); } }
 		internal static void Advance() { frameCount++; time += deltaTime; unscaledTime += Step; }
@@ -37,9 +34,6 @@ namespace UnityEngine
 		RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
 		Mouse0 = 323, Mouse1, Mouse2
 	}
-
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public struct Touch { public int fingerId; public Vector2 position; public Vector2 deltaPosition; public TouchPhase phase; }
 
 	/// <summary>Keyboard state set by the host: keys held, pressed this frame and released this frame.</summary>
 	public static class Input
@@ -75,14 +69,8 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
-		public static bool GetKey(string name) { return GetKey(Parse(name)); }
 		public static bool GetKeyDown(string name) { return GetKeyDown(Parse(name)); }
 		public static bool GetKeyUp(string name) { return GetKeyUp(Parse(name)); }
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-		public static bool anyKey { get { return s_Held.Count > 0; } }
-		public static bool anyKeyDown { get { return s_Down.Count > 0; } }
 		/// <summary>The virtual axes of Unity's default input settings, from the keys held.</summary>
 		public static float GetAxis(string axisName)
 		{
@@ -93,14 +81,9 @@ namespace UnityEngine
 				default: return 0f;
 			}
 		}
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-		public static Vector3 mousePosition { get; set; }
 		public static Vector3 acceleration { get { return Vector3.zero; } }
 		public static int touchCount { get { return 0; } }
-		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
 	}
-
-	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13, Android = 11, IPhonePlayer = 8 }
 
 	public static class Application
 	{
@@ -111,20 +94,10 @@ namespace UnityEngine
 			get { Directory.CreateDirectory(s_DataPath); return s_DataPath; }
 			set { s_DataPath = Path.GetFullPath(value); PlayerPrefs.Reload(); }
 		}
-		public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return false; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-		public static int targetFrameRate { get; set; }
-		public static bool runInBackground { get; set; }
-		public static string version { get { return "1.0"; } }
 		/// <summary>The last address the game asked to open; a desktop stand-in opens nothing.</summary>
-		public static string LastOpenedURL { get; private set; }
-		public static void OpenURL(string url) { LastOpenedURL = url; Debug.Log("OpenURL " + url); }
+		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 		public static bool QuitRequested { get; private set; }
-		public static void Quit() { QuitRequested = true; }
 		public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
 		public static void LoadLevelAdditive(string name) { SceneManagement.SceneManager.LoadScene(name, SceneManagement.LoadSceneMode.Additive); }
 		public static AsyncOperation LoadLevelAsync(string name) { return SceneManagement.SceneManager.LoadSceneAsync(name); }
@@ -134,9 +107,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 	}
 
 	public static class Debug
@@ -145,19 +115,12 @@ namespace UnityEngine
 		public static bool Verbose;
 		public static bool isDebugBuild { get { return false; } }
 		public static void Log(object message) { if (Verbose) Console.Error.WriteLine("[log] " + message); }
-		public static void Log(object message, Object context) { Log(message); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogWarning(object message) { if (Verbose) Console.Error.WriteLine("[warning] " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Console.Error.WriteLine("[error] " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 		public static void LogException(Exception exception) { Console.Error.WriteLine("[exception] " + exception); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
 		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
-		public static void Break() { }
 	}
 
 	/// <summary>PlayerPrefs kept in the file PlayerPrefs.txt of the data folder, written on every change.</summary>
@@ -185,13 +148,10 @@ namespace UnityEngine
 		public static void Save() { File.WriteAllLines(FilePath, Values.Select(p => Uri.EscapeDataString(p.Key) + "\t" + Uri.EscapeDataString(p.Value))); }
 		public static void SetInt(string key, int value) { Set(key, value.ToString(CultureInfo.InvariantCulture)); }
 		public static void SetFloat(string key, float value) { Set(key, value.ToString("R", CultureInfo.InvariantCulture)); }
-		public static void SetString(string key, string value) { Set(key, value); }
 		public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out var v) && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i) ? i : defaultValue; }
 		public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out var v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : defaultValue; }
-		public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out var v) ? v : defaultValue; }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 
 	/// <summary>Assets the host registered at Resources paths.</summary>
@@ -209,14 +169,12 @@ namespace UnityEngine
 			s_Assets.Add(new KeyValuePair<string, Object>(path, asset));
 			return asset;
 		}
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			path = Norm(path);
 			return s_Assets.Where(p => p.Key == path && Object.IsAlive(p.Value) && systemTypeInstance.IsInstanceOfType(p.Value)).Select(p => p.Value).FirstOrDefault();
 		}
-		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
 		{
 			path = Norm(path);
@@ -225,53 +183,41 @@ namespace UnityEngine
 		public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
 		internal static void Clear() { s_Assets.Clear(); }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
-		public static void UnloadAsset(Object assetToUnload) { }
 	}
 
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
-	public sealed class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, Landscape = 3 }
+	public sealed class SleepTimeout { public const int NeverSleep = -1; }
 	public static class Screen
 	{
 		public static int width { get { return 1920; } }
 		public static int height { get { return 1080; } }
-		public static float dpi { get { return 96f; } }
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 		public static int sleepTimeout { get; set; }
-		public static bool fullScreen { get; set; }
 	}
 
-	public enum CursorMode { Auto, ForceSoftware }
-	public enum CursorLockMode { None, Locked, Confined }
+	public enum CursorMode { Auto }
 	public static class Cursor
 	{
-		public static Texture2D CurrentTexture { get; private set; }
-		public static bool visible { get; set; } = true;
-		public static CursorLockMode lockState { get; set; }
-		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { CurrentTexture = texture; }
+		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
 	}
 
 	// ---- inspector attributes: kept for the serialization rules, shown nowhere ----
 	public abstract class PropertyAttribute : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public sealed class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute() { height = 8f; } public SpaceAttribute(float height) { this.height = height; } }
-	[AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
+	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
+	[AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
 		public Type m_Type0, m_Type1, m_Type2;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
 	}
 	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
 }
 
 namespace UnityEngine.SceneManagement
@@ -282,9 +228,6 @@ namespace UnityEngine.SceneManagement
 	{
 		readonly string m_Name;
 		internal Scene(string name) { m_Name = name; }
-		public string name { get { return m_Name; } }
-		public bool isLoaded { get { return m_Name != null && SceneManager.IsLoaded(m_Name); } }
-		public bool IsValid() { return m_Name != null; }
 	}
 
 	/// <summary>Scenes are built by the builders the host registered under their names.</summary>
@@ -300,13 +243,9 @@ namespace UnityEngine.SceneManagement
 
 		/// <summary>The host registers the code that builds a scene; LoadScene runs it.</summary>
 		public static void Register(string name, Action builder) { s_Builders[name] = builder; }
-		internal static bool IsLoaded(string name) { return s_Loaded.Contains(name); }
 		internal static void Clear() { s_Builders.Clear(); s_Loaded.Clear(); s_Pending.Clear(); s_Ops.Clear(); CurrentSceneName = ""; }
-		public static Scene GetActiveScene() { return new Scene(s_Loaded.LastOrDefault(n => true) ?? ""); }
-		public static int sceneCount { get { return s_Loaded.Count; } }
 
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-		public static void LoadScene(int sceneBuildIndex) { LoadScene(s_Builders.Keys.ElementAt(sceneBuildIndex)); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
 		{
 			if (!s_Builders.ContainsKey(sceneName)) { Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings"); return; }
@@ -330,7 +269,6 @@ namespace UnityEngine.SceneManagement
 				{
 					Engine.UnloadScenes();
 					s_Loaded.Clear();
-					Time.LevelLoadTime = Time.time;
 				}
 				s_Loaded.Add(p.Key);
 				string previous = CurrentSceneName;

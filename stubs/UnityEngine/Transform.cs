@@ -24,10 +24,8 @@ namespace UnityEngine
 		public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
 		public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
 		public int childCount { get { return m_Children.Count; } }
-		public bool hasChanged { get; set; }
 		public Transform GetChild(int index) { return m_Children[index]; }
 		public IEnumerator GetEnumerator() { return Children().GetEnumerator(); }
-		public int GetSiblingIndex() { return m_Parent == null ? Engine.RootIndex(gameObject) : m_Parent.m_Children.IndexOf(this); }
 		public void SetSiblingIndex(int index)
 		{
 			if (m_Parent == null) return;
@@ -37,7 +35,6 @@ namespace UnityEngine
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
-		public void DetachChildren() { foreach (var c in Children()) c.SetParent(null, true); }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -76,9 +73,9 @@ namespace UnityEngine
 		public Transform FindChild(string n) { return Find(n); }
 
 		// ---- local and world state ----
-		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; hasChanged = true; } }
-		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; hasChanged = true; } }
-		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; hasChanged = true; } }
+		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
+		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
+		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
 		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		public Matrix4x4 localToWorldMatrix
@@ -109,21 +106,13 @@ namespace UnityEngine
 		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
 
 		public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
-		public Vector3 TransformVector(Vector3 v) { return localToWorldMatrix.MultiplyVector(v); }
-		public Vector3 InverseTransformVector(Vector3 v) { return worldToLocalMatrix.MultiplyVector(v); }
 
 		public void Translate(Vector3 t) { Translate(t, Space.Self); }
 		public void Translate(Vector3 t, Space relativeTo) { position += relativeTo == Space.World ? t : TransformDirection(t); }
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
-		public void Translate(Vector3 t, Transform relativeTo) { position += relativeTo == null ? t : relativeTo.TransformDirection(t); }
 		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 		public void Rotate(Vector3 eulers, Space relativeTo)
 		{
@@ -132,46 +121,25 @@ namespace UnityEngine
 			else rotation = q * rotation;
 		}
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-		public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-		public void Rotate(Vector3 axis, float angle, Space relativeTo)
-		{
-			if (relativeTo == Space.Self) localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
-			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
 			Vector3 d = worldPosition - position;
 			if (d.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(d, worldUp);
 		}
-		public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 	}
 
 	public sealed class RectTransform : Transform
 	{
-		public enum Edge { Left, Right, Top, Bottom }
-		public enum Axis { Horizontal, Vertical }
+		public enum Edge { Left, Right, Top }
 
 		internal Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f), m_Pivot = new Vector2(0.5f, 0.5f), m_SizeDelta = new Vector2(100f, 100f);
 		internal void CopyRect(RectTransform s) { m_AnchorMin = s.m_AnchorMin; m_AnchorMax = s.m_AnchorMax; m_Pivot = s.m_Pivot; m_SizeDelta = s.m_SizeDelta; }
 
-		public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
-		public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
 		public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
 		public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
 		public Vector2 anchoredPosition { get { return new Vector2(m_LocalPosition.x, m_LocalPosition.y); } set { m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z); } }
-		public Vector3 anchoredPosition3D { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
-		public Vector2 offsetMin { get { return anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot); } set { Vector2 d = value - offsetMin; m_SizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - m_Pivot); } }
-		public Vector2 offsetMax { get { return anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot); } set { Vector2 d = value - offsetMax; m_SizeDelta += d; anchoredPosition += Vector2.Scale(d, m_Pivot); } }
 
 		/// <summary>The rectangle in local space: the size is the anchored area of the parent plus sizeDelta.</summary>
 		public Rect rect
@@ -183,14 +151,6 @@ namespace UnityEngine
 				return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
 			}
 		}
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			Vector2 parentSize = m_Parent is RectTransform p ? p.rect.size : Vector2.zero;
-			int i = (int)axis;
-			Vector2 sd = m_SizeDelta;
-			sd[i] = size - parentSize[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
-			m_SizeDelta = sd;
-		}
 		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
 		{
 			int axis = edge == Edge.Left || edge == Edge.Right ? 0 : 1;
@@ -200,20 +160,5 @@ namespace UnityEngine
 			Vector2 sd = m_SizeDelta; sd[axis] = size; m_SizeDelta = sd;
 			Vector2 ap = anchoredPosition; ap[axis] = end ? -inset - size * (1 - m_Pivot[axis]) : inset + size * m_Pivot[axis]; anchoredPosition = ap;
 		}
-		public void GetWorldCorners(Vector3[] corners)
-		{
-			Rect r = rect;
-			corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0));
-			corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0));
-			corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0));
-			corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0));
-		}
-		public void GetLocalCorners(Vector3[] corners)
-		{
-			Rect r = rect;
-			corners[0] = new Vector3(r.xMin, r.yMin, 0); corners[1] = new Vector3(r.xMin, r.yMax, 0);
-			corners[2] = new Vector3(r.xMax, r.yMax, 0); corners[3] = new Vector3(r.xMax, r.yMin, 0);
-		}
-		public void ForceUpdateRectTransforms() { }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI layout: RectOffset, LayoutGroup family, LayoutElement, ContentSizeFitter, LayoutUtility, LayoutRebuilder.
+// Stand-in for Unity's UI layout: RectOffset, LayoutGroup family, LayoutElement, ContentSizeFitter, LayoutUtility.
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -10,7 +10,6 @@ namespace UnityEngine
 	{
 		public int left, right, top, bottom;
 		public RectOffset() { }
-		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
 		public int horizontal { get { return left + right; } }
 		public int vertical { get { return top + bottom; } }
 	}
@@ -20,8 +19,6 @@ namespace UnityEngine.UI
 {
 	public interface ILayoutElement
 	{
-		void CalculateLayoutInputHorizontal();
-		void CalculateLayoutInputVertical();
 		float minWidth { get; }
 		float preferredWidth { get; }
 		float flexibleWidth { get; }
@@ -53,8 +50,6 @@ namespace UnityEngine.UI
 		public virtual float flexibleWidth { get { return m_FlexibleWidth; } set { m_FlexibleWidth = value; } }
 		public virtual float flexibleHeight { get { return m_FlexibleHeight; } set { m_FlexibleHeight = value; } }
 		public virtual int layoutPriority { get { return 1; } }
-		public virtual void CalculateLayoutInputHorizontal() { }
-		public virtual void CalculateLayoutInputVertical() { }
 	}
 
 	/// <summary>Reads a RectTransform's layout sizes from its ILayoutElement components (highest priority wins, negative means unset).</summary>
@@ -266,18 +261,14 @@ namespace UnityEngine.UI
 	/// <summary>Grid settings; the cells are not placed (values only).</summary>
 	public class GridLayoutGroup : LayoutGroup
 	{
-		public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
-
 		[SerializeField] Vector2 m_CellSize = new Vector2(100, 100);
 		[SerializeField] Vector2 m_Spacing = Vector2.zero;
-		[SerializeField] Constraint m_Constraint = Constraint.Flexible;
 		[SerializeField] int m_ConstraintCount = 2;
 
 		protected GridLayoutGroup() { }
 
 		public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
 		public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-		public Constraint constraint { get { return m_Constraint; } set { m_Constraint = value; } }
 		public int constraintCount { get { return m_ConstraintCount; } set { m_ConstraintCount = Mathf.Max(1, value); } }
 
 		public override void CalculateLayoutInputVertical() { }
@@ -287,21 +278,6 @@ namespace UnityEngine.UI
 
 	public class ContentSizeFitter : UIBehaviour
 	{
-		public enum FitMode { Unconstrained, MinSize, PreferredSize }
-
-		[SerializeField] FitMode m_HorizontalFit = FitMode.Unconstrained;
-		[SerializeField] FitMode m_VerticalFit = FitMode.Unconstrained;
-
 		protected ContentSizeFitter() { }
-
-		public FitMode horizontalFit { get { return m_HorizontalFit; } set { m_HorizontalFit = value; } }
-		public FitMode verticalFit { get { return m_VerticalFit; } set { m_VerticalFit = value; } }
-	}
-
-	/// <summary>Layout is not computed by the stand-in, so a rebuild has nothing to do.</summary>
-	public static class LayoutRebuilder
-	{
-		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-		public static void MarkLayoutForRebuild(RectTransform rect) { }
 	}
 }

@@ -7,48 +7,13 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	[Serializable]
-	public struct ColorBlock
-	{
-		public Color normalColor;
-		public Color highlightedColor;
-		public Color pressedColor;
-		public Color disabledColor;
-		public float colorMultiplier;
-		public float fadeDuration;
-
-		public static ColorBlock defaultColorBlock
-		{
-			get
-			{
-				return new ColorBlock
-				{
-					normalColor = new Color32(255, 255, 255, 255),
-					highlightedColor = new Color32(245, 245, 245, 255),
-					pressedColor = new Color32(200, 200, 200, 255),
-					disabledColor = new Color32(200, 200, 200, 128),
-					colorMultiplier = 1f,
-					fadeDuration = 0.1f
-				};
-			}
-		}
-	}
-
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
 	{
-		public enum Transition { None, ColorTint, SpriteSwap, Animation }
-
-		[SerializeField] Transition m_Transition = Transition.ColorTint;
-		[SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
 		[SerializeField] bool m_Interactable = true;
 		[SerializeField] Graphic m_TargetGraphic;
 
-		[NonSerialized] bool m_PointerInside, m_PointerDown, m_HasSelection;
-
 		protected Selectable() { }
 
-		public Transition transition { get { return m_Transition; } set { m_Transition = value; } }
-		public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
 		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 		public bool interactable
 		{
@@ -77,38 +42,20 @@ namespace UnityEngine.UI
 			return true;
 		}
 
-		protected bool IsPressed() { return IsActive() && m_PointerInside && m_PointerDown; }
-		protected bool IsHighlighted() { return IsActive() && (m_PointerInside || m_HasSelection); }
-
-		public virtual void Select()
-		{
-			if (EventSystem.current == null || EventSystem.current.alreadySelecting) return;
-			EventSystem.current.SetSelectedGameObject(gameObject);
-		}
-
 		public virtual void OnPointerDown(PointerEventData eventData)
 		{
 			if (eventData.button != PointerEventData.InputButton.Left) return;
 			if (IsInteractable() && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-			m_PointerDown = true;
 		}
 
 		public virtual void OnPointerUp(PointerEventData eventData)
 		{
-			if (eventData.button != PointerEventData.InputButton.Left) return;
-			m_PointerDown = false;
 		}
 
-		public virtual void OnPointerEnter(PointerEventData eventData) { m_PointerInside = true; }
-		public virtual void OnPointerExit(PointerEventData eventData) { m_PointerInside = false; }
-		public virtual void OnSelect(BaseEventData eventData) { m_HasSelection = true; }
-		public virtual void OnDeselect(BaseEventData eventData) { m_HasSelection = false; }
-
-		protected override void OnDisable()
-		{
-			m_PointerInside = m_PointerDown = m_HasSelection = false;
-			base.OnDisable();
-		}
+		public virtual void OnPointerEnter(PointerEventData eventData) { }
+		public virtual void OnPointerExit(PointerEventData eventData) { }
+		public virtual void OnSelect(BaseEventData eventData) { }
+		public virtual void OnDeselect(BaseEventData eventData) { }
 	}
 
 	public class Button : Selectable, IPointerClickHandler
@@ -237,7 +184,6 @@ namespace UnityEngine.UI
 		public void UnregisterToggle(Toggle toggle) { m_Toggles.Remove(toggle); }
 		public void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
 		public bool AnyTogglesOn() { return m_Toggles.Find(x => x.isOn) != null; }
-		public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.Where(x => x.isOn); }
 
 		public void SetAllTogglesOff()
 		{
@@ -273,12 +219,6 @@ namespace UnityEngine.UI
 			set { Set(value); }
 		}
 
-		public float normalizedValue
-		{
-			get { return Mathf.Approximately(minValue, maxValue) ? 0f : Mathf.InverseLerp(minValue, maxValue, value); }
-			set { this.value = Mathf.Lerp(minValue, maxValue, value); }
-		}
-
 		float ClampValue(float input)
 		{
 			float newValue = Mathf.Clamp(input, minValue, maxValue);
@@ -301,37 +241,7 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public class Scrollbar : Selectable
 	{
-		[Serializable]
-		public class ScrollEvent : UnityEvent<float> { }
-
-		[SerializeField] float m_Value;
-		[SerializeField] float m_Size = 0.2f;
-		[SerializeField] int m_NumberOfSteps;
-		[SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
-
 		protected Scrollbar() { }
-
-		public float value
-		{
-			get
-			{
-				float val = m_Value;
-				if (m_NumberOfSteps > 1) val = Mathf.Round(val * (m_NumberOfSteps - 1)) / (m_NumberOfSteps - 1);
-				return val;
-			}
-			set { Set(value); }
-		}
-		public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
-		public int numberOfSteps { get { return m_NumberOfSteps; } set { m_NumberOfSteps = value; Set(m_Value); } }
-		public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-		void Set(float input)
-		{
-			float currentValue = m_Value;
-			m_Value = Mathf.Clamp01(input);
-			if (currentValue == value) return;
-			m_OnValueChanged.Invoke(value);
-		}
 	}
 
 	public class InputField : Selectable
@@ -354,12 +264,7 @@ namespace UnityEngine.UI
 
 		public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
 		public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; } }
-		public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }
 		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-		/// <summary>True between ActivateInputField (or selecting the field) and the end of the edit.</summary>
-		public bool isFocused { get { return m_AllowInput; } }
 
 		/// <summary>Sets the text (cut to characterLimit); onValueChanged fires on a change, and the label shows it.</summary>
 		public string text
@@ -435,21 +340,15 @@ namespace UnityEngine.UI
 		[SerializeField] RectTransform m_Content;
 		[SerializeField] RectTransform m_Viewport;
 		[SerializeField] bool m_Horizontal = true;
-		[SerializeField] bool m_Vertical = true;
 		[SerializeField] MovementType m_MovementType = MovementType.Elastic;
-		[SerializeField] float m_ScrollSensitivity = 1f;
 		[SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 		[NonSerialized] Vector2 m_Velocity;
 
 		protected ScrollRect() { }
 
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
 		public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-		public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
 		public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
-		public float scrollSensitivity { get { return m_ScrollSensitivity; } set { m_ScrollSensitivity = value; } }
-		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 		public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 		public void StopMovement() { m_Velocity = Vector2.zero; }
 

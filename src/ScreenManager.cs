@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Panels are UIPanel components whose root stays active and whose first child is shown or hidden.
+/// Panels are UIPanel components: opening one activates its own object (so its OnEnable runs) and
+/// shows its first child; closing hides the child and deactivates the object (its OnDisable runs).
 /// The known panels are those listed in panels, those under this object (found in Awake, inactive
 /// ones included) and any other UIPanel in the scene. A static panel (isStatic) is opened over the
 /// others and is never closed by navigation.
@@ -68,7 +69,7 @@ public class ScreenManager : MonoBehaviour
 			IValidator validator = current as IValidator;
 			if (validator != null && !validator.Validate())
 				return;
-			current.Close();
+			Hide(current);
 			currentPanel = null;
 		}
 		OpenPanel(panel);
@@ -81,7 +82,7 @@ public class ScreenManager : MonoBehaviour
 	{
 		UIPanel current = GetCurrentPanel();
 		if (current != null)
-			current.Close();
+			Hide(current);
 		currentPanel = null;
 	}
 
@@ -107,7 +108,7 @@ public class ScreenManager : MonoBehaviour
 		if (current != null)
 		{
 			goingBack = true;
-			current.Close();
+			Hide(current);
 			goingBack = false;
 		}
 		currentPanel = null;
@@ -130,11 +131,18 @@ public class ScreenManager : MonoBehaviour
 
 	void OpenPanel(UIPanel panel)
 	{
+		panel.gameObject.SetActive(true);
 		panel.Open();
 		if (panel.buildOnEnable)
 			panel.Build();
 		if (!panel.isStatic)
 			currentPanel = panel;
+	}
+
+	static void Hide(UIPanel panel)
+	{
+		panel.Close();
+		panel.gameObject.SetActive(false);
 	}
 
 	/// <summary>
@@ -149,7 +157,7 @@ public class ScreenManager : MonoBehaviour
 
 	static bool IsShown(UIPanel panel)
 	{
-		return panel.transform.childCount > 0 && panel.transform.GetChild(0).gameObject.activeSelf;
+		return panel.gameObject.activeSelf && panel.transform.childCount > 0 && panel.transform.GetChild(0).gameObject.activeSelf;
 	}
 
 	UIPanel FindPanel(string id)

@@ -31,6 +31,8 @@ public static class Host
 		{
 			foreach (var pair in s_Touching.ToList()) Contact(pair.Key, pair.Value, "Stay");
 			Engine.Frame();
+			foreach (var body in s_Moved) if (body) body.velocity = Vector3.zero;
+			s_Moved.Clear();
 		}
 	}
 
@@ -71,6 +73,7 @@ public static class Host
 						Frames(1);
 						break;
 					}
+				case "move": WithObject(ref line, output, go => Move(go, line, output)); break;
 				case "show": output.Append(Show(line.Trim())); break;
 				case "quit": break;
 				default: output.AppendLine("unknown command: " + command); break;
@@ -120,18 +123,37 @@ public static class Host
 		return token;
 	}
 
-	/// <summary>The object at a '/'-separated path of names from a scene root, active or not.</summary>
+	/// <summary>
+	/// The object at a '/'-separated path of names from a scene root, active or not; NAME[N] is the
+	/// N-th (from 1) child of that name.
+	/// </summary>
 	public static GameObject FindPath(string path)
 	{
 		if (string.IsNullOrEmpty(path)) return null;
 		string[] parts = path.Trim('/').Split('/');
 		foreach (var root in Roots())
 		{
-			if (root.name != parts[0]) continue;
-			Transform t = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
+			if (!Matches(root.name, parts[0], out int index) || index > 1) continue;
+			Transform t = root.transform;
+			for (int i = 1; i < parts.Length && t != null; i++) t = Child(t, parts[i]);
 			if (t != null) return t.gameObject;
 		}
 		return null;
+	}
+	static Transform Child(Transform parent, string part)
+	{
+		int seen = 0;
+		foreach (Transform child in parent)
+			if (Matches(child.name, part, out int index) && ++seen == index) return child;
+		return null;
+	}
+	static bool Matches(string name, string part, out int index)
+	{
+		index = 1;
+		int open = part.LastIndexOf('[');
+		if (name == part) return true;
+		if (open < 0 || !part.EndsWith("]") || !int.TryParse(part.Substring(open + 1, part.Length - open - 2), out index)) return false;
+		return name == part.Substring(0, open);
 	}
 	static IEnumerable<GameObject> Roots() { return Engine.AllRoots(); }
 
@@ -164,6 +186,20 @@ public static class Host
 		if (slider == null) { output.AppendLine(go.name + " has no Slider"); return; }
 		Guard(() => slider.value = float.Parse(value.Trim(), CultureInfo.InvariantCulture));
 	}
+	/// <summary>Puts the object at X Y Z [RX RY RZ]; for that frame its body moves at the displacement over the frame time.</summary>
+	static void Move(GameObject go, string args, StringBuilder output)
+	{
+		float[] v = args.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(a => float.Parse(a, CultureInfo.InvariantCulture)).ToArray();
+		if (v.Length != 3 && v.Length != 6) { output.AppendLine("usage: move PATH X Y Z [RX RY RZ]"); return; }
+		var target = new Vector3(v[0], v[1], v[2]);
+		var body = go.GetComponent<Rigidbody>();
+		if (body != null) body.velocity = (target - go.transform.position) / UnityEngine.Time.Step;
+		go.transform.position = target;
+		if (v.Length == 6) go.transform.eulerAngles = new Vector3(v[3], v[4], v[5]);
+		if (body != null) s_Moved.Add(body);
+	}
+	static readonly List<Rigidbody> s_Moved = new List<Rigidbody>();
+
 	static void Guard(Action a)
 	{
 		try { a(); }

@@ -18,6 +18,11 @@ public static partial class Scenes
 		events.AddComponent<MgEventSystem>().eventsList = s_GameEvents;
 
 		new GameObject("EventsManager").AddComponent<EventsManager>();
+		// The map announcer and the tutorial sequencer: GameController.Init reaches both (a saved
+		// site is tracked while loading) before HudLoader's "GameHUD" is there.
+		var mapServices = new GameObject("MapServices");
+		mapServices.AddComponent<UIMapEvents>();
+		mapServices.AddComponent<TutorialManager>();
 		new GameObject("AchievementsManager").AddComponent<AchievementsManager>().achievementsList = s_Achievements;
 
 		// The ground the vehicles stand on.

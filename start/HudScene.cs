@@ -14,10 +14,8 @@ public static partial class Scenes
 
 		new GameObject("EventSystem").AddComponent<EventSystem>();
 
-		// The HUD's own singletons, looked up by the game's scripts.
-		var services = new GameObject("HudServices");
-		services.AddComponent<UIMapEvents>();
-		var tutorials = services.AddComponent<TutorialManager>();
+		// The tutorial sequencer lives in "Game" (the session reaches it before this scene is there).
+		var tutorials = TutorialManager.GetInstance();
 
 		var canvas = Node("Canvas", null);
 		canvas.AddComponent<Canvas>();

@@ -131,7 +131,6 @@ public class MapItemLot : MapItem
 		inapp.inapp_name = iconPoint.plot.plotObj.inapp_name;
 		// Coins are passed by ref, so the payment system works directly on the profile's balance.
 		MGPaymentSystem.GetInstance().BuyItem(inapp, 1, this.gameObject, ref GameController.getInstance().currentProfile.profileData.coins);
-        MGNotifications2.GetInstance().SendNotification(MGNotifications2.NotificationTypes.LOT_WAS_BOUGHT, null, null);
     }
 
 	private void PurchaseSuccessful()
@@ -157,6 +156,7 @@ public class MapItemLot : MapItem
 		this.iconPoint.plot.owned = true;
 		this.Build();
 		this.iconPoint.Refresh();
+		MGNotifications2.GetInstance().SendNotification(MGNotifications2.NotificationTypes.LOT_WAS_BOUGHT, null, null);
 	}
 
 	private void PurchaseFailed()
@@ -233,7 +233,7 @@ public class MapItemLot : MapItem
 				GameController.getInstance().currentSelectedConsruction.gameObject.transform.FindChild("IconContainer/NewMapIcon").GetComponent<MapIconPoint>().listItem.gameObject.transform.FindChild("Headline/TrackingButton").GetComponent<Image>().color = new Color(255,255,255);
 			}
 				GameController.getInstance().SelectConstruction(iconPoint.plot);
-			this.trackingButton.GetComponent<Image>().color = new Color(255,200,0);
+			this.trackingButton.GetComponent<Image>().color = new Color(1f,200f/255f,0f);
 			this.iconPoint.currentTarget.GetComponent<MeshRenderer>().enabled = true;
 
 			// All task icons are hidden first, so only the icons for this plot's quest target end

@@ -145,6 +145,7 @@ public class UIAvailableProjects : UIPanel
 		{
 			UnityEngine.Object.Destroy(modelViewer.cameraTransform.gameObject);
 		}
+		MgEvents<MgEventBuildingProject>.instance["LotProjectsSelectItem"] -= DisplayProjectData;
 	}
 
 	/// <summary>

@@ -103,10 +103,10 @@ public class UIContractDetails : UIPanel
 								}
 							}
 						}
-						// countMax is kept at most the pool size, so a hidden phase ends the phase
-						// loop. Later phases then get no labels and add no profit.
+						// A hidden phase hides the next pool label and is skipped; once the pool
+						// is used up, it ends the phase loop.
 						if(hideProject){
-							if(stageLabelsPool.Count < countMax){
+							if(countMax < stageLabelsPool.Count){
 								if(stageLabelsPool[countMax] != null)
 								{
 									stageLabelsPool[countMax].gameObject.SetActive(false);

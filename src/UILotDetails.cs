@@ -377,6 +377,7 @@ public class UILotDetails : UIPanel
                 data.owned = false;
 
             plot.owned = false;
+            plot.project = null;
         }
 
         ScreenManager.GetInstance().Back();

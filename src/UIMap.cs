@@ -1062,7 +1062,7 @@ scrollRect.normalizedPosition = new Vector2(0f, 1f - index * 1f /  mapItems.Coun
                         else
                         {
                             listItem.trackingButton.GetComponent<Image>().enabled = true;
-                            listItem.trackingButton.GetComponent<Image>().color = new Color(255, 200, 0);
+                            listItem.trackingButton.GetComponent<Image>().color = new Color(1f, 200f / 255f, 0f);
                             listItem.iconPoint.gameObject.SetActive(true);
 
                         }
@@ -1175,7 +1175,7 @@ scrollRect.normalizedPosition = new Vector2(0f, 1f - index * 1f /  mapItems.Coun
                         else
                         {
                             listItem.trackingButton.GetComponent<Image>().enabled = true;
-                            listItem.trackingButton.GetComponent<Image>().color = new Color(255, 200, 0);
+                            listItem.trackingButton.GetComponent<Image>().color = new Color(1f, 200f / 255f, 0f);
                             listItem.iconPoint.gameObject.SetActive(true);
                         }
                         listItem.label.color = colorW;

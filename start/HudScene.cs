@@ -1,5 +1,6 @@
 // The "GameHUD" scene that HudLoader loads next to the game scene: the top bar, the controls, the
-// steering containers the vehicles look up, and the pause, settings and company panels.
+// steering containers the vehicles look up, the pause, settings and company panels, and the map
+// side (start/MapHud.cs).
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -28,6 +29,7 @@ public static partial class Scenes
 		var settings = BuildSettings(canvas.transform, screens);
 		var company = BuildCompany(canvas.transform, screens);
 		tutorials.tutorialUI = BuildTutorial(canvas.transform, tutorials);
+		BuildMapHud(canvas.transform, screens);
 
 		// The game view's buttons that open the panels.
 		MakeButton(canvas.transform, "PauseButton", "||").onClick.AddPersistentListener(screens, "CloseAndOpenPanel", pause);

@@ -348,6 +348,7 @@ namespace UnityEngine
 		internal float[] m_LayerCullDistances = new float[32];
 
 		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
+		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
 		public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
 		/// <summary>32 per-layer distances; a copy goes in and out, as in Unity.</summary>

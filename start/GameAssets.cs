@@ -38,6 +38,7 @@ public static partial class Scenes
 
 		s_GameEvents = BuildGameEvents();
 		s_Achievements = BuildAchievements();
+		RegisterSiteAssets();
 	}
 
 	/// <summary>The VehicleObject the player starts in (EnvironmentConfiguration.firstVehicle).</summary>

@@ -52,6 +52,8 @@ public static partial class Scenes
 		mainBase.toolsSpawnPoints = new[] { Point(baseObject.transform, "ToolPad1", new Vector3(6f, 0.5f, -4f), Vector3.one) };
 		mainBase.prefabsSpawnPoint = Point(baseObject.transform, "PrefabsSpawnPoint", new Vector3(0f, 0.5f, 10f), Vector3.one);
 
+		BuildSites();
+
 		// The main camera follows the vehicle being driven.
 		var cameraObject = new GameObject("Main Camera");
 		cameraObject.tag = "MainCamera";

@@ -83,6 +83,7 @@ public static partial class Scenes
 		controller.environmentConfiguration.startCoinsValue = StartCoins;
 		controller.environmentConfiguration.store = ScriptableObject.CreateInstance<Store>();
 		controller.environmentConfiguration.firstVehicle = FirstVehicleObject();
+		controller.buildingProjectsList = SiteProjects();
 
 		new GameObject("EventSystem").AddComponent<EventSystem>();
 

@@ -1,0 +1,88 @@
+// The game scene's map sites: the road graph the GPS and the traffic read, the map's centre, and the
+// areas (lots, contracts, quests), each with its district, spawn points and map icon. New sites join
+// BuildSites; their assets live in SitesAssets.cs.
+using UnityEngine;
+
+public static partial class Scenes
+{
+	static void BuildSites()
+	{
+		// A two-way road from the base out to the lots.
+		var roads = new GameObject("Roads");
+		roads.AddComponent<MGRoadManager>();
+		roads.AddComponent<AiControlManager>();
+		Vector3[] nodePositions = { new Vector3(0f, 0f, 25f), new Vector3(0f, 0f, 95f), new Vector3(100f, 0f, 95f), new Vector3(100f, 0f, 155f) };
+		MGNode previous = null;
+		for (int i = 0; i < nodePositions.Length; i++)
+		{
+			var node = new GameObject("N" + (i + 1)).AddComponent<MGNode>();
+			node.transform.SetParent(roads.transform, false);
+			node.transform.position = s_BasePosition + nodePositions[i];
+			if (previous != null)
+			{
+				previous.connectedNodes.Add(node);
+				node.connectedNodes.Add(previous);
+			}
+			previous = node;
+		}
+
+		// The old map's origin (UIMapOld).
+		new GameObject("CenterOfTheMap").transform.position = s_BasePosition + new Vector3(0f, 0f, 100f);
+
+		var plots = new GameObject("Plots").transform;
+		Area<Plot>(plots, "Riverside", new Vector3(125f, 0f, 170f), s_RiversidePlot, s_CityDistrict, MapIconPoint.MapIconType.PLOT).spawnBuildingInStart = false;
+		Area<Plot>(plots, "Hilltop", new Vector3(-40f, 0f, 150f), s_HilltopPlot, s_HillsDistrict, MapIconPoint.MapIconType.PLOT).spawnBuildingInStart = false;
+
+		var sites = new GameObject("Sites").transform;
+		Area<SpecialBuilding>(sites, "Depot", new Vector3(130f, 0f, 60f), s_DepotPlot, s_CityDistrict, MapIconPoint.MapIconType.CONTRACT).project = s_DepotProject;
+		Area<SpecialBuilding>(sites, "Tower", new Vector3(160f, 0f, -60f), s_TowerPlot, s_CityDistrict, MapIconPoint.MapIconType.CONTRACT).project = s_TowerProject;
+
+		var quests = new GameObject("Quests").transform;
+		Area<QuestArea>(quests, "Yard", new Vector3(-90f, 0f, 60f), s_YardPlot, s_CityDistrict, MapIconPoint.MapIconType.OTHER).currentProject = s_YardQuest;
+		Area<QuestArea>(quests, "Harbour", new Vector3(-140f, 0f, 160f), s_HarbourPlot, s_HillsDistrict, MapIconPoint.MapIconType.OTHER).currentProject = s_YardQuest;
+	}
+
+	/// <summary>A site: its trigger, district, Standard terrain, a vehicle spawn point and IconContainer/NewMapIcon.</summary>
+	static T Area<T>(Transform parent, string name, Vector3 offset, PlotObject plotObject, District district, MapIconPoint.MapIconType iconType) where T : OnMapArea
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(parent, false);
+		go.transform.position = s_BasePosition + offset;
+		var trigger = go.AddComponent<BoxCollider>();
+		trigger.isTrigger = true;
+		trigger.size = new Vector3(30f, 10f, 30f);
+		var area = go.AddComponent<T>();
+		area.plotObj = plotObject;
+		area.district = district;
+		area.terrainType = PlotObject.ParcelType.Standard;
+		area.vsp = go.AddComponent<VehicleSpawnpoints>();
+		area.vsp.vehiclesSpawnPoints = new[] { Point(go.transform, "VehicleSpawnPoint1", new Vector3(-20f, 1f, 0f), new Vector3(3f, 2f, 5f)) };
+
+		var container = new GameObject("IconContainer");
+		container.transform.SetParent(go.transform, false);
+		var icon = new GameObject("NewMapIcon");
+		icon.transform.SetParent(container.transform, false);
+		icon.AddComponent<Animator>();
+		var point = icon.AddComponent<MapIconPoint>();
+		point.type = iconType;
+		point.plot = area as Plot;
+		point.specialBuilding = area as SpecialBuilding;
+		if (area is QuestArea)
+			point.other = go.transform;
+		point.rotator = new GameObject("Rotator").transform;
+		point.rotator.SetParent(icon.transform, false);
+		point.icon = IconMesh(point.rotator, "Icon").GetComponent<MeshRenderer>();
+		point.currentTarget = IconMesh(point.rotator, "CurrentTarget");
+		point.curretnTask = IconMesh(point.rotator, "CurrentTask");
+		return area;
+	}
+
+	static GameObject IconMesh(Transform parent, string name)
+	{
+		var mesh = new GameObject(name);
+		mesh.transform.SetParent(parent, false);
+		mesh.AddComponent<MeshFilter>();
+		mesh.AddComponent<MeshRenderer>();
+		return mesh;
+	}
+}

@@ -265,10 +265,14 @@ public static partial class Scenes
 		plot.infoButton = MakeButton(tile.transform, "Info", null);
 		plot.infoButtonIcon = Node("Icon", plot.infoButton.transform).AddComponent<Image>();
 		plot.projectButton = MakeButton(tile.transform, "Project", "Choose a project");
+		// Shown by UIMapPlot.Build on owned areas only.
 		var track = MakeButton(tile.transform, "Tracking", null);
+		track.gameObject.SetActive(false);
 		track.onClick.AddPersistentListener(plot, "SelectProject");
 		Serialized(plot, "trackingButton", track.gameObject);
-		Serialized(plot, "trackingIconOn", Label(track.transform, "On", "Tracked").gameObject);
+		var on = Label(track.transform, "On", "Tracked").gameObject;
+		on.SetActive(false);
+		Serialized(plot, "trackingIconOn", on);
 		Serialized(plot, "trackingIconOff", Label(track.transform, "Off", "Track").gameObject);
 		return tile;
 	}
@@ -284,6 +288,7 @@ public static partial class Scenes
 		track.onClick.AddPersistentListener(project, "SelectProject");
 		project.trackingIcon = track.GetComponent<Image>();
 		project.trackingIconOn = Label(track.transform, "On", "Tracked").gameObject;
+		project.trackingIconOn.SetActive(false);
 		project.trackingIconOff = Label(track.transform, "Off", "Track").gameObject;
 		return row;
 	}
@@ -294,7 +299,7 @@ public static partial class Scenes
 		var panel = Node("Projects", canvas, false);
 		var ui = panel.AddComponent<UIAvailableProjects>();
 		ui.panelName = "Projects";
-		ui.buildProjectsList = GameController.getInstance().buildingProjectsList;
+		ui.buildProjectsList = SiteProjects();
 		var content = Node("Content", panel.transform, false).transform;
 
 		var lot = Node("Lot", content).transform;
@@ -352,7 +357,7 @@ public static partial class Scenes
 		var panel = Node("LotDetails", canvas, false);
 		var ui = panel.AddComponent<UILotDetails>();
 		ui.panelName = "LotDetails";
-		ui.buildProjectsList = GameController.getInstance().buildingProjectsList;
+		ui.buildProjectsList = SiteProjects();
 		var content = Node("Content", panel.transform, false).transform;
 		ui.lotIcon = Node("Icon", content).AddComponent<Image>();
 		ui.lotName = Label(content, "Name", "");

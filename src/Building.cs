@@ -18,7 +18,7 @@ public class Building : MonoBehaviour
     [HideInInspector]
     public bool finished;
     [HideInInspector]
-    public ConstructionTask currentPhaseStep;
+    public ConstructionPhase currentPhaseStep;
     private float _currentTaskDonePercentage = 0;
     public float currentTaskDonePercentage
     {
@@ -956,7 +956,7 @@ public class Building : MonoBehaviour
             }
 
             // Moves currentPhase forward until its phase lists the current task. It never moves
-            // back and stops at the last phase.
+            // back and stops at the last phase; currentPhaseStep follows it (Plot prices by it).
             while (!project.phases[currentPhase].tasks.Contains(currentTask.scriptableObject))
             {
                 if (project.phases.Length > currentPhase + 1)
@@ -966,6 +966,7 @@ public class Building : MonoBehaviour
                 else
                     break;
             }
+            currentPhaseStep = project.phases[currentPhase];
 
             if (area != null)
             {

@@ -76,6 +76,7 @@ public class QuestArea : OnMapArea
 		{
 			GameController.getInstance().currentQuests.Add(this);
 		}
+		GameController.getInstance().UpdateQuestAreasData();
 	}
 
 	/// <summary>

@@ -1,4 +1,5 @@
 // Game component: the road graph (MGNode children), GPS route finding, traffic lanes, crossings and traffic lights.
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityStandardAssets.Vehicles.Car;
@@ -513,11 +514,18 @@ public class MGRoadManager : MonoBehaviour
 	/// <summary>
 	/// Finds the shortest node path from -&gt; to (A*, links followed in their listed direction) and
 	/// raises OnNavigationUpdate with the node positions from the destination back to the start,
-	/// or with null when there is no path.
+	/// or with null when there is no path. The answer comes on a later frame, as from a search run
+	/// in the background; isCalculating is on until then.
 	/// </summary>
 	public void GetRoute(MGNode from, MGNode to)
 	{
 		isCalculating = true;
+		StartCoroutine(AnswerRoute(from, to));
+	}
+
+	private IEnumerator AnswerRoute(MGNode from, MGNode to)
+	{
+		yield return null;
 		List<Vector3> route = null;
 		if (from != null && to != null)
 		{

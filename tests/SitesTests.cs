@@ -1,0 +1,210 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Takes a payment's answer, as a buy button's script does.</summary>
+public class PurchaseReceipt : MonoBehaviour
+{
+	public string answer;
+	void PurchaseSuccessful() { answer = "paid"; }
+	void PurchaseFailed() { answer = "failed"; }
+}
+
+public class SitesTests
+{
+	static T Area<T>(string path) where T : OnMapArea { return GameObject.Find(path).GetComponent<T>(); }
+	static BuildingProject Project(string name) { return Resources.Load<BuildingProject>("ScriptableObjects/BuildingProjects/" + name); }
+	static ProfileData Data { get { return Game.Controller.currentProfile.profileData; } }
+
+	static void Own(Plot plot)
+	{
+		plot.owned = true;
+		Game.Controller.currentProfile.plots.Add(new PlotData { plotObject = plot.plotObj, owned = true });
+	}
+
+	static void StartProject(Plot plot, string project)
+	{
+		plot.Init(Project(project), Data.constructionsStarted++);
+	}
+
+	/// <summary>The current task's work is done; the site moves on after the fade.</summary>
+	static void FinishTask(Game game, Building building)
+	{
+		building.JobProgress(1f, building.currentTask.task);
+		game.Run("wait 1.5");
+	}
+
+	[Fact]
+	public void AnOwnedLotSellsForLessAndCountsThePhasesBeforeTheCurrentOne()
+	{
+		using (var game = new Game())
+		{
+			game.EnterWithNewProfile("Pricers");
+			var lot = Area<Plot>("Plots/Riverside");
+			Assert.Equal(5000, lot.GetPrice(false));
+			Assert.Equal(4000, lot.GetPrice(true));
+
+			Own(lot);
+			StartProject(lot, "Shed");
+			Assert.Equal(4000, lot.GetPrice(true));
+			FinishTask(game, lot.building);
+
+			Assert.Equal("SiteWalls", lot.building.currentTask.scriptableObject.name);
+			Assert.Equal(4000 + 2000, lot.GetPrice(true));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ALockedDistrictUnlocksAtItsMinimumExperience()
+	{
+		using (var game = new Game())
+		{
+			game.EnterWithNewProfile("Climbers");
+			var hilltop = Area<Plot>("Plots/Hilltop");
+			Data.skillDigging = 999;
+			Assert.False(hilltop.IsUnlocked());
+			Assert.False(Area<QuestArea>("Quests/Harbour").IsUnlocked());
+
+			Data.skillDigging = 1000;
+			Assert.True(hilltop.IsUnlocked());
+			Assert.Contains(hilltop.district.name, Data.unlockedDistricts);
+		}
+	}
+
+	[Fact]
+	public void BuyingWithExactlyThePriceSucceeds()
+	{
+		using (var game = new Game())
+		{
+			game.EnterWithNewProfile("Exact");
+			var lot = Area<Plot>("Plots/Riverside");
+			var receipt = new GameObject("Receipt").AddComponent<PurchaseReceipt>();
+			var item = new Inapp { inappType = Inapp.Type.COINS, coinPrice = lot.GetPrice(false) };
+			Data.coins = 5000;
+
+			MGPaymentSystem.GetInstance().BuyItem(item, 1, receipt.gameObject, ref Data.coins);
+
+			Assert.Equal("paid", receipt.answer);
+			Assert.Equal(0, Data.coins);
+		}
+	}
+
+	[Fact]
+	public void TasksForAnotherTerrainAreSkippedUnlessTheProjectIgnoresTerrain()
+	{
+		using (var game = new Game())
+		{
+			game.EnterWithNewProfile("Surveyors");
+			Resources.Load<ConstructionTask>("ConstructionTasks/Building/SiteWalls").activePlotTypes = PlotObject.ParcelType.Rocky;
+
+			var riverside = Area<Plot>("Plots/Riverside");
+			StartProject(riverside, "Shed");
+			Assert.Equal(new[] { "SiteMarkOut", "SiteFinish" }, riverside.building.allTasks.Select(t => t.scriptableObject.name));
+
+			Project("Shed").ignoreTerrainType = true;
+			var hilltop = Area<Plot>("Plots/Hilltop");
+			StartProject(hilltop, "Shed");
+			Assert.Equal(new[] { "SiteMarkOut", "SiteWalls", "SiteFinish" }, hilltop.building.allTasks.Select(t => t.scriptableObject.name));
+		}
+	}
+
+	[Fact]
+	public void AnOwnedLotAStartedSiteAContractAndAClaimedQuestSurviveSaveAndReentry()
+	{
+		using (var game = new Game())
+		{
+			game.EnterWithNewProfile("Keepers");
+			var riverside = Area<Plot>("Plots/Riverside");
+			Own(riverside);
+			StartProject(riverside, "Shed");
+			Assert.NotNull(GameObject.Find("Plots/Riverside/" + Scenes.SitePrefabName + "(Clone)"));
+			Assert.True(riverside.building.currentTask.isCurrent);
+			FinishTask(game, riverside.building);
+
+			Area<SpecialBuilding>("Sites/Depot").Claim();
+			var yard = Area<QuestArea>("Quests/Yard");
+			yard.Claim();
+			Assert.Contains(Game.Controller.currentProfile.plots, p => p.plotObject == yard.plotObj && p.owned);
+			game.Run("wait 2");
+			Assert.Equal("SiteMarkOut", Area<SpecialBuilding>("Sites/Depot").building.currentTask.scriptableObject.name);
+			Assert.Equal("SiteMarkOut", yard.building.currentTask.scriptableObject.name);
+
+			game.Run("click Canvas/PauseButton", "click Canvas/Pause/Content/SaveAndExit", "wait 1.5");
+			game.Run("click \"Canvas/Profiles/Content/List/Profile Keepers\"", "wait 3");
+
+			riverside = Area<Plot>("Plots/Riverside");
+			Assert.True(riverside.owned);
+			Assert.Equal("SiteWalls", riverside.building.currentTask.scriptableObject.name);
+			Assert.Equal("SiteMarkOut", Area<SpecialBuilding>("Sites/Depot").building.currentTask.scriptableObject.name);
+			yard = Area<QuestArea>("Quests/Yard");
+			Assert.True(yard.owned);
+			Assert.Equal("SiteMarkOut", yard.building.currentTask.scriptableObject.name);
+			Assert.True(Game.Controller.isGameLoaded);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheRoadLeadsFromTheBaseToTheLotsAndTheRouteComesOnALaterFrame()
+	{
+		using (var game = new Game())
+		{
+			game.EnterWithNewProfile("Drivers");
+			var roads = MGRoadManager.GetInstance();
+			var from = roads.GetClosestNode(Game.Controller.currentVehicle.transform.position);
+			var to = roads.GetClosestNode(GameObject.Find("Plots/Riverside").transform.position);
+			List<Vector3> route = null;
+			MGRoadManager.NavigationUpdate listen = points => route = points;
+			MGRoadManager.OnNavigationUpdate += listen;
+
+			roads.GetRoute(from, to);
+			Assert.True(roads.isCalculating);
+			Assert.Null(route);
+			game.Run("frames 1");
+			MGRoadManager.OnNavigationUpdate -= listen;
+
+			Assert.False(roads.isCalculating);
+			var nodes = new[] { "N4", "N3", "N2", "N1" }.Select(n => GameObject.Find("Roads/" + n).transform.position);
+			Assert.Equal(nodes, route);
+		}
+	}
+
+	[Fact]
+	public void RoutesTakeTheShortestWayKeepToOneWayLinksAndMissUnlinkedNodes()
+	{
+		using (var game = new Game())
+		{
+			var roads = new GameObject("TestRoads").AddComponent<MGRoadManager>();
+			MGNode Node(string name, float x, float z)
+			{
+				var node = new GameObject(name).AddComponent<MGNode>();
+				node.transform.SetParent(roads.transform, false);
+				node.transform.position = new Vector3(x, 0f, z);
+				return node;
+			}
+			void Link(MGNode a, MGNode b) { a.connectedNodes.Add(b); b.connectedNodes.Add(a); }
+			MGNode a = Node("A", 0, 0), b = Node("B", 0, 100), c = Node("C", 100, 100), far = Node("Far", 300, 0), end = Node("End", 200, 100), lone = Node("Lone", 0, 300);
+			Link(a, b); Link(b, c); Link(a, far); Link(far, c);
+			c.connectedNodes.Add(end);
+			roads.Build();
+
+			List<Vector3> Route(MGNode from, MGNode to)
+			{
+				List<Vector3> route = null;
+				MGRoadManager.NavigationUpdate listen = points => route = points;
+				MGRoadManager.OnNavigationUpdate += listen;
+				roads.GetRoute(from, to);
+				game.Run("frames 1");
+				MGRoadManager.OnNavigationUpdate -= listen;
+				return route;
+			}
+
+			Assert.Equal(new[] { c, b, a }.Select(n => n.transform.position), Route(a, c));
+			Assert.Equal(new[] { end, c }.Select(n => n.transform.position), Route(c, end));
+			Assert.Null(Route(end, c));
+			Assert.Null(Route(a, lone));
+		}
+	}
+}

@@ -138,6 +138,7 @@ public static partial class Scenes
 		var row = lot.transform;
 		lot.trackingButton = MakeButton(row.Find("Headline"), "TrackingButton", "Track");
 		lot.lockedIcon = Label(row.Find("Headline"), "Locked", "Locked").gameObject;
+		lot.lockedIcon.SetActive(false);
 		lot.buyLotButton = PricedButton(row, "Buy", "Buy");
 		lot.sellLotButton = PricedButton(row, "Sell", "Sell");
 		lot.sellLotAndBuildingButton = PricedButton(row, "SellWithBuilding", "Sell with the building");

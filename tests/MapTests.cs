@@ -20,6 +20,9 @@ public class MapTests
 		using (var game = new Game())
 		{
 			game.EnterWithNewProfile("Mappers");
+			game.Run("click Canvas/Controls/Content/SwitchVehicle");
+			Vector3 driven = Game.Controller.currentVehicle.transform.position;
+			Assert.Equal(new Vector2(driven.x, driven.z), new Vector2(MapCamera.transform.position.x, MapCamera.transform.position.z));
 			string list = game.Run("click Canvas/MapButton", "show " + List);
 
 			Assert.Contains("Riverside lot", list);
@@ -71,6 +74,10 @@ public class MapTests
 			Assert.Contains("TrackingButton", row);
 			Assert.DoesNotContain("Buy", row);
 			Assert.Single(MGNotifications2.GetInstance().GetNotifications(), n => n.notificationType == MGNotifications2.NotificationTypes.LOT_WAS_BOUGHT);
+
+			game.Run("click " + Riverside + "/Headline/TrackingButton");
+			Assert.Same(PlotNamed("Riverside"), Game.Controller.currentSelectedConsruction);
+			Assert.DoesNotContain("is not active", TaskBar(game));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

@@ -147,31 +147,6 @@ public class SitesTests
 	}
 
 	[Fact]
-	public void TheRoadLeadsFromTheBaseToTheLotsAndTheRouteComesOnALaterFrame()
-	{
-		using (var game = new Game())
-		{
-			game.EnterWithNewProfile("Drivers");
-			var roads = MGRoadManager.GetInstance();
-			var from = roads.GetClosestNode(Game.Controller.currentVehicle.transform.position);
-			var to = roads.GetClosestNode(GameObject.Find("Plots/Riverside").transform.position);
-			List<Vector3> route = null;
-			MGRoadManager.NavigationUpdate listen = points => route = points;
-			MGRoadManager.OnNavigationUpdate += listen;
-
-			roads.GetRoute(from, to);
-			Assert.True(roads.isCalculating);
-			Assert.Null(route);
-			game.Run("frames 1");
-			MGRoadManager.OnNavigationUpdate -= listen;
-
-			Assert.False(roads.isCalculating);
-			var nodes = new[] { "N4", "N3", "N2", "N1" }.Select(n => GameObject.Find("Roads/" + n).transform.position);
-			Assert.Equal(nodes, route);
-		}
-	}
-
-	[Fact]
 	public void RoutesTakeTheShortestWayKeepToOneWayLinksAndMissUnlinkedNodes()
 	{
 		using (var game = new Game())

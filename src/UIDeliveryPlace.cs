@@ -127,7 +127,7 @@ public class UIDeliveryPlace : MonoBehaviour
         if (soldProduct == null)
         {
             soldProduct = new ProductData();
-            soldProduct.location = ProductData.ProductLocation.STORE;
+            soldProduct.location = ProductData.ProductLocation.WAREHOUSE;
             soldProduct.product = productData.product;
             GameController.getInstance().currentProfile.products.Add(soldProduct);
         }
@@ -211,7 +211,7 @@ public class UIDeliveryPlace : MonoBehaviour
                     deliveryPlace.plot.building.SpawnProducts(productData.product, deliveryPlace.amount);
                 }
 
-                deliveryPlace.plot.building.AddMoneySpentToStats(productData.product.productName, productData.product.deliveryPrice * (productData.amount / productData.product.storeSellUnit));
+                deliveryPlace.plot.building.AddMoneySpentToStats(productData.product.productName, productData.product.deliveryPrice * deliveryPlace.amount);
 
                 // Only confirmed deliveries count here. A refused site's amount therefore stays in
                 // productData.amount after the subtraction below.

@@ -74,14 +74,17 @@ public class UIDeliveryPlaceItem : MonoBehaviour{
 
     /// <summary>
     /// Text that doesn't parse keeps the previous amount. The result is always clamped to the range
-    /// 0..maxValue.
+    /// 0..maxValue and to the warehouse's free units; the change moves units from or to the warehouse.
     /// </summary>
     public void ValueChanged(){
+        int oldAmount = amount;
         int tempAmount = 0;
         if(int.TryParse(amountInput.text, out tempAmount)){
-            amount = tempAmount;
+            amount = Mathf.Min(tempAmount, oldAmount + deliveryPlaceWarehouse.availableAmount);
         }
         ValidateAmount();
+        deliveryPlaceWarehouse.availableAmount -= amount - oldAmount;
+        deliveryPlaceWarehouse.amountInput.text = deliveryPlaceWarehouse.availableAmount.ToString();
     }
 
     void ValidateAmount () {

@@ -86,7 +86,8 @@ public class UIDeliveryPlaceWarehouse : MonoBehaviour{
     }
 
     /// <summary>
-    /// Text that doesn't parse keeps the previous value. Only a floor of 0 is applied here.
+    /// The warehouse keeps what the sites do not take: productAmount minus their shares, whatever
+    /// was typed; a site's share is changed on its own row.
     /// </summary>
     public void ValueChanged(){
         int tempAmount = 0;
@@ -97,6 +98,10 @@ public class UIDeliveryPlaceWarehouse : MonoBehaviour{
     }
 
     void ValidateAmount () {
+        availableAmount = productAmount;
+        foreach(var deliveryPlace in deliveryPlaces){
+            availableAmount -= deliveryPlace.amount;
+        }
         if(availableAmount < 0){
             availableAmount = 0;
         }

@@ -205,16 +205,18 @@ public class UIProductItem : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Adds to this product's STORE entry, creating it if absent. It stores the store's delivery
+	/// Adds to this product's STORE entry for a delivery, or its WAREHOUSE entry for a pickup (the
+	/// store's spots show warehouse stock), creating it if absent. It stores the store's delivery
 	/// price and name for a later delivery.
 	/// </summary>
 	private void PurchaseSuccessful(){
 		System.Collections.Generic.List<ProductData> products = GameController.getInstance().currentProfile.products;
+		ProductData.ProductLocation location = toggleDelivery.isOn ? ProductData.ProductLocation.STORE : ProductData.ProductLocation.WAREHOUSE;
 		
 		ProductData data = null;
 		
 		foreach (ProductData pd in products) {
-			if (pd.location == ProductData.ProductLocation.STORE && pd.product == this.product) {
+			if (pd.location == location && pd.product == this.product) {
 				data = pd;
 			}
 		}
@@ -222,7 +224,7 @@ public class UIProductItem : MonoBehaviour {
 		if (data == null) {
 			data = new ProductData();
 			data.product = this.product;
-			data.location = ProductData.ProductLocation.STORE;
+			data.location = location;
 			GameController.getInstance().currentProfile.products.Add(data);
 		}
 		

@@ -30,6 +30,7 @@ public static partial class Scenes
 		var company = BuildCompany(canvas.transform, screens);
 		tutorials.tutorialUI = BuildTutorial(canvas.transform, tutorials);
 		BuildMapHud(canvas.transform, screens);
+		BuildShopHud(canvas.transform, screens);
 
 		// The game view's buttons that open the panels.
 		MakeButton(canvas.transform, "PauseButton", "||").onClick.AddPersistentListener(screens, "CloseAndOpenPanel", pause);
@@ -47,6 +48,7 @@ public static partial class Scenes
 		var top = bar.AddComponent<UITopBar>();
 
 		top.coinsValue = Label(bar.transform, "Coins", "");
+		MakeButton(bar.transform, "AddCoins", "+").onClick.AddPersistentListener(canvas.GetComponent<ScreenManager>(), "CloseAndOpenPanelWithId", "CoinsStore");
 
 		top.expContainer = Node("Level", bar.transform);
 		top.expText = Label(top.expContainer.transform, "Text", "");

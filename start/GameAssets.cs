@@ -1,4 +1,4 @@
-// The game scene's assets, built in code as the editor would have saved them: the two vehicles'
+// The game scene's assets, built in code as the editor would have saved them: the two starting vehicles'
 // VehicleObject assets and prefabs (at the Resources paths the code loads them from), the vehicle
 // map icon, the MgEventsList with every named event, and the achievement catalogue.
 using System;
@@ -34,10 +34,11 @@ public static partial class Scenes
 		s_PickupPrefab = null;
 		s_ForkliftPrefab = null;
 		Resources.Register(VehiclePrefabsPath + PickupName, Prefab(ref s_PickupPrefab, () => BuildVehiclePrefab<Pickup>(PickupName, s_PickupObject, Vehicle.VehicleType.None)));
-		Resources.Register(VehiclePrefabsPath + ForkliftName, Prefab(ref s_ForkliftPrefab, () => BuildForkliftPrefab()));
+		Resources.Register(VehiclePrefabsPath + ForkliftName, Prefab(ref s_ForkliftPrefab, () => BuildForklift(ForkliftName, s_ForkliftObject)));
 
 		s_GameEvents = BuildGameEvents();
 		s_Achievements = BuildAchievements();
+		RegisterShopAssets();
 		RegisterSiteAssets();
 	}
 
@@ -142,9 +143,9 @@ public static partial class Scenes
 		return root;
 	}
 
-	static GameObject BuildForkliftPrefab()
+	static GameObject BuildForklift(string name, VehicleObject vehicleObject)
 	{
-		var forklift = BuildVehicle<Forklift>(ForkliftName, s_ForkliftObject, Vehicle.VehicleType.None, out GameObject root);
+		var forklift = BuildVehicle<Forklift>(name, vehicleObject, Vehicle.VehicleType.None, out GameObject root);
 		var arm = new GameObject("Arm");
 		arm.transform.SetParent(root.transform, false);
 		arm.transform.localPosition = new Vector3(0f, 0.5f, 2.3f);

@@ -53,6 +53,7 @@ public static partial class Scenes
 		mainBase.prefabsSpawnPoint = Point(baseObject.transform, "PrefabsSpawnPoint", new Vector3(0f, 0.5f, 10f), Vector3.one);
 
 		BuildSites();
+		BuildShop();
 
 		// The main camera follows the vehicle being driven.
 		var cameraObject = new GameObject("Main Camera");

@@ -84,6 +84,7 @@ public static partial class Scenes
 		controller.environmentConfiguration.store = ScriptableObject.CreateInstance<Store>();
 		controller.environmentConfiguration.firstVehicle = FirstVehicleObject();
 		controller.buildingProjectsList = SiteProjects();
+		controller.vehiclesMask = 1 << LayerMask.NameToLayer("Product");
 
 		new GameObject("EventSystem").AddComponent<EventSystem>();
 

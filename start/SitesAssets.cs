@@ -1,6 +1,7 @@
 // The assets of the map's sites, as the project's asset files would hold them: the districts, the
 // PlotObjects ("ScriptableObjects/Plots/"), the construction tasks ("ConstructionTasks/Building/"),
-// the building projects ("ScriptableObjects/BuildingProjects/"), the quest project
+// the Shed's bricks delivery ("ConstructionTasks/Delivery/"), the building projects
+// ("ScriptableObjects/BuildingProjects/"), the quest project
 // ("ScriptableObjects/AdditionalQuests/"), the project list and the site prefab
 // ("ConstructionPrefabs/SiteShed"). Later projects join here: their tasks, phases and a prefab.
 using System.Collections.Generic;
@@ -11,6 +12,7 @@ public static partial class Scenes
 {
 	const string PlotsPath = "ScriptableObjects/Plots/";
 	const string TasksPath = "ConstructionTasks/Building/";
+	const string DeliveryTasksPath = "ConstructionTasks/Delivery/";
 	const string ProjectsPath = "ScriptableObjects/BuildingProjects/";
 	const string QuestsPath = "ScriptableObjects/AdditionalQuests/";
 	public const string SitePrefabName = "SiteShed";
@@ -18,6 +20,7 @@ public static partial class Scenes
 	static District s_CityDistrict, s_HillsDistrict;
 	static PlotObject s_RiversidePlot, s_HilltopPlot, s_DepotPlot, s_TowerPlot, s_YardPlot, s_HarbourPlot;
 	static ConstructionTask s_MarkOutTask, s_DigTask, s_WallsTask, s_FinishTask;
+	static ConstructionDeliveryTask s_BricksTask;
 	static BuildingProject s_ShedProject, s_GarageProject, s_DepotProject, s_TowerProject;
 	static QuestProject s_YardQuest;
 	static BuildingProjectsList s_SiteProjects;
@@ -48,16 +51,22 @@ public static partial class Scenes
 		excavator.iconAtlasName = "Vehicles";
 		excavator.iconName = "Excavator";
 
-		s_MarkOutTask = MakeTask("SiteMarkOut", "Mark out the site", "Bring a vehicle to the site and mark out the ground.", s_PickupObject.vehicleType);
-		s_DigTask = MakeTask("SiteDig", "Dig the foundation", "Dig the foundation pit.", excavator);
-		s_WallsTask = MakeTask("SiteWalls", "Raise the walls", "Put up the walls.", null);
-		s_FinishTask = MakeTask("SiteFinish", "Clear the site", "Move every vehicle off the site.", null);
+		s_MarkOutTask = MakeTask<ConstructionTask>(TasksPath, "SiteMarkOut", "Mark out the site", "Bring a vehicle to the site and mark out the ground.", s_PickupObject.vehicleType);
+		s_DigTask = MakeTask<ConstructionTask>(TasksPath, "SiteDig", "Dig the foundation", "Dig the foundation pit.", excavator);
+		s_WallsTask = MakeTask<ConstructionTask>(TasksPath, "SiteWalls", "Raise the walls", "Put up the walls.", null);
+		s_FinishTask = MakeTask<ConstructionTask>(TasksPath, "SiteFinish", "Clear the site", "Move every vehicle off the site.", null);
+		// The Shed's bricks come from the Depot; how many, the project says (deliveryProducts).
+		s_BricksTask = MakeTask<ConstructionDeliveryTask>(DeliveryTasksPath, "SiteBricks", "Deliver the bricks", "Bring the bricks for the walls to the site.", null);
+		s_BricksTask.products = new[] { s_Bricks };
+		s_BricksTask.productSource = s_DepotStore;
 
 		var ground = MakePhase("ShedGround", "Ground works", 2000f, s_MarkOutTask);
-		var frame = MakePhase("ShedFrame", "Walls and finish", 3000f, s_WallsTask, s_FinishTask);
+		var frame = MakePhase("SiteFrame", "Walls and finish", 3000f, s_WallsTask, s_FinishTask);
 		var dig = MakePhase("GarageDig", "Foundation pit", 4000f, s_DigTask);
+		var shedWalls = MakePhase("ShedWalls", "Bricks, walls and finish", 3000f, s_BricksTask, s_WallsTask, s_FinishTask);
 
-		s_ShedProject = MakeProject<BuildingProject>(ProjectsPath, "Shed", "A small wooden shed.", 0, ground, frame);
+		s_ShedProject = MakeProject<BuildingProject>(ProjectsPath, "Shed", "A small brick shed.", 0, ground, shedWalls);
+		s_ShedProject.deliveryProducts.Add(new Mission.RequiredProducts { id = BricksName, prod = s_Bricks, amount = 3 });
 		s_GarageProject = MakeProject<BuildingProject>(ProjectsPath, "Garage", "A garage on a dug foundation.", 0, dig, frame);
 		s_DepotProject = MakeProject<BuildingProject>(ProjectsPath, "Depot", "A storage depot for the city.", 0, ground, frame);
 		s_TowerProject = MakeProject<BuildingProject>(ProjectsPath, "Tower", "A water tower.", 5, ground, frame);
@@ -96,9 +105,9 @@ public static partial class Scenes
 		return Resources.Register(PlotsPath + assetName, plot);
 	}
 
-	static ConstructionTask MakeTask(string assetName, string taskName, string description, VehicleType vehicle)
+	static T MakeTask<T>(string path, string assetName, string taskName, string description, VehicleType vehicle) where T : ConstructionTask
 	{
-		var task = ScriptableObject.CreateInstance<ConstructionTask>();
+		var task = ScriptableObject.CreateInstance<T>();
 		task.name = assetName;
 		task.taskName = taskName;
 		task.taskDescription = description;
@@ -106,7 +115,7 @@ public static partial class Scenes
 		task.skippPrice = 500f;
 		if (vehicle != null)
 			task.requiredVehicleTypes.Add(new ConstructionTask.RequiredVehicleType { vehicleType = vehicle });
-		return Resources.Register(TasksPath + assetName, task);
+		return Resources.Register(path + assetName, task);
 	}
 
 	static ConstructionPhase MakePhase(string name, string description, float price, params ConstructionTask[] tasks)
@@ -143,14 +152,15 @@ public static partial class Scenes
 
 	/// <summary>
 	/// The site every small project builds: Building (constructionID -1, so Awake numbers it) with
-	/// its save data, and per task a MonoTask holding a plain BuildingTask; the last clears the site.
+	/// its save data, and per task a MonoTask holding a plain BuildingTask; the bricks task holds the
+	/// ProductDeliveryTask with its drop zone, the last clears the site.
 	/// </summary>
 	static GameObject BuildSitePrefab()
 	{
 		var root = new GameObject(SitePrefabName);
 		root.AddComponent<BuildingSaveData>();
 		root.AddComponent<Building>().constructionID = -1;
-		foreach (var task in new[] { s_MarkOutTask, s_DigTask, s_WallsTask, s_FinishTask })
+		foreach (var task in new[] { s_MarkOutTask, s_DigTask, s_BricksTask, s_WallsTask, s_FinishTask })
 		{
 			var step = new GameObject(task.name);
 			step.transform.SetParent(root.transform, false);
@@ -166,6 +176,12 @@ public static partial class Scenes
 				area.isTrigger = true;
 				area.size = new Vector3(30f, 10f, 30f);
 				mono.task = work.AddComponent<FinishConstruction>();
+			}
+			else if (task == s_BricksTask)
+			{
+				work.transform.localPosition = new Vector3(12f, 0f, 0f);
+				work.AddComponent<BoxCollider>().size = new Vector3(8f, 2f, 6f);
+				mono.task = work.AddComponent<ProductDeliveryTask>();
 			}
 			else
 				mono.task = work.AddComponent<BuildingTask>();

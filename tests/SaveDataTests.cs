@@ -11,7 +11,7 @@ public class SaveDataTests
 	{
 		using (var game = new Game())
 		{
-			var bricks = Asset<Product>("Products/Bricks");
+			var bricks = Resources.Load<Product>("Products/" + Scenes.BricksName);
 			var plot = Asset<PlotObject>("ScriptableObjects/Plots/PlotA");
 			var project = Asset<BuildingProject>("ScriptableObjects/BuildingProjects/House");
 			var dig = Asset<ConstructionTask>("ConstructionTasks/Building/Dig");

@@ -50,7 +50,7 @@ public class SitesTests
 			Assert.Equal(4000, lot.GetPrice(true));
 			FinishTask(game, lot.building);
 
-			Assert.Equal("SiteWalls", lot.building.currentTask.scriptableObject.name);
+			Assert.Equal("SiteBricks", lot.building.currentTask.scriptableObject.name);
 			Assert.Equal(4000 + 2000, lot.GetPrice(true));
 			Assert.Empty(Engine.Exceptions);
 		}
@@ -101,12 +101,12 @@ public class SitesTests
 
 			var riverside = Area<Plot>("Plots/Riverside");
 			StartProject(riverside, "Shed");
-			Assert.Equal(new[] { "SiteMarkOut", "SiteFinish" }, riverside.building.allTasks.Select(t => t.scriptableObject.name));
+			Assert.Equal(new[] { "SiteMarkOut", "SiteBricks", "SiteFinish" }, riverside.building.allTasks.Select(t => t.scriptableObject.name));
 
 			Project("Shed").ignoreTerrainType = true;
 			var hilltop = Area<Plot>("Plots/Hilltop");
 			StartProject(hilltop, "Shed");
-			Assert.Equal(new[] { "SiteMarkOut", "SiteWalls", "SiteFinish" }, hilltop.building.allTasks.Select(t => t.scriptableObject.name));
+			Assert.Equal(new[] { "SiteMarkOut", "SiteBricks", "SiteWalls", "SiteFinish" }, hilltop.building.allTasks.Select(t => t.scriptableObject.name));
 		}
 	}
 
@@ -136,7 +136,7 @@ public class SitesTests
 
 			riverside = Area<Plot>("Plots/Riverside");
 			Assert.True(riverside.owned);
-			Assert.Equal("SiteWalls", riverside.building.currentTask.scriptableObject.name);
+			Assert.Equal("SiteBricks", riverside.building.currentTask.scriptableObject.name);
 			Assert.Equal("SiteMarkOut", Area<SpecialBuilding>("Sites/Depot").building.currentTask.scriptableObject.name);
 			yard = Area<QuestArea>("Quests/Yard");
 			Assert.True(yard.owned);

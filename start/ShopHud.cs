@@ -194,6 +194,7 @@ public static partial class Scenes
 			item.placeName = Label(row.transform, "Name", "");
 			item.placeDescription = Label(row.transform, "Description", "");
 			item.amountInput = AmountField(row.transform, "Amount");
+			item.amountInput.text = "0";
 			item.amountInput.onEndEdit.AddPersistentListener(item, "ValueChanged");
 			item.maxAmount = Label(row.transform, "Max", "");
 			return row;

@@ -125,15 +125,16 @@ public static class Host
 
 	/// <summary>
 	/// The object at a '/'-separated path of names from a scene root, active or not; NAME[N] is the
-	/// N-th (from 1) child of that name.
+	/// N-th (from 1) child (or root) of that name.
 	/// </summary>
 	public static GameObject FindPath(string path)
 	{
 		if (string.IsNullOrEmpty(path)) return null;
 		string[] parts = path.Trim('/').Split('/');
+		int seen = 0;
 		foreach (var root in Roots())
 		{
-			if (!Matches(root.name, parts[0], out int index) || index > 1) continue;
+			if (!Matches(root.name, parts[0], out int index) || (index > 1 && ++seen != index)) continue;
 			Transform t = root.transform;
 			for (int i = 1; i < parts.Length && t != null; i++) t = Child(t, parts[i]);
 			if (t != null) return t.gameObject;

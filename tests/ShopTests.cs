@@ -68,23 +68,23 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void APieceOnTheDepotLotIsStockOnTheLotAndNotOnceItLeaves()
+	public void PiecesOnTheDepotLotAreStockOnTheLotUntilTheyLeave()
 	{
 		using (var game = new Game())
 		{
 			game.EnterWithNewProfile("Sellers");
-			PickUp(Bricks, 1);
-			game.Run("frames 1", "touch Depot/Borders Bricks(Clone)");
-			var piece = Pieces().Single();
+			PickUp(Bricks, 2);
+			game.Run("frames 1", "touch Depot/Borders Bricks(Clone)", "touch Depot/Borders Bricks(Clone)[2]", "part Depot/Borders Bricks(Clone)[2]");
 			var rental = GameObject.Find("Depot/RentalForklift").GetComponent<Vehicle>();
 			Game.Controller.UpdateProfilesProductData();
-			Assert.True(piece.isInStoreBorders && rental.isAvailable);
-			Assert.Contains(Current.products, p => p.location == ProductData.ProductLocation.ON_MAP && p.inStore);
+			Assert.Equal(new[] { true, false }, Game.Controller.productsList.Select(p => p.isInStoreBorders));
+			Assert.Single(Current.products, p => p.location == ProductData.ProductLocation.ON_MAP && p.inStore);
+			Assert.True(rental.isAvailable);
 
 			game.Run("part Depot/Borders Bricks(Clone)");
 			Game.Controller.UpdateProfilesProductData();
-			Assert.False(piece.isInStoreBorders || rental.isAvailable);
 			Assert.DoesNotContain(Current.products, p => p.inStore);
+			Assert.False(rental.isAvailable);
 		}
 	}
 

@@ -34,18 +34,6 @@ public static partial class Scenes
 		lot.size = new Vector3(20f, 6f, 20f);
 		borders.AddComponent<StoreBorders>().rentalVehicle = rentalVehicle;
 
-		var container = new GameObject("IconContainer");
-		container.transform.SetParent(depot.transform, false);
-		var icon = new GameObject("NewMapIcon");
-		icon.transform.SetParent(container.transform, false);
-		icon.AddComponent<Animator>();
-		var point = icon.AddComponent<MapIconPoint>();
-		point.type = MapIconPoint.MapIconType.STORE;
-		point.store = place;
-		point.rotator = new GameObject("Rotator").transform;
-		point.rotator.SetParent(icon.transform, false);
-		point.icon = IconMesh(point.rotator, "Icon").GetComponent<MeshRenderer>();
-		point.currentTarget = IconMesh(point.rotator, "CurrentTarget");
-		point.curretnTask = IconMesh(point.rotator, "CurrentTask");
+		MapIcon(depot.transform, MapIconPoint.MapIconType.STORE).store = place;
 	}
 }

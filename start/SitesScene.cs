@@ -58,23 +58,30 @@ public static partial class Scenes
 		area.vsp = go.AddComponent<VehicleSpawnpoints>();
 		area.vsp.vehiclesSpawnPoints = new[] { Point(go.transform, "VehicleSpawnPoint1", new Vector3(-20f, 1f, 0f), new Vector3(3f, 2f, 5f)) };
 
-		var container = new GameObject("IconContainer");
-		container.transform.SetParent(go.transform, false);
-		var icon = new GameObject("NewMapIcon");
-		icon.transform.SetParent(container.transform, false);
-		icon.AddComponent<Animator>();
-		var point = icon.AddComponent<MapIconPoint>();
-		point.type = iconType;
+		var point = MapIcon(go.transform, iconType);
 		point.plot = area as Plot;
 		point.specialBuilding = area as SpecialBuilding;
 		if (area is QuestArea)
 			point.other = go.transform;
+		return area;
+	}
+
+	/// <summary>An area's map marker, IconContainer/NewMapIcon, with the renderers MapIconPoint reads.</summary>
+	static MapIconPoint MapIcon(Transform area, MapIconPoint.MapIconType type)
+	{
+		var container = new GameObject("IconContainer");
+		container.transform.SetParent(area, false);
+		var icon = new GameObject("NewMapIcon");
+		icon.transform.SetParent(container.transform, false);
+		icon.AddComponent<Animator>();
+		var point = icon.AddComponent<MapIconPoint>();
+		point.type = type;
 		point.rotator = new GameObject("Rotator").transform;
 		point.rotator.SetParent(icon.transform, false);
 		point.icon = IconMesh(point.rotator, "Icon").GetComponent<MeshRenderer>();
 		point.currentTarget = IconMesh(point.rotator, "CurrentTarget");
 		point.curretnTask = IconMesh(point.rotator, "CurrentTask");
-		return area;
+		return point;
 	}
 
 	static GameObject IconMesh(Transform parent, string name)

@@ -24,7 +24,7 @@ public class TextUpdater : MonoBehaviour
 	{
 		// f is a 0–1 fraction truncated to whole percent, so 0.999 shows 99%.
 		percentage.text = ((int)(f * 100)) + "%";
-		if (taskName.text != ct.taskName) {
+		if (ct != null && taskName.text != ct.taskName) {
 			taskName.text = ct.taskName;
 		}
 	}

@@ -151,6 +151,8 @@ public class UINotifications : MonoBehaviour
     void ProjectFinished(OnMapArea eventPlot)
     {
        float totalProfit = 0;
+        plot = null;
+        plot2 = null;
 
         // This is an exact type comparison, so a subclass of Plot or SpecialBuilding takes neither
         // branch. The panel is still shown by the steps after the branches.
@@ -162,7 +164,7 @@ public class UINotifications : MonoBehaviour
             {
                 projectIcon.sprite = Resources.Load<Sprite>("BuildingProjectIcons/" + plot.project.smallIcon);
                 projectName.text = plot.project.projectName;
-                projectName.text = plot.project.shortDescription;
+                projectDescription.text = plot.project.shortDescription;
                 phasesTmp = plot.project.phases;
                 // GetComponentsInChildren skips tasks on inactive objects.
                 phasesTmpFromPrefab = plot.prefab.GetComponentsInChildren<MonoTask>();
@@ -273,7 +275,7 @@ public class UINotifications : MonoBehaviour
             {
                 projectIcon.sprite = Resources.Load<Sprite>("BuildingProjectIcons/" + plot2.project.smallIcon);
                 projectName.text = plot2.project.projectName;
-                projectName.text = plot2.project.shortDescription;
+                projectDescription.text = plot2.project.shortDescription;
                 phasesTmp = plot2.project.phases;
                 phasesTmpFromPrefab = plot2.project.GetPrefab().GetComponentsInChildren<MonoTask>();
                 expTmp = 0;

@@ -1,6 +1,6 @@
 // The "GameHUD" scene that HudLoader loads next to the game scene: the top bar, the controls, the
 // steering containers the vehicles look up, the pause, settings and company panels, and the map
-// side (start/MapHud.cs).
+// side (start/MapHud.cs), the shop side (ShopHud.cs) and the site side (SiteHud.cs).
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -31,6 +31,7 @@ public static partial class Scenes
 		tutorials.tutorialUI = BuildTutorial(canvas.transform, tutorials);
 		BuildMapHud(canvas.transform, screens);
 		BuildShopHud(canvas.transform, screens);
+		BuildSiteHud(canvas.transform);
 
 		// The game view's buttons that open the panels.
 		MakeButton(canvas.transform, "PauseButton", "||").onClick.AddPersistentListener(screens, "CloseAndOpenPanel", pause);
@@ -128,7 +129,15 @@ public static partial class Scenes
 		Add("Crane", "Crane");
 		Add("Loader", "Loader");
 		Add("Forklift", "Forklift");
-		Add("Flatbed", "Flatbed");
+		Add("Flatbed", "Flatbed", t =>
+		{
+			// A press raises "SteeringEvent" Platforms 1, the release 0.
+			var platforms = MakeButton(t, "Platforms", "Platforms");
+			var input = platforms.gameObject.AddComponent<ButtonEvents>();
+			input.eventName = "Platforms";
+			platforms.onClick.AddPersistentListener(input, "KeyDown");
+			platforms.onClick.AddPersistentListener(input, "KeyUp");
+		});
 		Add("Pickup", "Pickup");
 	}
 

@@ -77,8 +77,9 @@ public static partial class Scenes
 		ui.projectNameDetails = Node("Name", ui.details.transform).AddComponent<UIText>();
 		ui.projectIconDetails = Node("Icon", ui.details.transform).AddComponent<Image>();
 		ui.statsContainer = (RectTransform)Node("Stats", ui.details.transform).transform;
-		// The first child of the list stays when the rows are rebuilt.
+		// The first child of the list stays when the rows are rebuilt; nothing shows it.
 		ui.emptyStatsList = (RectTransform)Label(ui.statsContainer, "Empty", "No stats").transform;
+		ui.emptyStatsList.gameObject.SetActive(false);
 		ui.statsItemPrefab = (RectTransform)Prefab(ref s_StatsRow, () =>
 		{
 			var row = Node("Stat", null);

@@ -619,7 +619,7 @@ public class Building : MonoBehaviour
 
         finished = true;
 
-        MGAnalytics.getInstance().LogEvent("Building", "Finished", GameController.getInstance().currentSelectedConsruction.building.name, 1L);
+        MGAnalytics.getInstance().LogEvent("Building", "Finished", name, 1L);
 
         TutorialManager.GetInstance().TriggerTutorial(34, false, false);
         TutorialManager.GetInstance().TriggerTutorial(23, false, false);
@@ -927,6 +927,7 @@ public class Building : MonoBehaviour
                 {
                     CallQuestFinishedEvent();
                 }
+                return;
             }
 
 
@@ -1584,6 +1585,11 @@ public class Building : MonoBehaviour
 
                 if (currentTask != null)
                 {
+                    // The replayed tasks' phases are passed as NextTask passes them (GetPrice reads currentPhase).
+                    while (!project.phases[currentPhase].tasks.Contains(currentTask.scriptableObject) && project.phases.Length > currentPhase + 1)
+                        currentPhase++;
+                    currentPhaseStep = project.phases[currentPhase];
+
                     foreach (var deliveryTask in deliveryTasks)
                     {
                         if (deliveryTask != null)

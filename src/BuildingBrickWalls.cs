@@ -457,16 +457,17 @@ public class BuildingBrickWalls : BuildingTask
             wallColliders[i].size = new Vector3(wallColliders[i].size.x, Mathf.Lerp(0f, targetColliderSize, tmp), wallColliders[i].size.z);
         }
 
-        // Triggers for bricks already delivered are snapped again. This happens only when the
-        // count fits the trigger array.
+        // One active trigger is snapped again per brick already delivered (inactive ones are
+        // passed over). This happens only when the count fits the trigger array.
         if(deliveredAmount <= bricksTriggers.Length)
         {
-            for(int i = 0; i < deliveredAmount; i++)
+            for(int i = 0, snapped = 0; i < bricksTriggers.Length && snapped < deliveredAmount; i++)
             {
                 if (bricksTriggers[i].gameObject.activeInHierarchy)
                 {
                     bricksTriggers[i].Init();
                     bricksTriggers[i].SnappAndDisable();
+                    snapped++;
                 }
             }
         }
@@ -563,7 +564,7 @@ public class BuildingBrickWalls : BuildingTask
             // at its required amount. With 3 delivered, 2 more and a cap of 4, the result is 4.
             prodDelTask.deliveredAmount[bricksProductIndex] = (int)Mathf.Clamp(requiredBricksAmount + prodDelTask.deliveredAmount[bricksProductIndex], 0, prodDelTask.requiredAmount[bricksProductIndex]);
             prodDelTask.usedAmount[bricksProductIndex] += (int)requiredBricksAmount;
-            build.DeliveryProgress(prodDelTask.scriptableObject, bricksSO, prodDelTask.deliveredAmount[bricksProductIndex] / prodDelTask.requiredAmount[bricksProductIndex]);
+            build.DeliveryProgress(prodDelTask.scriptableObject, bricksSO, (float)prodDelTask.deliveredAmount[bricksProductIndex] / prodDelTask.requiredAmount[bricksProductIndex]);
         }
     }
 

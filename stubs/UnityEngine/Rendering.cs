@@ -157,6 +157,7 @@ namespace UnityEngine
 		Shader m_Shader;
 		ShaderValues m_Values = new ShaderValues();
 
+		public Material(Shader shader) { m_Shader = shader; }
 		public Material(Material source)
 		{
 			m_Shader = source.m_Shader;

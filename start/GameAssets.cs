@@ -40,6 +40,7 @@ public static partial class Scenes
 		s_Achievements = BuildAchievements();
 		RegisterShopAssets();
 		RegisterSiteAssets();
+		RegisterHouseAssets();
 	}
 
 	/// <summary>The VehicleObject the player starts in (EnvironmentConfiguration.firstVehicle).</summary>

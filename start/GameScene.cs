@@ -54,6 +54,7 @@ public static partial class Scenes
 
 		BuildSites();
 		BuildShop();
+		BuildHouseMaterials();
 
 		// The main camera follows the vehicle being driven.
 		var cameraObject = new GameObject("Main Camera");
@@ -67,9 +68,11 @@ public static partial class Scenes
 		player.AddComponent<Player>();
 		player.AddComponent<PlayTimeCounter>();
 
-		// The owned vehicles, placed as prefab instances on the first two parking spots.
+		// The owned vehicles, placed as prefab instances on the first two parking spots; the
+		// Flatbed waits by the road's end, near the Riverside lot.
 		Place(s_PickupPrefab, PickupName, s_BasePosition + new Vector3(-8f, 0.5f, 0f));
 		Place(s_ForkliftPrefab, ForkliftName, s_BasePosition + new Vector3(-12f, 0.5f, 0f));
+		Place(s_FlatbedPrefab, FlatbedName, s_BasePosition + new Vector3(100f, 0.5f, 145f));
 
 		// Loads "GameHUD" and starts the session (GameController.Init) in its Start.
 		new GameObject("HudLoader").AddComponent<HudLoader>();

@@ -10,16 +10,20 @@ public static partial class Scenes
 {
 	public const string BricksName = "Bricks";
 	public const string SteelBeamsName = "SteelBeams";
+	public const string RoofTilesName = "RoofTiles";
+	public const string PlanksName = "Planks";
+	public const string PipesName = "Pipes";
 	public const string VanName = "Van";
 	public const string CraneTruckName = "CraneTruck";
 	const string ProductsPath = "Products/";
 
-	static Product s_Bricks, s_SteelBeams;
+	static Product s_Bricks, s_SteelBeams, s_RoofTiles, s_Planks, s_Pipes;
 	static ProductsStore s_DepotStore, s_MyStock;
 	static StoresList s_Stores;
 	static VehicleObject s_VanObject, s_CraneTruckObject, s_RentalForkliftObject;
 	static VehiclesList s_Vehicles;
 	static GameObject s_BricksPrefab, s_SteelBeamsPrefab, s_VanPrefab, s_CraneTruckPrefab;
+	static GameObject s_RoofTilesPrefab, s_PlanksPrefab, s_PipesPrefab, s_BricksModel, s_RoofTilesModel;
 
 	/// <summary>The store tabs (UIStore.storesList): the Depot, then the player's own stock.</summary>
 	public static StoresList Stores()
@@ -40,6 +44,13 @@ public static partial class Scenes
 		s_BricksPrefab = s_SteelBeamsPrefab = s_VanPrefab = s_CraneTruckPrefab = null;
 		s_Bricks = MakeProduct(BricksName, "Bricks", "A pallet of bricks.", 100, 10, new Vector3(1.2f, 1f, 1.2f), ref s_BricksPrefab);
 		s_SteelBeams = MakeProduct(SteelBeamsName, "Steel beams", "A bundle of steel beams.", 30000, 500, new Vector3(1f, 0.6f, 6f), ref s_SteelBeamsPrefab);
+		// The house's materials; bricks and roof tiles have a ghost model (Product.model) where they are set down.
+		s_RoofTilesPrefab = s_PlanksPrefab = s_PipesPrefab = s_BricksModel = s_RoofTilesModel = null;
+		s_RoofTiles = MakeProduct(RoofTilesName, "Roof tiles", "A pallet of roof tiles.", 150, 10, new Vector3(1.2f, 1f, 1.2f), ref s_RoofTilesPrefab);
+		s_Planks = MakeProduct(PlanksName, "Planks", "A stack of planks.", 80, 10, new Vector3(1f, 0.5f, 4f), ref s_PlanksPrefab);
+		s_Pipes = MakeProduct(PipesName, "Pipes", "A bundle of pipes.", 60, 10, new Vector3(1f, 0.5f, 4f), ref s_PipesPrefab);
+		s_Bricks.model = Prefab(ref s_BricksModel, () => BuildProductModel(BricksName));
+		s_RoofTiles.model = Prefab(ref s_RoofTilesModel, () => BuildProductModel(RoofTilesName));
 
 		s_DepotStore = MakeStore("Depot", "Depot", "Building materials, picked up here or delivered to a site.", 50, false, s_Bricks, s_SteelBeams);
 		s_MyStock = MakeStore("MyStock", "My stock", "What you own: sell it back for half the price.", 0, true);
@@ -102,6 +113,17 @@ public static partial class Scenes
 		// The hook field is private and serialized: the inspector sets it.
 		typeof(DragableObject).GetField("toConnect", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(piece, hookBody);
 		return root;
+	}
+
+	/// <summary>A product's model alone, without scripts: a mesh and its renderer.</summary>
+	static GameObject BuildProductModel(string name)
+	{
+		var model = new GameObject(name + "Model");
+		var mesh = new GameObject("Mesh");
+		mesh.transform.SetParent(model.transform, false);
+		mesh.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = name };
+		mesh.AddComponent<MeshRenderer>();
+		return model;
 	}
 
 	static ProductsStore MakeStore(string assetName, string storeName, string description, int deliveryPrice, bool userProducts, params Product[] products)

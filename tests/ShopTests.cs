@@ -6,7 +6,9 @@ public class ShopTests
 {
 	static Product Bricks { get { return Resources.Load<Product>("Products/" + Scenes.BricksName); } }
 	static Profile Current { get { return Game.Controller.currentProfile; } }
-	static DragableProduct[] Pieces() { return Object.FindObjectsOfType<DragableProduct>(); }
+	static DragableProduct[] Pieces() { return Object.FindObjectsOfType<DragableProduct>().Where(AtDepot).ToArray(); }
+	/// <summary>Not one of the house's loose materials by the Riverside lot.</summary>
+	static bool AtDepot(DragableProduct p) { return Vector3.Distance(p.transform.position, GameObject.Find("Depot/Borders").transform.position) < 50f; }
 	static ProductData Warehouse(Product product) { return Current.products.Find(p => p.location == ProductData.ProductLocation.WAREHOUSE && p.product == product); }
 
 	/// <summary>A paid pickup as the store files it: warehouse stock, then the bought notice the Depot spawns it on.</summary>
@@ -77,7 +79,7 @@ public class ShopTests
 			game.Run("frames 1", "touch Depot/Borders Bricks(Clone)", "touch Depot/Borders Bricks(Clone)[2]", "part Depot/Borders Bricks(Clone)[2]");
 			var rental = GameObject.Find("Depot/RentalForklift").GetComponent<Vehicle>();
 			Game.Controller.UpdateProfilesProductData();
-			Assert.Equal(new[] { true, false }, Game.Controller.productsList.Select(p => p.isInStoreBorders));
+			Assert.Equal(new[] { true, false }, Game.Controller.productsList.Where(AtDepot).Select(p => p.isInStoreBorders));
 			Assert.Single(Current.products, p => p.location == ProductData.ProductLocation.ON_MAP && p.inStore);
 			Assert.True(rental.isAvailable);
 

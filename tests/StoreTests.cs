@@ -13,7 +13,7 @@ public class StoreTests
 
 	static int Coins { get { return Game.Controller.currentProfile.profileData.coins; } set { Game.Controller.currentProfile.profileData.coins = value; } }
 	static Product Bricks { get { return Resources.Load<Product>("Products/" + Scenes.BricksName); } }
-	static DragableProduct[] Pieces() { return Object.FindObjectsOfType<DragableProduct>().Where(p => p.product == Bricks).ToArray(); }
+	static DragableProduct[] Pieces() { return Object.FindObjectsOfType<DragableProduct>().Where(p => p.product == Bricks && Vector3.Distance(p.transform.position, GameObject.Find("Depot/Borders").transform.position) < 50f).ToArray(); }
 	static ProductData Stock(ProductData.ProductLocation location) { return Game.Controller.currentProfile.products.FirstOrDefault(p => p.product == Bricks && p.location == location); }
 	static bool Notified(MGNotifications2.NotificationTypes type) { return MGNotifications2.GetInstance().GetNotifications().Any(n => n.notificationType == type); }
 

@@ -173,8 +173,9 @@ public class BuildingBrickWalls : BuildingTask
             if (!singleMat)
             {
                 // Renderer.material returns a per-renderer instance, so each wall gets its own
-                // cutoff and a random head start of up to maxOffset.
-                wallMaterials[i] = walls[i].GetComponentInChildren<Renderer>().material;
+                // cutoff and a random head start of up to maxOffset. The walls are still hidden
+                // (Awake), so the search includes inactive objects.
+                wallMaterials[i] = walls[i].GetComponentInChildren<Renderer>(true).material;
                 wallMaterials[i].SetFloat(propertyIndex, finishedWallMark + Random.Range(0, maxOffset));
                 // This is the cutoff drop per brick. With a mark of 0.65 and 2 bricks, each
                 // delivery lowers the target by 0.325.

@@ -67,8 +67,9 @@ namespace UnityEngine
 		static void Wake(Component c)
 		{
 			if (!(c is MonoBehaviour mb) || !Object.IsAlive(mb)) return;
-			if (!mb.m_Awoken) { mb.m_Awoken = true; Send(mb, "Awake"); }
-			if (mb.m_Enabled && !mb.m_OnEnableCalled && Object.IsAlive(mb) && mb.gameObject.activeInHierarchy) { mb.m_OnEnableCalled = true; Send(mb, "OnEnable"); }
+			// OnEnable follows Awake: an Instantiate inside Awake wakes the scene without reaching it early.
+			if (!mb.m_Awoken) { mb.m_Awoken = mb.m_InAwake = true; Send(mb, "Awake"); mb.m_InAwake = false; }
+			if (mb.m_Enabled && !mb.m_InAwake && !mb.m_OnEnableCalled && Object.IsAlive(mb) && mb.gameObject.activeInHierarchy) { mb.m_OnEnableCalled = true; Send(mb, "OnEnable"); }
 		}
 		internal static void Activate(GameObject go)
 		{

@@ -189,7 +189,7 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		internal bool m_Awoken, m_OnEnableCalled, m_Started;
+		internal bool m_Awoken, m_OnEnableCalled, m_Started, m_InAwake;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }

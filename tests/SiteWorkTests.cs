@@ -4,7 +4,182 @@ using Xunit;
 
 public class SiteWorkTests
 {
+	const string List = "Canvas/Map/Content/List/";
+	const string Site = "Plots/Riverside/SmallHouse(Clone)";
+	const string Area = Site + "/DeliverMaterials/DeliveryArea";
+	const string Platforms = "click Canvas/SteeringCotainer/Flatbed/Platforms";
+
 	static MGNotifications2 Notices { get { return MGNotifications2.GetInstance(); } }
+	static int Coins { get { return Game.Controller.currentProfile.profileData.coins; } }
+	static Building House { get { return GameObject.Find(Site).GetComponent<Building>(); } }
+	static string Task(Game game) { return game.Run("show Canvas/TopBar/Task/Name", "show Canvas/TopBar/Task/Percent"); }
+
+	/// <summary>Buys the Riverside lot and starts the small house on it (the third project).</summary>
+	static void StartHouse(Game game, string company)
+	{
+		game.EnterWithNewProfile(company);
+		// The notices are the session's (their repeat block runs on the clock): none from an earlier run.
+		Notices.ClearNotifications();
+		game.Run("click Canvas/MapButton", "click " + List + "LotItem(Clone)/Buy", "click " + List + "LotItem(Clone)/ChooseProject",
+			"click Canvas/Projects/Content/Next", "click Canvas/Projects/Content/Next", "click Canvas/Projects/Content/Build", "frames 2");
+	}
+
+	/// <summary>Carries a loose piece into the delivery area and lets it go there.</summary>
+	static string Deliver(Game game, string piece, float x)
+	{
+		return game.Run("move " + piece + " " + x + " 57 2675", "touch " + Area + " " + piece);
+	}
+
+	static void DeliverAll(Game game)
+	{
+		Deliver(game, "Bricks1", 4479);
+		Deliver(game, "Bricks2", 4480);
+		Deliver(game, "RoofTiles", 4481);
+		Deliver(game, "Planks1", 4482);
+		Deliver(game, "Planks2", 4483);
+	}
+
+	/// <summary>Drives the Flatbed and opens its bed.</summary>
+	static void DriveFlatbed(Game game)
+	{
+		game.Run("click Canvas/Controls/Content/SwitchVehicle", "click Canvas/Controls/Content/SwitchVehicle", Platforms);
+	}
+
+	/// <summary>A piece onto the open bed, the bed closed (it fastens after 1 s), the piece carried to X Y Z, the bed opened there.</summary>
+	static string Carry(Game game, string piece, string to)
+	{
+		return game.Run("move " + piece + " 4446 59 2650", "touch Flatbed/Cargo " + piece, Platforms, "wait 1.5",
+			"move " + piece + " " + to, "frames 2", "click Canvas/PauseButton", "show Canvas/Pause/Content/Notifications", "click Canvas/Pause/Content/Resume",
+			Platforms, "part Flatbed/Cargo " + piece, "wait 2");
+	}
+
+	[Fact]
+	public void DeliveredMaterialsCountUpToAHundredPercentButNotAnUnlistedProductOrASurplus()
+	{
+		using (var game = new Game())
+		{
+			StartHouse(game, "Deliverers");
+			Assert.Contains("Deliver materials", Task(game));
+			Object.Instantiate(GameObject.Find("Bricks1")).name = "Bricks3";
+			Deliver(game, "Bricks1", 4479);
+			Assert.Contains("20%", Task(game));
+			Deliver(game, "Pipes", 4483);
+			Deliver(game, "Bricks2", 4480);
+			Deliver(game, "Bricks3", 4481);
+			Assert.Contains("40%", Task(game));
+
+			Deliver(game, "RoofTiles", 4481);
+			Deliver(game, "Planks1", 4482);
+			Deliver(game, "Planks2", 4483);
+			Assert.Contains("100%", Task(game));
+			Assert.Contains("100%", game.Run("show Canvas/Progress"));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheNextTaskWaitsWhileAnUnwantedProductLiesInTheAreaThenPaysThePhasePrice()
+	{
+		using (var game = new Game())
+		{
+			StartHouse(game, "Payers");
+			int before = Coins;
+			Deliver(game, "Pipes", 4483);
+			DeliverAll(game);
+			game.Run("wait 3");
+			Assert.Contains("Deliver materials", Task(game));
+			Assert.Equal(before, Coins);
+			Assert.Contains("1 x Pipes is not needed for this task.", game.Run("click Canvas/PauseButton", "show Canvas/Pause/Content/Notifications", "click Canvas/Pause/Content/Resume"));
+
+			game.Run("move Pipes 4471 57 2656", "part " + Area + " Pipes", "wait 2");
+			Assert.Equal(before + 1000, Coins);
+			Assert.Equal(1000, House.stats.tasksIncome["Deliver materials"]);
+			Assert.Equal(1000, PlayerPrefs.GetInt(Game.Controller.currentProfile.profileID + "revenue"));
+			string task = Task(game);
+			Assert.Contains("Wooden walls", task);
+			Assert.Contains("0%", task);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheFlatbedSetsBricksAtTheGhostsAndAPieceReleasedOutOfRangeIsNotTaken()
+	{
+		using (var game = new Game())
+		{
+			StartHouse(game, "Bricklayers");
+			DeliverAll(game);
+			game.Run("wait 2", "click Canvas/Debug/Debug", "click Canvas/Debug/Buttons/Skip", "wait 2");
+			Assert.Contains("Build walls", Task(game));
+			int before = Coins;
+			DriveFlatbed(game);
+
+			Assert.Contains("The cargo is in place and can be unhooked.", Carry(game, "Bricks1", "4467 57 2671"));
+			Assert.Contains("50%", Task(game));
+			Carry(game, "Bricks2", "4475 57 2664");
+			Assert.Contains("50%", Task(game));
+			Assert.NotNull(GameObject.Find("Bricks2"));
+
+			Carry(game, "Bricks2", "4475 57 2671");
+			game.Run("wait 1");
+			Assert.Contains("Roof", Task(game));
+			Assert.Equal(before + 2000, Coins);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheDebugSkipNeedsASelectedSiteAndPaysOnlyTheProgressMade()
+	{
+		using (var game = new Game())
+		{
+			game.EnterWithNewProfile("Skippers");
+			int before = Coins;
+			game.Run("click Canvas/Debug/Debug", "click Canvas/Debug/Buttons/Skip", "wait 2");
+			Assert.Equal(before, Coins);
+			Assert.Null(Game.Controller.currentSelectedConsruction);
+
+			game.Run("click Canvas/MapButton", "click " + List + "LotItem(Clone)/Buy", "click " + List + "LotItem(Clone)/ChooseProject",
+				"click Canvas/Projects/Content/Next", "click Canvas/Projects/Content/Next", "click Canvas/Projects/Content/Build", "frames 2");
+			before = Coins;
+			Deliver(game, "Bricks1", 4479);
+			Deliver(game, "Planks1", 4482);
+			game.Run("click Canvas/Debug/Buttons/Skip", "wait 2");
+			Assert.Equal(before + 400, Coins);
+			Assert.Contains("Wooden walls", Task(game));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheFinishPaysTheBonusShowsTheSummaryAndHidesTheTaskBox()
+	{
+		using (var game = new Game())
+		{
+			StartHouse(game, "Finishers");
+			DeliverAll(game);
+			game.Run("wait 2", "click Canvas/Debug/Debug", "click Canvas/Debug/Buttons/Skip", "wait 2", "click Canvas/Debug/Buttons/Skip", "wait 2");
+			Assert.Contains("Roof", Task(game));
+			int before = Coins;
+			DriveFlatbed(game);
+			Carry(game, "RoofTiles", "4471 61 2677");
+			game.Run("wait 1");
+
+			Assert.Equal(before + 1500 + 250, Coins);
+			string summary = game.Run("wait 3", "show Canvas/ProjectFinished/Content");
+			Assert.Contains("Name  text=\"SmallHouse\"", summary);
+			Assert.Contains("Description  text=\"A small brick house with a tiled roof.\"", summary);
+			Assert.Equal(5, summary.Split('\n').Count(l => l.Contains("Profit(Clone)")));
+			Assert.Contains("Value  text=\"1500\"", summary);
+			Assert.Contains("Value  text=\"250\"", summary);
+			Assert.Contains("Total  text=\"2750\"", summary);
+			Assert.Contains("Stat(Clone)", game.Run("click Canvas/ProjectFinished/Content/Details", "show Canvas/ProjectFinished/Details/Stats"));
+			Assert.DoesNotContain("Task", game.Run("show Canvas/TopBar"));
+			Assert.Null(GameObject.Find("Pipes"));
+			Assert.Contains(Game.Controller.currentProfile.products, p => p.product.name == "Pipes" && p.location == ProductData.ProductLocation.WAREHOUSE);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
 
 	[Fact]
 	public void NoticesAreDroppedBeforeGameLoadedKeptSixAndARepeatIsRefusedForTenSeconds()

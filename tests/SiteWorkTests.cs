@@ -50,7 +50,7 @@ public class SiteWorkTests
 	{
 		return game.Run("move " + piece + " 4446 59 2650", "touch Flatbed/Cargo " + piece, Platforms, "wait 1.5",
 			"move " + piece + " " + to, "frames 2", "click Canvas/PauseButton", "show Canvas/Pause/Content/Notifications", "click Canvas/Pause/Content/Resume",
-			Platforms, "part Flatbed/Cargo " + piece, "wait 2");
+			Platforms, "part Flatbed/Cargo " + piece, "wait 3");
 	}
 
 	[Fact]

@@ -157,6 +157,12 @@ public class SiteWorkTests
 		using (var game = new Game())
 		{
 			StartHouse(game, "Finishers");
+			// A special site's summary was shown before: its money must not come back on the lot's.
+			var depot = GameObject.Find("Sites/Depot").GetComponent<SpecialBuilding>();
+			depot.stats = new BuildingStats { moneySpent = { { "Crane rental", 999 } } };
+			EventsManager.GetInstance().ProjectFinished(depot);
+			Assert.Contains("Crane rental", game.Run("click Canvas/ProjectFinished/Content/Details", "show Canvas/ProjectFinished/Details/Stats"));
+			game.Run("click Canvas/ProjectFinished/Details/Back", "click Canvas/ProjectFinished/Content/Continue");
 			DeliverAll(game);
 			game.Run("wait 2", "click Canvas/Debug/Debug", "click Canvas/Debug/Buttons/Skip", "wait 2", "click Canvas/Debug/Buttons/Skip", "wait 2");
 			Assert.Contains("Roof", Task(game));
@@ -173,10 +179,26 @@ public class SiteWorkTests
 			Assert.Contains("Value  text=\"1500\"", summary);
 			Assert.Contains("Value  text=\"250\"", summary);
 			Assert.Contains("Total  text=\"2750\"", summary);
-			Assert.Contains("Stat(Clone)", game.Run("click Canvas/ProjectFinished/Content/Details", "show Canvas/ProjectFinished/Details/Stats"));
+			string stats = game.Run("click Canvas/ProjectFinished/Content/Details", "show Canvas/ProjectFinished/Details/Stats");
+			Assert.Contains("Stat(Clone)", stats);
+			Assert.DoesNotContain("Crane rental", stats);
 			Assert.DoesNotContain("Task", game.Run("show Canvas/TopBar"));
 			Assert.Null(GameObject.Find("Pipes"));
 			Assert.Contains(Game.Controller.currentProfile.products, p => p.product.name == "Pipes" && p.location == ProductData.ProductLocation.WAREHOUSE);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheProgressLineTakesASpecialSitesPercentWhichHasNoTask()
+	{
+		using (var game = new Game())
+		{
+			StartHouse(game, "Specials");
+			EventsManager.GetInstance().ConstructionProgressFun(-1, 0.5f, null);
+			string progress = game.Run("show Canvas/Progress");
+			Assert.Contains("Deliver materials", progress);
+			Assert.Contains("50%", progress);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

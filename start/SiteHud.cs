@@ -35,7 +35,6 @@ public static partial class Scenes
 	{
 		var panel = Node("ProjectFinished", canvas);
 		var ui = panel.AddComponent<UINotifications>();
-		ui.timeToView = 3f;
 
 		var content = Node("Content", panel.transform);
 		ui.content = content;

@@ -5,7 +5,8 @@ using UnityEngine;
 /// A concrete filling spot. A concrete mixer entering its trigger connects the spot to the mixer
 /// UI (UICementDistributor.ConnectDeler / TurnOnOff); the UI toggle then calls AddCement and
 /// StopAddingCement. While adding, the mixer receives fillRate units of product per second until
-/// it takes no more; then the UI toggle is switched off (StopConcrete).
+/// it takes no more; then the UI toggle is switched off (StopConcrete). Each stop charges what was
+/// poured; the plant's notices tell of the arrival, start, stop, full mixer, purchase and exit.
 /// </summary>
 public class ConcreteSpawnPoint : MonoBehaviour
 {
@@ -27,6 +28,11 @@ public class ConcreteSpawnPoint : MonoBehaviour
 	public ConcreteMixer connectedMixer;
 
 	public bool isAdding = false;
+
+	/// <summary>
+	/// Poured since AddCement; charged (coinPrice a unit) when the pour stops.
+	/// </summary>
+	public float poured = 0f;
 
 	private UICementDistributor distributor;
 
@@ -50,6 +56,7 @@ public class ConcreteSpawnPoint : MonoBehaviour
 			return;
 		}
 		connectedMixer = mixer;
+		MGNotifications2.GetInstance().SendNotification(MGNotifications2.NotificationTypes.CEMENT_MIXER_IN_SHOP_ACTIVE);
 		if (Distributor != null)
 		{
 			Distributor.ConnectDeler(true, this);
@@ -72,6 +79,7 @@ public class ConcreteSpawnPoint : MonoBehaviour
 			Distributor.ConnectDeler(false, this);
 			Distributor.TurnOnOff(false);
 		}
+		MGNotifications2.GetInstance().SendNotification(MGNotifications2.NotificationTypes.CEMENT_MIXER_EXIT_SHOP_ACTIVE);
 	}
 
 	public void AddCement()
@@ -81,6 +89,7 @@ public class ConcreteSpawnPoint : MonoBehaviour
 			return;
 		}
 		isAdding = true;
+		MGNotifications2.GetInstance().SendNotification(MGNotifications2.NotificationTypes.CEMENT_MIXER_IN_SHOP_START);
 		if (pourParticles != null && !pourParticles.isPlaying)
 		{
 			pourParticles.Play();
@@ -89,6 +98,15 @@ public class ConcreteSpawnPoint : MonoBehaviour
 
 	public void StopAddingCement()
 	{
+		if (isAdding)
+		{
+			MGNotifications2.GetInstance().SendNotification(MGNotifications2.NotificationTypes.CEMENT_MIXER_IN_SHOP_STOP);
+			// The poured concrete is bought: its coinPrice a unit, rounded to whole coins.
+			int price = Mathf.RoundToInt(poured * (product != null ? product : connectedMixer.availableProducts[0]).coinPrice);
+			MGPaymentSystem.GetInstance().AddCoins(-price, ref GameController.getInstance().currentProfile.profileData.coins);
+			MGNotifications2.GetInstance().SendNotification(MGNotifications2.NotificationTypes.CEMENT_MIXER_IN_SHOP_BUY_CONCRETE, new object[] { Mathf.RoundToInt(poured), price });
+			poured = 0f;
+		}
 		isAdding = false;
 		if (pourParticles != null && pourParticles.isPlaying)
 		{
@@ -109,10 +127,12 @@ public class ConcreteSpawnPoint : MonoBehaviour
 		}
 		float amount = fillRate * Time.deltaTime;
 		float accepted = product != null ? connectedMixer.ReceiveLoad(amount, product) : connectedMixer.ReceiveLoad(amount);
+		poured += accepted;
 		// A full mixer (or one that cannot take this product) ends the pour and resets the toggle.
 		if (accepted <= 0f)
 		{
 			StopAddingCement();
+			MGNotifications2.GetInstance().SendNotification(MGNotifications2.NotificationTypes.CEMENT_MIXER_IN_SHOP_FULL);
 			if (Distributor != null)
 			{
 				Distributor.StopConcrete();

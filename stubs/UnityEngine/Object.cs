@@ -160,6 +160,7 @@ namespace UnityEngine
 			if (v is Object o) return map(o);
 			Type t = v.GetType();
 			if (t.IsPrimitive || t.IsEnum || v is string) return v;
+			if (t.IsValueType && !IsEngineType(t) && t.IsDefined(typeof(SerializableAttribute), false)) { CopyFields(v, v, map); return v; }
 			if (t.IsValueType) return v;
 			if (v is Delegate) return null;
 			if (t.IsArray)

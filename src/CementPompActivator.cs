@@ -52,10 +52,11 @@ public class CementPompActivator : MonoBehaviour {
 
             //to remove cement from mother car
             oldDirParent = dirObject.dirParent;
+            oldDirPosition = dirObject.dirPosition;
+            tmpDirRotation = dirObject.gameObject.transform.localRotation;
 
             dirObject.gameObject.transform.parent = targetToDir.transform;
             tmpDirPosition = dirObject.gameObject.transform.localPosition;
-            tmpDirRotation = dirObject.gameObject.transform.localRotation;
 
             ConcreteMixer mixer = col.gameObject.GetComponentInParent<ConcreteMixer>();
             if (mixer == null)
@@ -112,9 +113,8 @@ public class CementPompActivator : MonoBehaviour {
                 dirObject.gameObject.transform.parent = oldDirParent;
                 dirObject.gameObject.transform.localPosition = oldDirPosition;
 
-                // The dropper feeds its own vehicle again.
+                // The dropper feeds its own vehicle again, back at its own pose on the mixer.
                 dirObject.connectedVehicle = dirObject.motherVehicle;
-                dirObject.gameObject.transform.localPosition = tmpDirPosition;
                 dirObject.gameObject.transform.localRotation = tmpDirRotation;
 
                 Transform tmpp = dirObject.gameObject.transform.FindChild("CementParticles");

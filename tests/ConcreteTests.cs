@@ -116,4 +116,47 @@ public class ConcreteTests
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
+
+	[Fact]
+	public void ThePlantStopsAndResetsTheToggleWhenTheMixerIsFullAndHidesItWhenTheMixerLeaves()
+	{
+		using (var game = new Game())
+		{
+			game.EnterWithNewProfile("Plant");
+			Drive(game, "ConcreteMixer");
+			var plant = GameObject.Find("ConcretePlant").GetComponent<ConcreteSpawnPoint>();
+			game.Run("move ConcreteMixer 4406 57.5 2446", "touch ConcretePlant ConcreteMixer", "click " + Hud + "CementMixer/Plant/Fill", "wait 2");
+			var fill = GameObject.Find("Canvas/SteeringCotainer/CementMixer/Plant/Fill").GetComponent<UnityEngine.UI.Toggle>();
+			Assert.True(plant.isAdding);
+			Assert.True(fill.isOn);
+			game.Run("wait 6");
+			Assert.False(plant.isAdding);
+			Assert.False(fill.isOn);
+			Assert.Equal(600f, Mixer.cargo);
+			game.Run("part ConcretePlant ConcreteMixer");
+			Assert.DoesNotContain("Plant", game.Run("show " + Hud + "CementMixer"));
+			Assert.Null(plant.connectedMixer);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ThePumpPoursOnlyTheMixerConnectedToIt()
+	{
+		using (var game = new Game())
+		{
+			StartSlab(game, "Linked");
+			Drive(game, "ConcreteMixer");
+			Fill(game);
+			Drive(game, "CementPomp");
+			game.Run("click " + Hud + "CementPomp/Cargo", "wait 1");
+			Assert.False(Mixer.unloading);
+			Assert.Equal(600f, Mixer.cargo);
+
+			game.Run("touch CementPomp/Activator ConcreteMixer/Chute/MixerOut", "click " + Hud + "CementPomp/Cargo", "frames 1");
+			Assert.True(Mixer.unloading);
+			Assert.Same(Mixer, GameObject.Find("CementPomp").GetComponent<CementPomp>().connectedCementMixer);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
 }

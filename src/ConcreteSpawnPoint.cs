@@ -99,8 +99,9 @@ public class ConcreteSpawnPoint : MonoBehaviour
 	public void StopAddingCement()
 	{
 		if (isAdding)
-		{
 			MGNotifications2.GetInstance().SendNotification(MGNotifications2.NotificationTypes.CEMENT_MIXER_IN_SHOP_STOP);
+		if (poured > 0f)
+		{
 			// The poured concrete is bought: its coinPrice a unit, rounded to whole coins.
 			int price = Mathf.RoundToInt(poured * (product != null ? product : connectedMixer.availableProducts[0]).coinPrice);
 			MGPaymentSystem.GetInstance().AddCoins(-price, ref GameController.getInstance().currentProfile.profileData.coins);

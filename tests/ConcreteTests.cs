@@ -133,6 +133,11 @@ public class ConcreteTests
 			Assert.False(plant.isAdding);
 			Assert.False(fill.isOn);
 			Assert.Equal(600f, Mixer.cargo);
+			// A full mixer takes nothing more and is charged nothing.
+			int coins = Data.coins;
+			game.Run("click " + Hud + "CementMixer/Plant/Fill", "frames 2");
+			Assert.False(fill.isOn);
+			Assert.Equal(coins, Data.coins);
 			game.Run("part ConcretePlant ConcreteMixer");
 			Assert.DoesNotContain("Plant", game.Run("show " + Hud + "CementMixer"));
 			Assert.Null(plant.connectedMixer);

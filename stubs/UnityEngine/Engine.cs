@@ -269,9 +269,11 @@ namespace UnityEngine
 				foreach (var mb in Behaviours())
 					if (mb.m_Awoken && !mb.m_Started && mb.isActiveAndEnabled && Object.IsAlive(mb)) { mb.m_Started = true; Send(mb, "Start"); }
 				Phase("FixedUpdate");
+				Animator.EvaluateAll(true);
 				Phase("Update");
 				RunInvokes();
 				RunCoroutines(false);
+				Animator.EvaluateAll(false);
 				Phase("LateUpdate");
 				RunCoroutines(true);
 				foreach (var p in s_DestroyLater.Where(p => Time.time >= p.Value).ToList()) { s_DestroyLater.Remove(p); Object.Destroy(p.Key); }

@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The bucket on the excavator arm. ExcavatorShovelDig adds dug dirt to curQuantity (up to
-/// capacity) and records the construction id and product. When the bucket's opening turns down
-/// (lastAngle below dumpAngle) outside the ground, the load pours out: into an
+/// capacity) and records the construction id and product. When the bucket opens past dumpAngle
+/// (lastAngle above it; digging is below digAngle) outside the ground, the load pours out: into an
 /// IResourceContainer below (truck, container, dirt factory), back into a ground below, or,
 /// with nothing below, onto the terrain. Once a load from a construction is emptied, that
 /// construction's Building.ScoopEmpty is called, which lets the dig task advance.
@@ -148,7 +148,7 @@ public class ExcavatorScoop : MonoBehaviour
 	{
 		lastAngle = Vector3.Angle(transform.TransformDirection(openingAxis), Vector3.down);
 
-		if (paused || curQuantity <= 0f || gameObject.layer == ignoreGroundLayer || lastAngle >= dumpAngle)
+		if (paused || curQuantity <= 0f || gameObject.layer == ignoreGroundLayer || lastAngle <= dumpAngle)
 		{
 			return;
 		}

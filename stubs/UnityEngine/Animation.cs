@@ -60,7 +60,8 @@ namespace UnityEngine
 		public void SetInteger(string name, int value) { m_Floats[name] = value; }
 		public void SetBool(string name, bool value) { m_Bools[name] = value; }
 		public bool GetBool(string name) { return m_Bools.TryGetValue(name, out bool v) && v; }
-		public void SetTrigger(string name) { m_Triggers.Add(name); }
+		/// <summary>As in Unity, a trigger needs a controller to be held.</summary>
+		public void SetTrigger(string name) { if (m_Controller != null) m_Triggers.Add(name); }
 		public void ResetTrigger(string name) { m_Triggers.Remove(name); }
 
 		public int GetLayerIndex(string layerName) { return layerName == "Base Layer" ? 0 : -1; }
@@ -80,7 +81,7 @@ namespace UnityEngine
 		/// <summary>What `show` prints: the current state and the triggers still set.</summary>
 		internal string Describe()
 		{
-			if (m_Controller == null && m_Triggers.Count == 0 && !m_States.ContainsKey(0)) return null;
+			if (m_Controller == null && !m_States.ContainsKey(0)) return null;
 			string s = "state " + (GetCurrentAnimatorStateInfo(0).m_Name ?? "none");
 			return m_Triggers.Count > 0 ? s + ", triggers " + string.Join(" ", m_Triggers.OrderBy(t => t)) : s;
 		}

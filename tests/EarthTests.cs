@@ -105,4 +105,146 @@ public class EarthTests
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
+
+	[Fact]
+	public void TheBucketEntersTheGroundOnlyAtOrAbove120DegreesAndConnected()
+	{
+		using (var game = new Game())
+		{
+			StartFoundation(game, "Enterers");
+			int ignore = LayerMask.NameToLayer("IgnoreGround");
+			game.Run("move " + Bucket + " 4471 58.25 2676", "touch " + Bucket + "/FinishTrigger " + Ground, "slide " + BucketLever + " -1", "wait 1.5", "slide " + BucketLever + " 0");
+			Assert.InRange(Scoop.lastAngle, 100f, 119.9f);
+			game.Run("touch " + Bucket + "/Enter " + Ground, "part " + Bucket + "/Enter " + Ground);
+			Assert.NotEqual(ignore, Scoop.gameObject.layer);
+
+			game.Run("slide " + BucketLever + " 1", "wait 1.5", "slide " + BucketLever + " 0");
+			Assert.True(Scoop.lastAngle >= 120f);
+			Scoop.connected = false;
+			game.Run("touch " + Bucket + "/Enter " + Ground, "part " + Bucket + "/Enter " + Ground);
+			Assert.NotEqual(ignore, Scoop.gameObject.layer);
+			Scoop.connected = true;
+			game.Run("touch " + Bucket + "/Enter " + Ground);
+			Assert.Equal(ignore, Scoop.gameObject.layer);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ItPlowsAboveTheDigAngleAndDigsBelowIt()
+	{
+		using (var game = new Game())
+		{
+			StartFoundation(game, "Plowers");
+			// The bucket's edge 0.5 m over the ground: the plow reaches it.
+			game.Run("move " + Bucket + " 4471 57.55 2676");
+			Triggers(game, "touch");
+			game.Run("slide " + BucketLever + " -1", "wait 2", "slide " + BucketLever + " 0");
+			Assert.InRange(Scoop.lastAngle, 40f, 120f);
+			Assert.True(Scoop.curQuantity > 0f);
+			Assert.Equal(-1, Scoop.building);
+			Assert.Contains("0%", Percent(game));
+
+			game.Run("slide " + BucketLever + " -1", "wait 1.6", "slide " + BucketLever + " 0");
+			Assert.True(Scoop.lastAngle < 40f);
+			Assert.Equal(Site.constructionID, Scoop.building);
+			Assert.Equal("Dirt", Scoop.currentProduct.name);
+			Assert.DoesNotContain(" 0%", Percent(game));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ItPoursIntoAContainerTheGroundOrNothing()
+	{
+		using (var game = new Game())
+		{
+			StartFoundation(game, "Pourers");
+			var ground = Site.ground;
+			// An open bucket pours at once; the load is put in as digging would.
+			void Load() { Scoop.curQuantity = 4f; Scoop.currentProduct = Truck.availableProducts[0]; game.Run("wait 1"); }
+			game.Run("move " + Bucket + " 4471 61 2676", "move DumpTruck 4471 57 2676");
+			Load();
+			Assert.Equal(4f, Truck.cargo, 3);
+			Assert.Equal(0f, Scoop.curQuantity);
+
+			game.Run("move DumpTruck 4300 57 2600");
+			Assert.DoesNotContain(ground.verts, v => v.z > 0f);
+			Load();
+			Assert.Contains(ground.verts, v => v.z > 0f);
+			Assert.Equal(0f, Scoop.curQuantity);
+
+			game.Run("move " + Bucket + " 5000 80 3000");
+			Load();
+			Assert.Equal(0f, Scoop.curQuantity);
+			Assert.Equal(4f, Truck.cargo, 3);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void OnlyADugLoadEndsTheDigAndThePayIsThePriceLessTheHeapPenalty()
+	{
+		using (var game = new Game())
+		{
+			StartFoundation(game, "Heapers");
+			var site = Site;
+			game.Run("move " + Bucket + " 4471 61 2676");
+			site.JobProgress(1f, site.ground);
+			// A load that was not dug here (no site id) ends nothing.
+			Scoop.curQuantity = 4f;
+			game.Run("wait 3");
+			Assert.Equal("Digging", site.currentTask.scriptableObject.name);
+
+			// A dug load poured back beside the pit leaves a heap, charged against the phase price.
+			Game.Controller.environmentConfiguration.heapPenaltyMultiplier = 5000f;
+			int coins = Data.coins;
+			Scoop.curQuantity = 4f;
+			Scoop.building = site.constructionID;
+			game.Run("move " + Bucket + " 4475 61 2676", "wait 3");
+			int penalty = site.stats.moneySpent["Dirt left on site"];
+			Assert.InRange(penalty, 1, 1500);
+			Assert.Equal(3000 - penalty, site.stats.tasksIncome["Digging"]);
+			Assert.True(Data.coins >= coins + 3000 - penalty);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheTruckTakesOneProductUpToItsCargoAndTalliesItPerSite()
+	{
+		using (var game = new Game())
+		{
+			game.EnterWithNewProfile("Haulers");
+			var truck = Truck;
+			var dirt = truck.availableProducts[0];
+			Assert.Equal(0f, truck.ReceiveLoad(5f, Resources.Load<Product>("Products/" + Scenes.BricksName), 7));
+			Assert.Equal(30f, truck.ReceiveLoad(30f, dirt, 7), 3);
+			Assert.Equal(10f, truck.ReceiveLoad(30f, dirt, 8), 3);
+			Assert.Equal(0f, truck.ReceiveLoad(1f, dirt, 8), 3);
+			Assert.Equal(30f, truck.productLocations[7], 3);
+			Assert.Equal(10f, truck.productLocations[8], 3);
+		}
+	}
+
+	[Fact]
+	public void TheFactoryTakesOnlyDirtAndCarriesFractionsOfCoins()
+	{
+		using (var game = new Game())
+		{
+			game.EnterWithNewProfile("Sellers");
+			var factory = Object.FindObjectOfType<DirtFactory>();
+			var dirt = Truck.availableProducts[0];
+			int coins = Data.coins;
+			Assert.Equal(0f, factory.ReceiveLoad(3f, Resources.Load<Product>("Products/" + Scenes.BricksName)));
+			Assert.Equal(coins, Data.coins);
+			factory.exchangeRate = 0.4f;
+			factory.ReceiveLoad(3f, dirt);
+			Assert.Equal(coins + 1, Data.coins);
+			factory.ReceiveLoad(3f, dirt);
+			Assert.Equal(coins + 2, Data.coins);
+			factory.ReceiveLoad(2f, dirt);
+			Assert.Equal(coins + 3, Data.coins);
+		}
+	}
 }

@@ -63,7 +63,7 @@ public static partial class Scenes
 		return Resources.Register(ToolsPath + name, tool);
 	}
 
-	static GameObject Child(Transform parent, string name, Vector3 localPosition)
+	static GameObject EarthPart(Transform parent, string name, Vector3 localPosition)
 	{
 		var go = new GameObject(name);
 		go.transform.SetParent(parent, false);
@@ -71,7 +71,7 @@ public static partial class Scenes
 		return go;
 	}
 
-	static T Box<T>(GameObject go, Vector3 size, bool trigger) where T : Collider
+	static T EarthCollider<T>(GameObject go, Vector3 size, bool trigger) where T : Collider
 	{
 		var c = go.AddComponent<T>();
 		c.isTrigger = trigger;
@@ -93,19 +93,19 @@ public static partial class Scenes
 		tool.toolObject = s_BucketTool;
 		tool.minRotation = -30f;
 		tool.maxRotation = 151f;
-		var collider = Box<MeshCollider>(bucket, new Vector3(1.5f, 0f, 0f), false);
+		var collider = EarthCollider<MeshCollider>(bucket, new Vector3(1.5f, 0f, 0f), false);
 		var scoop = bucket.AddComponent<ExcavatorScoop>();
 		scoop.capacity = 10f;
 		scoop.meshCol = collider;
-		scoop.dropPoint = Child(bucket.transform, "DropPoint", Vector3.zero).transform;
+		scoop.dropPoint = EarthPart(bucket.transform, "DropPoint", Vector3.zero).transform;
 
-		var finish = Child(bucket.transform, "FinishTrigger", Vector3.zero);
-		Box<MeshCollider>(finish, new Vector3(2f, 0f, 0f), true);
+		var finish = EarthPart(bucket.transform, "FinishTrigger", Vector3.zero);
+		EarthCollider<MeshCollider>(finish, new Vector3(2f, 0f, 0f), true);
 		var finishTrigger = finish.AddComponent<ExcavatorFinishTrigger>();
 		finishTrigger.bucket = scoop;
-		Box<BoxCollider>(Child(bucket.transform, "Enter", Vector3.zero), new Vector3(1.5f, 0.5f, 1.5f), true).gameObject.AddComponent<ExcavatorShovelEnter>().exc = scoop;
-		var digObject = Child(bucket.transform, "DigTrigger", Vector3.zero);
-		Box<BoxCollider>(digObject, new Vector3(1.5f, 1f, 1.5f), true);
+		EarthCollider<BoxCollider>(EarthPart(bucket.transform, "Enter", Vector3.zero), new Vector3(1.5f, 0.5f, 1.5f), true).gameObject.AddComponent<ExcavatorShovelEnter>().exc = scoop;
+		var digObject = EarthPart(bucket.transform, "DigTrigger", Vector3.zero);
+		EarthCollider<BoxCollider>(digObject, new Vector3(1.5f, 1f, 1.5f), true);
 		digObject.AddComponent<ParticleSystem>();
 		var dig = digObject.AddComponent<ExcavatorShovelDig>();
 		dig.exc = scoop;
@@ -114,7 +114,7 @@ public static partial class Scenes
 		dig.digPoint = bucket.transform;
 		dig.dropPoint = scoop.dropPoint;
 		dig.ps = digObject.GetComponent<ParticleSystem>();
-		dig.plowParticles = Child(digObject.transform, "PlowParticles", Vector3.zero).AddComponent<ParticleSystem>();
+		dig.plowParticles = EarthPart(digObject.transform, "PlowParticles", Vector3.zero).AddComponent<ParticleSystem>();
 		return scoop;
 	}
 
@@ -128,9 +128,9 @@ public static partial class Scenes
 		hammer.minRotation = 0f;
 		hammer.maxRotation = 150f;
 		hammer.hitLayerMask = 1 << LayerMask.NameToLayer("Building");
-		var drill = Child(root.transform, "Drill", new Vector3(0f, -1f, 0f));
+		var drill = EarthPart(root.transform, "Drill", new Vector3(0f, -1f, 0f));
 		hammer.drillPoint = drill.transform;
-		hammer.drillCollider = Box<BoxCollider>(drill, new Vector3(0.2f, 0.8f, 0.2f), true);
+		hammer.drillCollider = EarthCollider<BoxCollider>(drill, new Vector3(0.2f, 0.8f, 0.2f), true);
 		hammer.workAudio = root.AddComponent<AudioSource>();
 		return root;
 	}
@@ -143,24 +143,24 @@ public static partial class Scenes
 	static GameObject BuildExcavator()
 	{
 		var excavator = BuildVehicle<Excavator>(ExcavatorName, s_ExcavatorObject, Vehicle.VehicleType.Digger, out GameObject root);
-		var body = Child(root.transform, "Body", new Vector3(0f, 1.5f, 0f));
+		var body = EarthPart(root.transform, "Body", new Vector3(0f, 1.5f, 0f));
 		body.AddComponent<Rigidbody>();
 		excavator.chasisJoint = body.AddComponent<HingeJoint>();
-		var mainArm = Child(body.transform, "MainArm", new Vector3(0f, 1f, 1.5f));
+		var mainArm = EarthPart(body.transform, "MainArm", new Vector3(0f, 1f, 1.5f));
 		mainArm.AddComponent<Rigidbody>();
 		mainArm.AddComponent<ConfigurableJoint>();
-		var smallArm = Child(mainArm.transform, "SmallArm", new Vector3(0f, 1f, 3f));
+		var smallArm = EarthPart(mainArm.transform, "SmallArm", new Vector3(0f, 1f, 3f));
 		smallArm.AddComponent<Rigidbody>();
 		smallArm.AddComponent<ConfigurableJoint>();
-		var toolParent = Child(smallArm.transform, "ToolParent", new Vector3(0f, -1f, 2f));
+		var toolParent = EarthPart(smallArm.transform, "ToolParent", new Vector3(0f, -1f, 2f));
 		excavator.body = body.transform;
 		excavator.mainArm = mainArm.transform;
 		excavator.smallArm = smallArm.transform;
 		excavator.toolParent = toolParent.transform;
 		excavator.connectionOffset = new Vector3(0f, 0f, 0.5f);
 		excavator.shovelSpeed = 40f;
-		excavator.toolFrame = Child(toolParent.transform, "ToolFrame", Vector3.zero).transform;
-		excavator.toolFrameTarget = Child(toolParent.transform, "ToolFrameTarget", Vector3.zero).transform;
+		excavator.toolFrame = EarthPart(toolParent.transform, "ToolFrame", Vector3.zero).transform;
+		excavator.toolFrameTarget = EarthPart(toolParent.transform, "ToolFrameTarget", Vector3.zero).transform;
 
 		var scoop = BuildBucket(toolParent.transform);
 		scoop.transform.localPosition = excavator.connectionOffset;
@@ -171,14 +171,14 @@ public static partial class Scenes
 		excavator.shovel = scoop.transform;
 		excavator.currentTool = excavator.defaultTool = bucket;
 
-		var hook = Child(smallArm.transform, "Hook", new Vector3(0f, -2f, 1f));
+		var hook = EarthPart(smallArm.transform, "Hook", new Vector3(0f, -2f, 1f));
 		hook.AddComponent<Rigidbody>();
 		hook.AddComponent<LineRenderer>();
 		excavator.jointConnector = hook.AddComponent<JointConnector>();
 		excavator.jointConnector.scoop = scoop;
-		var connector = Child(root.transform, "ToolConnector", new Vector3(0f, 1f, 3f));
+		var connector = EarthPart(root.transform, "ToolConnector", new Vector3(0f, 1f, 3f));
 		connector.tag = "ToolConnector";
-		excavator.connectorTool = Box<BoxCollider>(connector, new Vector3(2f, 2f, 1f), true);
+		excavator.connectorTool = EarthCollider<BoxCollider>(connector, new Vector3(2f, 2f, 1f), true);
 		excavator.connectorTool.enabled = false;
 		return root;
 	}
@@ -190,13 +190,13 @@ public static partial class Scenes
 		truck.availableProducts = new System.Collections.Generic.List<Product> { s_Dirt };
 		truck.maxCargo = 40f;
 		truck.maxCargoWeight = 20000f;
-		truck.CoM = Child(root.transform, "CoM", new Vector3(0f, 0.8f, 0f)).transform;
-		truck.CoMWithFullCargo = Child(root.transform, "CoMFull", new Vector3(0f, 1.2f, -0.5f)).transform;
-		var bed = Child(root.transform, "Bed", new Vector3(0f, 1.8f, -1f));
+		truck.CoM = EarthPart(root.transform, "CoM", new Vector3(0f, 0.8f, 0f)).transform;
+		truck.CoMWithFullCargo = EarthPart(root.transform, "CoMFull", new Vector3(0f, 1.2f, -0.5f)).transform;
+		var bed = EarthPart(root.transform, "Bed", new Vector3(0f, 1.8f, -1f));
 		truck.cargoMesh = bed.AddComponent<MeshMixer>();
 		truck.cargoMesh.meshFilter = bed.AddComponent<MeshFilter>();
 		truck.unloadingParticleSystem = bed.AddComponent<ParticleSystem>();
-		truck.dirtDropper = Child(root.transform, "DirtDropper", new Vector3(0f, 2f, -2.5f)).AddComponent<DirtDropper>();
+		truck.dirtDropper = EarthPart(root.transform, "DirtDropper", new Vector3(0f, 2f, -2.5f)).AddComponent<DirtDropper>();
 		truck.anim = root.AddComponent<Animator>();
 		truck.anim.runtimeAnimatorController = s_TipperController;
 		truck.anim.updateMode = AnimatorUpdateMode.AnimatePhysics;
@@ -213,7 +213,7 @@ public static partial class Scenes
 		var root = new GameObject(FoundationName);
 		root.AddComponent<BuildingSaveData>();
 		root.AddComponent<Building>().constructionID = -1;
-		var step = Child(root.transform, s_DiggingTask.name, Vector3.zero);
+		var step = EarthPart(root.transform, s_DiggingTask.name, Vector3.zero);
 		var mono = step.AddComponent<MonoTask>();
 		mono.scriptableObject = s_DiggingTask;
 		mono.minRequiredPercent = 0.6f;
@@ -223,10 +223,10 @@ public static partial class Scenes
 		ground.digOnlyInDesignatedPlaces = true;
 		ground.heightToQuantityCoversion = 1f;
 
-		var bounds = Child(root.transform, "HoleBounds", Vector3.zero);
-		Box<BoxCollider>(bounds, new Vector3(5f, 2f, 5f), true);
+		var bounds = EarthPart(root.transform, "HoleBounds", Vector3.zero);
+		EarthCollider<BoxCollider>(bounds, new Vector3(5f, 2f, 5f), true);
 		bounds.AddComponent<HoleBounds>();
-		var shape = Child(bounds.transform, "Shape", Vector3.zero);
+		var shape = EarthPart(bounds.transform, "Shape", Vector3.zero);
 		shape.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "HoleShape", vertices = new[] { new Vector3(-2.6f, -1f, -2.6f), new Vector3(2.6f, 1f, 2.6f) } };
 		return root;
 	}
@@ -234,7 +234,7 @@ public static partial class Scenes
 	/// <summary>A dig ground as the code deforms it: a grid in local x/y, height in z, turned -90 degrees on x, just above the scene's ground.</summary>
 	static BuildingGround DigGround(Transform parent, string name)
 	{
-		var go = Child(parent, name, new Vector3(0f, 0.05f, 0f));
+		var go = EarthPart(parent, name, new Vector3(0f, 0.05f, 0f));
 		go.transform.localRotation = Quaternion.Euler(-90f, 0f, 0f);
 		go.layer = LayerMask.NameToLayer("Building");
 		go.tag = "DiggingGround";

@@ -8,17 +8,17 @@ public static partial class Scenes
 	static void BuildEarthHud(Transform canvas)
 	{
 		var steerings = canvas.Find("SteeringCotainer");
-		Lever(steerings.Find("Excavator/Working"), "Bucket", "Bucket");
+		EarthLever(steerings.Find("Excavator/Working"), "Bucket", "Bucket");
 		// A press raises "SteeringEvent" DisconnectTool, which switches the tool (any value does).
 		var change = MakeButton(steerings.Find("Excavator"), "ChangeTool", "Change tool");
 		var input = change.gameObject.AddComponent<ButtonEvents>();
 		input.eventName = "DisconnectTool";
 		change.onClick.AddPersistentListener(input, "KeyDown");
-		Lever(steerings.Find("DumpTruck"), "Tipper", "Tipper");
+		EarthLever(steerings.Find("DumpTruck"), "Tipper", "Tipper");
 	}
 
 	/// <summary>A -1..1 lever whose value goes out as "SteeringEvent" NAME.</summary>
-	static void Lever(Transform parent, string name, string eventName)
+	static void EarthLever(Transform parent, string name, string eventName)
 	{
 		var slider = MakeSlider(parent, name, name, -1f, 1f, 0f);
 		var events = slider.gameObject.AddComponent<SliderEvents>();

@@ -41,6 +41,7 @@ public static partial class Scenes
 		RegisterShopAssets();
 		RegisterSiteAssets();
 		RegisterHouseAssets();
+		RegisterEarthAssets();
 		RegisterConcreteAssets();
 	}
 

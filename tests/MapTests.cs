@@ -28,7 +28,7 @@ public class MapTests
 			Assert.Contains("Riverside lot", list);
 			Assert.Contains("Hilltop lot", list);
 			Assert.Contains("Buy  [button, disabled]", game.Run("show " + Hilltop + "/Buy"));
-			Assert.Equal(2, list.Split('\n').Count(l => l.Contains("ContractItem(Clone)")));
+			Assert.Equal(3, list.Split('\n').Count(l => l.Contains("ContractItem(Clone)")));
 			Assert.Contains("Pickup", list);
 			Assert.Contains("Forklift", list);
 			Assert.Null(Camera.main);
@@ -156,17 +156,17 @@ public class MapTests
 		{
 			game.EnterWithNewProfile("Questers");
 			string tiles = game.Run("click Canvas/OldMapButton", "show " + Tiles);
-			Assert.Contains("[button, disabled]", game.Run("show " + Tiles + "Plot(Clone)[6]/Buy"));
-			game.Run("click " + Tiles + "Plot(Clone)[6]/Buy");
+			Assert.Contains("[button, disabled]", game.Run("show " + Tiles + "Plot(Clone)[7]/Buy"));
+			game.Run("click " + Tiles + "Plot(Clone)[7]/Buy");
 			Assert.False(Object.FindObjectsOfType<QuestArea>().First(q => q.name == "Harbour").owned);
 
-			game.Run("click " + Tiles + "Plot(Clone)[5]/Buy", "wait 2");
+			game.Run("click " + Tiles + "Plot(Clone)[6]/Buy", "wait 2");
 			var yard = Object.FindObjectsOfType<QuestArea>().First(q => q.name == "Yard");
 			Assert.True(yard.owned);
 			Assert.Contains("SiteShed", game.Run("show Quests/Yard"));
 			Assert.Contains("Name  text=\"Mark out the site\"", TaskBar(game));
 
-			Assert.Contains("is not active", game.Run("click Canvas/OldMapButton", "show " + Tiles + "Plot(Clone)[5]/Buy"));
+			Assert.Contains("is not active", game.Run("click Canvas/OldMapButton", "show " + Tiles + "Plot(Clone)[6]/Buy"));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

@@ -79,7 +79,7 @@ public static partial class Scenes
 		shovel.AddComponent<Rigidbody>().isKinematic = true;
 		var tool = shovel.AddComponent<RollingTool>();
 		tool.isLoader = true;
-		tool.capacity = 300f;
+		tool.capacity = 2000f;
 		tool.dropFactor = 1f;
 		tool.quantityPerDrop = 10f;
 		tool.minDropXAngle = 30f;

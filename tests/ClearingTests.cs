@@ -12,13 +12,14 @@ public class ClearingTests
 	static Building Clearing { get { return GameObject.Find(Site).GetComponent<Building>(); } }
 	static string Task(Game game) { return game.Run("show Canvas/TopBar/Task/Name", "show Canvas/TopBar/Task/Percent"); }
 
-	/// <summary>Buys the Riverside lot and starts the clearing on it (the fourth project).</summary>
+	/// <summary>Buys the Riverside lot and starts the clearing on it (Next until the panel shows it).</summary>
 	static void StartClearing(Game game, string company)
 	{
 		game.EnterWithNewProfile(company);
-		game.Run("click Canvas/MapButton", "click " + List + "LotItem(Clone)/Buy", "click " + List + "LotItem(Clone)/ChooseProject",
-			"click Canvas/Projects/Content/Next", "click Canvas/Projects/Content/Next", "click Canvas/Projects/Content/Next", "click Canvas/Projects/Content/Build",
-			"click Canvas/Map/Content/Close", "frames 2");
+		game.Run("click Canvas/MapButton", "click " + List + "LotItem(Clone)/Buy", "click " + List + "LotItem(Clone)/ChooseProject");
+		for (int i = 0; i < 10 && !game.Run("show Canvas/Projects/Content/Project/Name").Contains("\"Clearing\""); i++)
+			game.Run("click Canvas/Projects/Content/Next");
+		game.Run("click Canvas/Projects/Content/Build", "click Canvas/Map/Content/Close", "frames 2");
 	}
 
 	static void Drive<T>(Game game) where T : Vehicle

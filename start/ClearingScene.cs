@@ -16,6 +16,8 @@ public static partial class Scenes
 		var ground = GroundObject<BuildingGroundProxy>(terraces.transform, "Ground", "Building", 6f, 3f, 0.5f, 0f);
 		ground.gameObject.tag = "DiggingGround";
 		ground.maxHoleDepth = 1f;
+		ground.heightToQuantityCoversion = 1f;
+		ground.product = s_Dirt;
 		terraces.ground = ground;
 	}
 }

@@ -26,7 +26,7 @@ public static partial class Scenes
 		s_LoaderPrefab = null;
 		Resources.Register(VehiclePrefabsPath + LoaderName, Prefab(ref s_LoaderPrefab, BuildLoader));
 
-		s_BulldozeTask = MakeTask<ConstructionTask>(TasksPath, "Bulldoze", "Bulldoze", "Break up the old slab with the excavator's jackhammer.", null);
+		s_BulldozeTask = MakeTask<ConstructionTask>(TasksPath, "Bulldoze", "Bulldoze", "Break up the old slab with the excavator's jackhammer.", s_ExcavatorObject.vehicleType);
 		s_RollingTask = MakeTask<ConstructionTask>(TasksPath, "Rolling", "Rolling", "Roll the debris flat with the loader.", s_LoaderObject.vehicleType);
 		s_ClearingProject = MakeProject<BuildingProject>(ProjectsPath, ClearingPrefabName, "Break up an old slab and roll the debris away.", 0,
 			MakePhase("Breaking", "Breaking", 1500f, s_BulldozeTask),
@@ -38,7 +38,7 @@ public static partial class Scenes
 
 		// The contract: one dig task per part, each part its own project and site prefab.
 		s_TerracesPlot = MakePlot("Terraces", "Terraces", 0, "1800");
-		s_TerraceDigTask = MakeTask<ConstructionTask>(TasksPath, "TerraceDig", "Digging", "Dig the terrace out of the shared ground.", null);
+		s_TerraceDigTask = MakeTask<ConstructionTask>(TasksPath, "TerraceDig", "Digging", "Dig the terrace out of the shared ground.", s_ExcavatorObject.vehicleType);
 		s_TerracePartProjects = new BuildingProject[s_TerracePartNames.Length];
 		s_TerracePartPrefabs = new GameObject[s_TerracePartNames.Length];
 		for (int i = 0; i < s_TerracePartNames.Length; i++)

@@ -187,7 +187,7 @@ public static partial class Scenes
 		building.size = 2f;
 		building.project = s_TerracePartProjects[part];
 		var receiver = new GameObject("Receiver");
-		receiver.transform.SetParent(TaskStep(root, s_TerraceDigTask, 0.5f, 20).transform, false);
+		receiver.transform.SetParent(TaskStep(root, s_TerraceDigTask, 0.45f, 20).transform, false);
 		receiver.AddComponent<BuildingGroundProxyReceiver>().targetLayer = 1 << LayerMask.NameToLayer("Building");
 		var area = new GameObject("Area");
 		area.transform.SetParent(receiver.transform, false);

@@ -149,8 +149,33 @@ public class ClearingTests
 				game.Run("touch " + Bucket + "/" + trigger + " Sites/Terraces/Ground");
 			game.Run("slide " + BucketLever + " -1", "wait 3.6", "slide " + BucketLever + " 0");
 
-			Assert.All(parts, p => Assert.InRange(p.build.currentTaskDonePercentage, 0.5f, 0.99f));
-			Assert.Contains("Percent  text=\"85%\"", game.Run("show Canvas/Progress"));
+			Assert.All(parts, p => Assert.InRange(p.build.currentTaskDonePercentage, 0.85f, 0.999f));
+			Assert.Contains("Percent  text=\"94%\"", game.Run("show Canvas/Progress"));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ATerraceFinishingLocksItsVertsOnTheSharedGroundAndPays()
+	{
+		using (var game = new Game())
+		{
+			game.EnterWithNewProfile("Finishers");
+			game.Run("click Canvas/MapButton", "click " + List + "ContractItem(Clone)[3]/Details", "click Canvas/ContractDetails/Content/TakeJob", "wait 2");
+			var ground = GameObject.Find("Sites/Terraces/Ground").GetComponent<BuildingGroundProxy>();
+			var terraceA = GameObject.Find("Sites/Terraces/TerraceA(Clone)").GetComponent<Building>();
+			int coins = Coins;
+
+			// A stroke inside TerraceA alone.
+			Drive<Excavator>(game);
+			game.Run("move " + Bucket + " 4193.5 58.65 2396");
+			foreach (var trigger in new[] { "FinishTrigger", "DigTrigger", "Enter" })
+				game.Run("touch " + Bucket + "/" + trigger + " Sites/Terraces/Ground");
+			game.Run("slide " + BucketLever + " -1", "wait 3.6", "slide " + BucketLever + " 0", "wait 2");
+
+			Assert.NotEmpty(terraceA.buildingVerts);
+			Assert.All(terraceA.buildingVerts, v => Assert.False(ground.IsUnlocked(v)));
+			Assert.Equal(coins + 2000 + 200, Coins);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

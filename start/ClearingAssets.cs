@@ -108,20 +108,20 @@ public static partial class Scenes
 		building.constructionID = -1;
 		building.size = 5f;
 
-		var ground = GroundObject<BuildingGround>(root.transform, "Ground", "Ground", 1.5f, 1.5f, 0.25f, 0f);
+		var ground = ClearingGround<BuildingGround>(root.transform, "Ground", "Ground", 1.5f, 1.5f, 0.25f, 0f);
 		ground.maxHoleDepth = 1f;
 
-		var slab = GroundObject<BulldozingGround>(TaskStep(root, s_BulldozeTask, 0.9f, 20).transform, "Slab", "Building", 1f, 1f, 0.25f, 0.3f);
+		var slab = ClearingGround<BulldozingGround>(ClearingStep(root, s_BulldozeTask, 0.9f, 20).transform, "Slab", "Building", 1f, 1f, 0.25f, 0.3f);
 		slab.otherGround = ground;
 
 		var debris = new GameObject("Debris");
-		debris.transform.SetParent(TaskStep(root, s_RollingTask, 0.9f, 20).transform, false);
+		debris.transform.SetParent(ClearingStep(root, s_RollingTask, 0.9f, 20).transform, false);
 		debris.AddComponent<RollingGround>().ground = ground;
 		return root;
 	}
 
 	/// <summary>A task's MonoTask object under the site, named as the task.</summary>
-	static GameObject TaskStep(GameObject root, ConstructionTask task, float required, int exp)
+	static GameObject ClearingStep(GameObject root, ConstructionTask task, float required, int exp)
 	{
 		var step = new GameObject(task.name);
 		step.transform.SetParent(root.transform, false);
@@ -136,14 +136,14 @@ public static partial class Scenes
 	/// A deformable ground: a grid in local x/y (half sizes, step) at height z, turned −90° on x so
 	/// z is up, 0.05 m above the scene's ground, in fragments (PartingGround) with its own GroundData.
 	/// </summary>
-	static T GroundObject<T>(Transform parent, string name, string layer, float halfX, float halfY, float step, float height) where T : PartingGround
+	static T ClearingGround<T>(Transform parent, string name, string layer, float halfX, float halfY, float step, float height) where T : PartingGround
 	{
 		var go = new GameObject(name);
 		go.layer = LayerMask.NameToLayer(layer);
 		go.transform.SetParent(parent, false);
 		go.transform.localPosition = new Vector3(0f, 0.05f, 0f);
 		go.transform.localRotation = Quaternion.Euler(-90f, 0f, 0f);
-		go.AddComponent<MeshFilter>().sharedMesh = GridMesh(name, halfX, halfY, step, height);
+		go.AddComponent<MeshFilter>().sharedMesh = ClearingGrid(name, halfX, halfY, step, height);
 		go.AddComponent<MeshRenderer>();
 		var ground = go.AddComponent<T>();
 		ground.groundData = ScriptableObject.CreateInstance<GroundData>();
@@ -153,7 +153,7 @@ public static partial class Scenes
 		return ground;
 	}
 
-	static Mesh GridMesh(string name, float halfX, float halfY, float step, float height)
+	static Mesh ClearingGrid(string name, float halfX, float halfY, float step, float height)
 	{
 		int nx = Mathf.RoundToInt(2f * halfX / step) + 1, ny = Mathf.RoundToInt(2f * halfY / step) + 1;
 		var verts = new Vector3[nx * ny];
@@ -187,7 +187,7 @@ public static partial class Scenes
 		building.size = 2f;
 		building.project = s_TerracePartProjects[part];
 		var receiver = new GameObject("Receiver");
-		receiver.transform.SetParent(TaskStep(root, s_TerraceDigTask, 0.45f, 20).transform, false);
+		receiver.transform.SetParent(ClearingStep(root, s_TerraceDigTask, 0.45f, 20).transform, false);
 		receiver.AddComponent<BuildingGroundProxyReceiver>().targetLayer = 1 << LayerMask.NameToLayer("Building");
 		var area = new GameObject("Area");
 		area.transform.SetParent(receiver.transform, false);

@@ -13,7 +13,7 @@ public static partial class Scenes
 		var terraces = Area<BigSpecialBuildingManager>(sites, "Terraces", new Vector3(-150f, 0f, -110f), s_TerracesPlot, s_CityDistrict, MapIconPoint.MapIconType.CONTRACT);
 		terraces.project = s_TerracesProject;
 		terraces.specialProject = s_TerracesSpecial;
-		var ground = GroundObject<BuildingGroundProxy>(terraces.transform, "Ground", "Building", 6f, 3f, 0.5f, 0f);
+		var ground = ClearingGround<BuildingGroundProxy>(terraces.transform, "Ground", "Building", 6f, 3f, 0.5f, 0f);
 		ground.gameObject.tag = "DiggingGround";
 		ground.maxHoleDepth = 1f;
 		ground.heightToQuantityCoversion = 1f;

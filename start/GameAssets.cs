@@ -42,6 +42,7 @@ public static partial class Scenes
 		RegisterSiteAssets();
 		RegisterHouseAssets();
 		RegisterEarthAssets();
+		RegisterConcreteAssets();
 		RegisterClearingAssets();
 	}
 

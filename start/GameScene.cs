@@ -56,6 +56,7 @@ public static partial class Scenes
 		BuildShop();
 		BuildHouseMaterials();
 		BuildEarth();
+		BuildConcrete();
 		BuildClearing();
 
 		// The main camera follows the vehicle being driven.

@@ -43,6 +43,7 @@ public static partial class Scenes
 		RegisterHouseAssets();
 		RegisterEarthAssets();
 		RegisterConcreteAssets();
+		RegisterClearingAssets();
 	}
 
 	/// <summary>The VehicleObject the player starts in (EnvironmentConfiguration.firstVehicle).</summary>

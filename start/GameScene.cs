@@ -57,6 +57,7 @@ public static partial class Scenes
 		BuildHouseMaterials();
 		BuildEarth();
 		BuildConcrete();
+		BuildClearing();
 
 		// The main camera follows the vehicle being driven.
 		var cameraObject = new GameObject("Main Camera");

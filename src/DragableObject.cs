@@ -164,15 +164,19 @@ public class DragableObject : MonoBehaviour
                         if(otherRC.scoop.curQuantity < otherRC.scoop.capacity * 0.05f && otherRC.scoop.connected) { // przyczepiamy sie do lyzki tylko jak jest pusta i jest polaczona z wieksza czescia koparki
                             otherRC.Connect( this, toConnect );
                             // rc is assigned after Connect, so Connect still sees it as null and
-                            // passes its free-load check.
-                            rc = otherRC;
-                            OnConnect();
+                            // passes its free-load check; it is kept only when the hook took the load.
+                            if (otherRC.curDragableProduct == this) {
+                                rc = otherRC;
+                                OnConnect();
+                            }
                         }
                     }
                     else {
                         otherRC.Connect( this, toConnect );
-                        rc = otherRC;
-                        OnConnect();
+                        if (otherRC.curDragableProduct == this) {
+                            rc = otherRC;
+                            OnConnect();
+                        }
                     }	
 				}
 			}

@@ -2,11 +2,11 @@
 using UnityEngine;
 
 /// <summary>
-/// A crane that is driven packed and unpacked into a static machine at a site. The site calls
+/// A crane (Crane: hook, arm and legs) that is driven packed and unpacked into a static machine at a site. The site calls
 /// ConnectWithArea and Convert (IConvertableVehicle); SpawnStaticVehicle reads isUnpacked and
 /// currentArea.
 /// </summary>
-public class StaticCrane : Vehicle, IConvertableVehicle
+public class StaticCrane : Crane, IConvertableVehicle
 {
 	/// <summary>
 	/// True while the crane stands unpacked (static) at a site.
@@ -20,6 +20,9 @@ public class StaticCrane : Vehicle, IConvertableVehicle
 
 	public void ConnectWithArea(OnMapArea area)
 	{
+		// The site it leaves lets it go, so that site can take it again and no longer saves it.
+		if (currentArea != null && currentArea != area)
+			currentArea.DisownStaticVehicle();
 		currentArea = area;
 	}
 

@@ -375,7 +375,7 @@ public class OnMapArea : MonoBehaviour
 		}
 		
 		for(int i = 0; i < GameController.getInstance().vehiclesList.Count; i++){
-			if(GameController.getInstance().vehiclesList[i].vehicleObject.name == vehicle){
+			if(GameController.getInstance().vehiclesList[i].vehicleObject.vehicleName == vehicle){
 				// Goes through the charging overload, so a crane not yet delivered is paid for
 				// here as well.
 				SpawnStaticVehicle(GameController.getInstance().vehiclesList[i].vehicleObject);

@@ -21,13 +21,16 @@ public class CraneTests
 	static SnappableObject Part(string name) { return GameObject.Find(Parts + name).GetComponent<SnappableObject>(); }
 	static OnMapArea Riverside { get { return GameObject.Find("Plots/Riverside").GetComponent<OnMapArea>(); } }
 
-	/// <summary>Buys Riverside, starts the crane project (the fourth) and drives the Crane (the fourth vehicle).</summary>
+	/// <summary>Buys Riverside, starts the crane project (Next until it shows) and drives the Crane (SwitchVehicle until it is driven).</summary>
 	static void StartWalls(Game game, string company)
 	{
 		game.EnterWithNewProfile(company);
-		game.Run("click Canvas/MapButton", "click " + List + "LotItem(Clone)/Buy", "click " + List + "LotItem(Clone)/ChooseProject",
-			"click Canvas/Projects/Content/Next", "click Canvas/Projects/Content/Next", "click Canvas/Projects/Content/Next", "click Canvas/Projects/Content/Build", "frames 2");
-		game.Run("click Canvas/Controls/Content/SwitchVehicle", "click Canvas/Controls/Content/SwitchVehicle", "click Canvas/Controls/Content/SwitchVehicle");
+		game.Run("click Canvas/MapButton", "click " + List + "LotItem(Clone)/Buy", "click " + List + "LotItem(Clone)/ChooseProject");
+		for (int i = 0; i < 9 && !game.Run("show Canvas/Projects/Content/Project/Name").Contains(Scenes.CraneProjectName); i++)
+			game.Run("click Canvas/Projects/Content/Next");
+		game.Run("click Canvas/Projects/Content/Build", "frames 2");
+		for (int i = 0; i < 9 && !(Game.Controller.currentVehicle is Crane); i++)
+			game.Run("click Canvas/Controls/Content/SwitchVehicle");
 		Notices.ClearNotifications();
 	}
 

@@ -198,4 +198,27 @@ public class CraneTests
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
+	[Fact]
+	public void TheDeliveryIsChargedOncePerBuilding()
+	{
+		using (var game = new Game())
+		{
+			game.EnterWithNewProfile("Haulers");
+			// Two lots with a building each: Hilltop given a site as a loaded profile would, Riverside bought and started.
+			var hilltop = GameObject.Find("Plots/Hilltop").GetComponent<Plot>();
+			hilltop.owned = true;
+			Game.Controller.currentProfile.plots.Add(new PlotData { plotObject = hilltop.plotObj, owned = true });
+			hilltop.Init(Resources.Load<BuildingProject>("ScriptableObjects/BuildingProjects/Shed"), Game.Controller.currentProfile.profileData.constructionsStarted++);
+			game.Run("click Canvas/MapButton", "click " + List + "LotItem(Clone)/Buy", "click " + List + "LotItem(Clone)/ChooseProject", "click Canvas/Projects/Content/Build", "frames 2");
+			game.Run("click Canvas/DealerButton", "click Canvas/Dealer/Content/Vehicles/VehicleCard(Clone)[3]/Buy", "click Canvas/Dealer/Content/Close", "frames 2");
+			int coins = Coins;
+
+			foreach (var row in new[] { "SiteRow(Clone)", "SiteRow(Clone)[2]", "SiteRow(Clone)" })
+				game.Run("click Canvas/Controls/Content/StaticCrane/Deliver", "click " + Dialog + "List/" + row, "click " + Dialog + "Confirm", "wait 1.5");
+			Assert.Equal(coins - 1000, Coins);
+			Assert.Equal(Game.Controller.currentVehicle, Riverside.GetCurrentStaticVehicle());
+			Assert.Null(hilltop.GetCurrentStaticVehicle());
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
 }

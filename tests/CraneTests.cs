@@ -178,7 +178,7 @@ public class CraneTests
 			Assert.Equal(Riverside, crane.currentArea);
 			Assert.True(Vector3.Distance(Riverside.staticVehiclePosition.position, crane.transform.position) < 1f);
 			// Unpacked at the site it lifts as a crane: its hook takes a part.
-			Assert.True(crane.SetUpConnection(Object.FindObjectsOfType<DragableProduct>().First()));
+			Assert.Contains("[hooked Bricks1]", game.Run("touch StaticCrane(Clone)/Hook Bricks1", "part StaticCrane(Clone)/Hook Bricks1", "show StaticCrane(Clone)/Hook"));
 
 			game.Run("click Canvas/Controls/Content/StaticCrane/Deliver", "click " + Dialog + "Confirm", "wait 1.5");
 			Assert.Equal(atBase, crane.transform.position);

@@ -44,6 +44,7 @@ public static partial class Scenes
 		RegisterEarthAssets();
 		RegisterConcreteAssets();
 		RegisterClearingAssets();
+		RegisterCraneAssets();
 	}
 
 	/// <summary>The VehicleObject the player starts in (EnvironmentConfiguration.firstVehicle).</summary>

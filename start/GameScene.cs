@@ -58,6 +58,7 @@ public static partial class Scenes
 		BuildEarth();
 		BuildConcrete();
 		BuildClearing();
+		BuildCranes();
 
 		// The main camera follows the vehicle being driven.
 		var cameraObject = new GameObject("Main Camera");

@@ -34,6 +34,7 @@ public static partial class Scenes
 		BuildSiteHud(canvas.transform);
 		BuildEarthHud(canvas.transform);
 		BuildConcreteHud(canvas.transform);
+		BuildCraneHud(canvas.transform);
 
 		// The game view's buttons that open the panels.
 		MakeButton(canvas.transform, "PauseButton", "||").onClick.AddPersistentListener(screens, "CloseAndOpenPanel", pause);

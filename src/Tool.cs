@@ -64,6 +64,8 @@ public class Tool : MonoBehaviour
 		}
 		else if (this.veh != null)
 		{
+			// Cleared first, or Connect would hand the vehicle its default tool.
+			this.connected = false;
 			this.Connect(null);
 		}
 		this.loaded = true;

@@ -41,6 +41,7 @@ public static partial class Scenes
 		RegisterShopAssets();
 		RegisterSiteAssets();
 		RegisterHouseAssets();
+		RegisterCargoAssets();
 	}
 
 	/// <summary>The VehicleObject the player starts in (EnvironmentConfiguration.firstVehicle).</summary>
@@ -158,6 +159,7 @@ public static partial class Scenes
 		forklift.rotatingArm = arm.transform;
 		forklift.fork = fork.transform;
 		forklift.checkBoxTransform = checkBox.transform;
+		AddForkTrigger(forklift, fork.transform);
 		forklift.lowerLimit = -5f;
 		forklift.upperLimit = 10f;
 		return root;

@@ -73,6 +73,7 @@ public static partial class Scenes
 		Place(s_PickupPrefab, PickupName, s_BasePosition + new Vector3(-8f, 0.5f, 0f));
 		Place(s_ForkliftPrefab, ForkliftName, s_BasePosition + new Vector3(-12f, 0.5f, 0f));
 		Place(s_FlatbedPrefab, FlatbedName, s_BasePosition + new Vector3(100f, 0.5f, 145f));
+		BuildCargo();
 
 		// Loads "GameHUD" and starts the session (GameController.Init) in its Start.
 		new GameObject("HudLoader").AddComponent<HudLoader>();

@@ -32,6 +32,7 @@ public static partial class Scenes
 		BuildMapHud(canvas.transform, screens);
 		BuildShopHud(canvas.transform, screens);
 		BuildSiteHud(canvas.transform);
+		BuildCargoHud(canvas.transform);
 
 		// The game view's buttons that open the panels.
 		MakeButton(canvas.transform, "PauseButton", "||").onClick.AddPersistentListener(screens, "CloseAndOpenPanel", pause);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems: EventSystem (selection), event data, UIBehaviour, the handler interfaces and ExecuteEvents.
+// Stand-in for UnityEngine.EventSystems: EventSystem (selection), event data, UIBehaviour, the handler interfaces, EventTrigger and ExecuteEvents.
 using System;
 using System.Collections.Generic;
 
@@ -107,6 +107,24 @@ namespace UnityEngine.EventSystems
 	public interface IEndDragHandler : IEventSystemHandler { }
 	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
 	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+
+	public enum EventTriggerType { PointerDown, PointerUp }
+
+	/// <summary>Calls the entries wired (in the scene) to the pointer events it receives.</summary>
+	public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+	{
+		[Serializable] public class TriggerEvent : Events.UnityEvent<BaseEventData> { }
+		[Serializable] public class Entry { public EventTriggerType eventID; public TriggerEvent callback = new TriggerEvent(); }
+
+		public List<Entry> triggers = new List<Entry>();
+
+		void Execute(EventTriggerType id, BaseEventData data)
+		{
+			foreach (var entry in triggers) if (entry.eventID == id) entry.callback.Invoke(data);
+		}
+		public virtual void OnPointerDown(PointerEventData eventData) { Execute(EventTriggerType.PointerDown, eventData); }
+		public virtual void OnPointerUp(PointerEventData eventData) { Execute(EventTriggerType.PointerUp, eventData); }
+	}
 
 	/// <summary>Sends an event to the handlers on a GameObject (active and enabled components only), as Unity's input module does.</summary>
 	public static class ExecuteEvents

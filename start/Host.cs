@@ -268,6 +268,11 @@ public static class Host
 				sb.Append(string.Format(CultureInfo.InvariantCulture, "  [vehicle at {0:0.#} {1:0.#} {2:0.#}", p.x, p.y, p.z));
 				sb.Append(GameController.getInstance() != null && GameController.getInstance().currentVehicle == v ? ", driven]" : "]");
 				break;
+			case EVP.VehicleController vc:
+				if (vc.steerInput != 0f) sb.Append("  steer=").Append(vc.steerInput.ToString(CultureInfo.InvariantCulture));
+				if (vc.throttleInput != 0f) sb.Append("  throttle=").Append(vc.throttleInput.ToString(CultureInfo.InvariantCulture));
+				if (vc.brakeInput != 0f) sb.Append("  brake=").Append(vc.brakeInput.ToString(CultureInfo.InvariantCulture));
+				break;
 			case MapNavigation n:
 				Vector3 d = n.GetDestinationPoint();
 				sb.Append(n.isActive ? string.Format(CultureInfo.InvariantCulture, "  [route to {0:0} {1:0} {2:0}]", d.x, d.y, d.z) : "  [no route]");

@@ -1,6 +1,7 @@
 // The GameHUD's cargo controls, in the steering containers BuildSteerings made: the Flatbed's Steer,
 // the Forklift's Fork and Tilt (sliders with SliderEvents and SliderBackToZero, keys too), and the
-// SemiTractor's Unhitch and Ramp toggles (a press raises "SteeringEvent").
+// SemiTractor's Unhitch and Ramp toggles and the tool vehicle's NextTool and Release (a press
+// raises "SteeringEvent").
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -15,6 +16,13 @@ public static partial class Scenes
 		ControlSlider(steerings.Find("Forklift"), "Tilt", "armRotation", "G", "T");
 		PressEvent(steerings.Find("SemiTractor/DisconectButton"), "TrailerDisconect");
 		PressEvent(steerings.Find("SemiTractor/RampButton"), "TrailerRampOpenCloses");
+		// The tool vehicle: the next tool, and release (the held load first, then the tool).
+		var working = steerings.Find("Excavator/Working");
+		var nextTool = MakeButton(working, "NextTool", "Next tool");
+		var next = nextTool.gameObject.AddComponent<ButtonEvents>();
+		next.eventName = "DisconnectTool";
+		nextTool.onClick.AddPersistentListener(next, "KeyDown");
+		PressEvent(working.Find("ReleaseToolButton/Button"), "Disconnect");
 	}
 
 	/// <summary>A -1..1 slider that raises "SteeringEvent" NAME with its value (keys ±1) and springs back to 0 when let go.</summary>

@@ -273,6 +273,7 @@ public static class Host
 				if (vc.throttleInput != 0f) sb.Append("  throttle=").Append(vc.throttleInput.ToString(CultureInfo.InvariantCulture));
 				if (vc.brakeInput != 0f) sb.Append("  brake=").Append(vc.brakeInput.ToString(CultureInfo.InvariantCulture));
 				break;
+			case Animator a: if (a.Describe() is string state) sb.Append("  [").Append(state).Append(']'); break;
 			case MapNavigation n:
 				Vector3 d = n.GetDestinationPoint();
 				sb.Append(n.isActive ? string.Format(CultureInfo.InvariantCulture, "  [route to {0:0} {1:0} {2:0}]", d.x, d.y, d.z) : "  [no route]");

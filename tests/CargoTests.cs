@@ -21,6 +21,12 @@ public class CargoTests
 		Notices.ClearNotifications();
 	}
 
+	/// <summary>Switches vehicle until the named one is driven.</summary>
+	static void Drive(Game game, string vehicle)
+	{
+		for (int i = 0; i < 10 && Game.Controller.currentVehicle.name != vehicle; i++) game.Run(Switch);
+	}
+
 	static void Load(Game game, string piece, float z)
 	{
 		game.Run("move " + piece + " 4446 59 " + z, "touch Flatbed/Cargo " + piece);
@@ -32,7 +38,8 @@ public class CargoTests
 		using (var game = new Game())
 		{
 			Enter(game, "Haulers");
-			game.Run(Switch, Switch, Platforms);
+			Drive(game, "Flatbed");
+			game.Run(Platforms);
 			Load(game, "Crate1", 2650);
 			Load(game, "Crate2", 2652);
 			Assert.Equal(0, Noticed(MGNotifications2.NotificationTypes.NO_CARGO_SPACE));
@@ -62,7 +69,8 @@ public class CargoTests
 		using (var game = new Game())
 		{
 			Enter(game, "Lifters");
-			game.Run(Switch, "move Pallet 4334 58 2508.8", "touch " + ForkTrigger + " Pallet", "key down R", "wait 1", "key up R");
+			Drive(game, "Forklift");
+			game.Run("move Pallet 4334 58 2508.8", "touch " + ForkTrigger + " Pallet", "key down R", "wait 1", "key up R");
 			Assert.Null(GameObject.Find("Pallet").transform.parent);
 			Assert.Equal(58f, GameObject.Find("Pallet").transform.position.y, 2);
 
@@ -87,7 +95,8 @@ public class CargoTests
 
 			var camera = Object.FindObjectOfType<EVP.VehicleCameraController>();
 			float distance = camera.orbitSettings.distance;
-			game.Run(Switch, Switch, Switch, "touch FlatTrailer/Conector SemiTractor/TruckConnector");
+			Drive(game, "SemiTractor");
+			game.Run("touch FlatTrailer/Conector SemiTractor/TruckConnector");
 			Assert.True(tractor.conected);
 			Assert.Contains("DisconectButton  toggle=on", game.Run("show " + Steering + "SemiTractor"));
 			Assert.Equal(1, Noticed(MGNotifications2.NotificationTypes.TRAILER_CONNECTED));
@@ -110,14 +119,16 @@ public class CargoTests
 		using (var game = new Game())
 		{
 			Enter(game, "Drivers");
-			game.Run(Switch, Switch, "slide " + Steering + "Flatbed/Steer 0.5");
+			Drive(game, "Flatbed");
+			game.Run("slide " + Steering + "Flatbed/Steer 0.5");
 			Assert.Contains("steer=0.5", game.Run("show Flatbed"));
 			// The Forklift's keys do nothing while the Flatbed is driven.
 			float fork = GameObject.Find("Forklift/Arm/Fork").transform.localPosition.y;
 			game.Run("key down R", "wait 0.5", "key up R");
 			Assert.Equal(fork, GameObject.Find("Forklift/Arm/Fork").transform.localPosition.y);
 
-			game.Run(Switch, Switch, Switch, Switch, "key down R", "wait 0.5", "key up R");
+			Drive(game, "Forklift");
+			game.Run("key down R", "wait 0.5", "key up R");
 			Assert.True(GameObject.Find("Forklift/Arm/Fork").transform.localPosition.y > fork);
 			Assert.Empty(Engine.Exceptions);
 		}
@@ -129,7 +140,8 @@ public class CargoTests
 		using (var game = new Game())
 		{
 			Enter(game, "Packers");
-			game.Run(Switch, Switch, Platforms);
+			Drive(game, "Flatbed");
+			game.Run(Platforms);
 			// Planks are 1 x 4: two fill the 2 x 4 bed side by side; a third bundle does not fit.
 			Load(game, "Planks1", 2650);
 			Assert.Equal(0.5f, Bed.CargoPercentage, 3);
@@ -167,7 +179,7 @@ public class CargoTests
 			Enter(game, "Tilters");
 			var sent = new System.Collections.Generic.List<float>();
 			MgEvents<MgEventStringFloat>.instance["SteeringEvent"] += (name, value) => { if (name == "armRotation") sent.Add(value); };
-			game.Run(Switch);
+			Drive(game, "Forklift");
 			GameObject.Find(Steering + "Forklift/Tilt").GetComponent<SliderEvents>().negativeMultiplier = 0.5f;
 			sent.Clear();
 			game.Run("slide " + Steering + "Forklift/Tilt -0.8", "slide " + Steering + "Forklift/Tilt 0.6");

@@ -212,4 +212,66 @@ public class CargoTests
 			Assert.False(animator.GetBool("Horn"));
 		}
 	}
+
+	const string ChangeTool = "click " + Steering + "Excavator/ChangeTool";
+	static Excavator Digger { get { return GameObject.Find("Excavator").GetComponent<Excavator>(); } }
+
+	[Fact]
+	public void TheExcavatorTakesAFreeToolByTouchCyclesToTheOtherAndKeepsItAcrossAReload()
+	{
+		using (var game = new Game())
+		{
+			Enter(game, "Diggers");
+			Drive(game, "Excavator");
+			// Holding the bucket, it takes no other tool.
+			game.Run("touch Jackhammer(Clone) Excavator/ToolConnector", "part Jackhammer(Clone) Excavator/ToolConnector");
+			Assert.Equal("Bucket", Digger.currentTool.name);
+
+			game.Run("click " + Steering + "Excavator/Working/ReleaseToolButton/Button");
+			Assert.Null(Digger.currentTool);
+			game.Run("touch Jackhammer(Clone) Excavator/ToolConnector");
+			Assert.Equal("Jackhammer(Clone)", Digger.currentTool.name);
+			game.Run(ChangeTool);
+			Assert.Equal("Bucket", Digger.currentTool.name);
+
+			game.Run("click Canvas/PauseButton", "click Canvas/Pause/Content/SaveAndExit", "wait 1.5",
+				"click \"Canvas/Profiles/Content/List/Profile Diggers\"", "wait 1");
+			Assert.Equal("Bucket", Digger.currentTool.name);
+			Assert.Equal(Digger.toolParent, Digger.currentTool.transform.parent);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ChangeToolWrapsToTheFirstTool()
+	{
+		using (var game = new Game())
+		{
+			Enter(game, "Cyclers");
+			Drive(game, "Excavator");
+			game.Run(ChangeTool);
+			Assert.Equal("Jackhammer(Clone)", Digger.currentTool.name);
+			Assert.Equal(Digger.toolParent, Digger.currentTool.transform.parent);
+			game.Run(ChangeTool);
+			Assert.Equal("Bucket", Digger.currentTool.name);
+			Assert.Null(GameObject.Find("Jackhammer(Clone)").transform.parent);
+		}
+	}
+
+	[Fact]
+	public void AToolLoadedAsConnectedGoesOnItsVehicleWithoutADefaultTool()
+	{
+		using (var game = new Game())
+		{
+			Enter(game, "Loaders");
+			Drive(game, "Excavator");
+			game.Run(ChangeTool);
+			var hammer = Digger.currentTool;
+			Digger.defaultTool = null;
+			hammer.LoadData(hammer.SaveData());
+			Assert.Same(hammer, Digger.currentTool);
+			Assert.True(hammer.connected);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
 }

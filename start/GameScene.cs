@@ -59,6 +59,7 @@ public static partial class Scenes
 		BuildConcrete();
 		BuildClearing();
 		BuildCranes();
+		BuildCargo();
 
 		// The main camera follows the vehicle being driven.
 		var cameraObject = new GameObject("Main Camera");

@@ -269,6 +269,11 @@ public static class Host
 				sb.Append(GameController.getInstance() != null && GameController.getInstance().currentVehicle == v ? ", driven]" : "]");
 				break;
 			case JointConnector j: if (j.curDragableProduct != null) sb.Append("  [hooked ").Append(j.curDragableProduct.name).Append(']'); break;
+			case EVP.VehicleController vc:
+				if (vc.steerInput != 0f) sb.Append("  steer=").Append(vc.steerInput.ToString(CultureInfo.InvariantCulture));
+				if (vc.throttleInput != 0f) sb.Append("  throttle=").Append(vc.throttleInput.ToString(CultureInfo.InvariantCulture));
+				if (vc.brakeInput != 0f) sb.Append("  brake=").Append(vc.brakeInput.ToString(CultureInfo.InvariantCulture));
+				break;
 			case Animator a: if (a.Describe() is string state) sb.Append("  [").Append(state).Append(']'); break;
 			case MapNavigation n:
 				Vector3 d = n.GetDestinationPoint();

@@ -32,6 +32,7 @@ public static partial class Scenes
 		BuildMapHud(canvas.transform, screens);
 		BuildShopHud(canvas.transform, screens);
 		BuildSiteHud(canvas.transform);
+		BuildCargoHud(canvas.transform);
 		BuildEarthHud(canvas.transform);
 		BuildConcreteHud(canvas.transform);
 		BuildCraneHud(canvas.transform);

@@ -17,7 +17,7 @@ public class MGNode : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Kinds of road points: OUT points never wait at a light, IN points wait before a crossing.
+	/// Kinds of road points: IN points never wait at a light, OUT points wait before a crossing.
 	/// </summary>
 	public class MGNodeConnections
 	{

@@ -8,7 +8,7 @@ using UnityStandardAssets.Vehicles.Car;
 /// Builds the road graph from its MGNode children. For every directed link n -&gt; m it makes a lane
 /// point (NavigationPoint) just before m, on the right of the road; its routes (NavigationRoute)
 /// lead through m to the lane points of m's onward links, with a bezier curve the traffic cars
-/// follow. Points before a crossing (a node with more than two links) are IN points and wait for
+/// follow. Points before a crossing (a node with more than two links) are OUT points and wait for
 /// the crossing's light, which gives green to one approach after another. GetRoute finds the
 /// shortest node path (A*) for the GPS and raises OnNavigationUpdate with its positions, from the
 /// destination back to the start.
@@ -194,7 +194,7 @@ public class MGRoadManager : MonoBehaviour
 				p.direction = dir;
 				p.position = to.transform.position - dir * back + Right(dir) * laneOffset;
 				p.isCrossing = crossing;
-				p.navigationType = crossing ? MGNode.MGNodeConnections.NodeType.IN : MGNode.MGNodeConnections.NodeType.OUT;
+				p.navigationType = crossing ? MGNode.MGNodeConnections.NodeType.OUT : MGNode.MGNodeConnections.NodeType.IN;
 				p.lightColor = crossing ? MGNode.RoadLightColor.RED : MGNode.RoadLightColor.GREEN;
 				p.disabledOnAwake = from.disabledOnAwake || to.disabledOnAwake;
 				p.isAIEnabled = !p.disabledOnAwake;
@@ -289,7 +289,7 @@ public class MGRoadManager : MonoBehaviour
 		Vector3[] result = new Vector3[count];
 		for (int i = 0; i < count; i++)
 		{
-			float t = i / (float)(count - 1);
+			float t = (i + 1) / (float)count;
 			float u = 1f - t;
 			result[i] = u * u * p0 + 2f * u * t * p1 + t * t * p2;
 		}

@@ -727,7 +727,7 @@ public class OnMapArea : MonoBehaviour
 			}
 		}
 		
-		List<VehicleAIControlHigh> vehsA	=	AiControlManager.GetInstance().GetAIVehicle();
+		List<VehicleAIControlHigh> vehsA	=	new List<VehicleAIControlHigh>(AiControlManager.GetInstance().GetAIVehicle());
 		for(int i =0; i < vehsA.Count; i++)
 		{
 			// Every AI vehicle goes back to the pool, not only those near the plot.

@@ -41,6 +41,7 @@ public static partial class Scenes
 		RegisterShopAssets();
 		RegisterSiteAssets();
 		RegisterHouseAssets();
+		RegisterTrafficAssets();
 	}
 
 	/// <summary>The VehicleObject the player starts in (EnvironmentConfiguration.firstVehicle).</summary>

@@ -55,6 +55,7 @@ public static partial class Scenes
 		BuildSites();
 		BuildShop();
 		BuildHouseMaterials();
+		BuildTraffic();
 
 		// The main camera follows the vehicle being driven.
 		var cameraObject = new GameObject("Main Camera");

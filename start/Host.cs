@@ -268,6 +268,10 @@ public static class Host
 				sb.Append(string.Format(CultureInfo.InvariantCulture, "  [vehicle at {0:0.#} {1:0.#} {2:0.#}", p.x, p.y, p.z));
 				sb.Append(GameController.getInstance() != null && GameController.getInstance().currentVehicle == v ? ", driven]" : "]");
 				break;
+			case UnityStandardAssets.Vehicles.Car.VehicleAIControlHigh car:
+				Vector3 at = car.transform.position;
+				sb.Append(string.Format(CultureInfo.InvariantCulture, "  [traffic car at {0:0.#} {1:0.#} {2:0.#}{3}]", at.x, at.y, at.z, car.isLightRed ? ", waiting at red" : ""));
+				break;
 			case MapNavigation n:
 				Vector3 d = n.GetDestinationPoint();
 				sb.Append(n.isActive ? string.Format(CultureInfo.InvariantCulture, "  [route to {0:0} {1:0} {2:0}]", d.x, d.y, d.z) : "  [no route]");

@@ -46,6 +46,7 @@ public static partial class Scenes
 		RegisterConcreteAssets();
 		RegisterClearingAssets();
 		RegisterCraneAssets();
+		RegisterTrafficAssets();
 	}
 
 	/// <summary>The VehicleObject the player starts in (EnvironmentConfiguration.firstVehicle).</summary>

@@ -60,6 +60,7 @@ public static partial class Scenes
 		BuildClearing();
 		BuildCranes();
 		BuildCargo();
+		BuildTraffic();
 
 		// The main camera follows the vehicle being driven.
 		var cameraObject = new GameObject("Main Camera");

@@ -110,7 +110,14 @@ public static partial class Scenes
 		var activatorObject = Child(root.transform, "Activator", new Vector3(0f, 1f, -3f));
 		activatorObject.AddComponent<BoxCollider>().isTrigger = true;
 		activatorObject.AddComponent<CementPompActivator>().targetToDir = boomEnd;
+		// Its front and back legs, two animation layers each ("LegsFrontX", "LegsFrontY").
+		pomp.animationsList = new[] { PompLegs("LegsFront"), PompLegs("LegsBack") };
 		return root;
+	}
+
+	static CementPomp.AnimationParams PompLegs(string name)
+	{
+		return new CementPomp.AnimationParams { animationName = name, phases = new[] { new CementPomp.AnimationPhase { animationLayer = 0 }, new CementPomp.AnimationPhase { animationLayer = 1 } } };
 	}
 
 	/// <summary>

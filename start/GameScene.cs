@@ -22,7 +22,7 @@ public static partial class Scenes
 		// site is tracked while loading) before HudLoader's "GameHUD" is there.
 		var mapServices = new GameObject("MapServices");
 		mapServices.AddComponent<UIMapEvents>();
-		mapServices.AddComponent<TutorialManager>();
+		mapServices.AddComponent<TutorialManager>().tutorials = Tutorials();
 		new GameObject("AchievementsManager").AddComponent<AchievementsManager>().achievementsList = s_Achievements;
 
 		// The ground the vehicles stand on.

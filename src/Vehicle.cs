@@ -150,6 +150,9 @@ public class Vehicle : MonoBehaviour
         // The icon follows the vehicle's x and z at a fixed height of 125.
         if (mapPointGO != null)
           mapPointGO.position = new Vector3(transform.position.x, 125, transform.position.z);  
+        // The driven vehicle's motion this frame counts as travelled distance (a teleport moves no body).
+        if (GameController.getInstance().currentVehicle == this && _rigidbody != null)
+            GameController.getInstance().AddTraveledDistance(_rigidbody.velocity.magnitude * Time.deltaTime);
     }
     void OnDestroy()
     {

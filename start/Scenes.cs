@@ -81,6 +81,7 @@ public static partial class Scenes
 		gc.AddComponent<Rate>();
 		var controller = gc.AddComponent<GameController>();
 		controller.environmentConfiguration.startCoinsValue = StartCoins;
+		controller.environmentConfiguration.traveledDistanceMultiplier = 0.001f;
 		controller.environmentConfiguration.store = ScriptableObject.CreateInstance<Store>();
 		controller.environmentConfiguration.firstVehicle = FirstVehicleObject();
 		controller.buildingProjectsList = SiteProjects();

@@ -79,10 +79,12 @@ public static partial class Scenes
 		gc.AddComponent<SocialManager>();
 		gc.AddComponent<MGAnalytics>();
 		gc.AddComponent<Rate>();
+		// The licence check reads the store's key in its Start (an empty key here).
+		var licence = gc.AddComponent<CheckLVL>();
 		var controller = gc.AddComponent<GameController>();
 		controller.environmentConfiguration.startCoinsValue = StartCoins;
 		controller.environmentConfiguration.traveledDistanceMultiplier = 0.001f;
-		controller.environmentConfiguration.store = ScriptableObject.CreateInstance<Store>();
+		controller.environmentConfiguration.store = licence.store = ScriptableObject.CreateInstance<Store>();
 		controller.environmentConfiguration.firstVehicle = FirstVehicleObject();
 		controller.buildingProjectsList = SiteProjects();
 		controller.vehiclesMask = 1 << LayerMask.NameToLayer("Product");

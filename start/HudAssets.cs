@@ -98,6 +98,11 @@ public static partial class Scenes
 		{
 			var row = Node("Achievement", null);
 			var animator = row.AddComponent<Animator>();
+			// Open until the "IsDone" trigger marks the row done.
+			animator.runtimeAnimatorController = new RuntimeAnimatorController { name = "Achievement" };
+			animator.runtimeAnimatorController.AddState("Open", 1f);
+			animator.runtimeAnimatorController.AddState("Done", 1f);
+			animator.runtimeAnimatorController.AddTransition("Open", "Done", "IsDone", AnimatorConditionMode.If, 0f);
 			var ui = row.AddComponent<UISingleAchievement>();
 			ui.animator = animator;
 			ui.icon = Node("Icon", row.transform).AddComponent<Image>();

@@ -268,6 +268,14 @@ public static partial class Scenes
 		var go = Node("Tutorial", canvas, false);
 		var ui = go.AddComponent<UITutorial>();
 		ui.tutorialAnimator = go.AddComponent<Animator>();
+		// The view slides to the top, middle or bottom of the screen on its trigger.
+		ui.tutorialAnimator.runtimeAnimatorController = new RuntimeAnimatorController { name = "Tutorial" };
+		string[] places = { "Hidden", "Top", "Middle", "Bottom" };
+		foreach (var place in places)
+			ui.tutorialAnimator.runtimeAnimatorController.AddState(place, 1f);
+		foreach (var from in places)
+			for (int i = 1; i < places.Length; i++)
+				ui.tutorialAnimator.runtimeAnimatorController.AddTransition(from, places[i], places[i], AnimatorConditionMode.If, 0f);
 		ui.marker = (RectTransform)Node("Marker", go.transform).transform;
 		ui.header = Label(go.transform, "Header", "");
 		ui.description = Label(go.transform, "Description", "");

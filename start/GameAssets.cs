@@ -42,6 +42,7 @@ public static partial class Scenes
 		RegisterSiteAssets();
 		RegisterHouseAssets();
 		RegisterEarthAssets();
+		RegisterCraneAssets();
 	}
 
 	/// <summary>The VehicleObject the player starts in (EnvironmentConfiguration.firstVehicle).</summary>

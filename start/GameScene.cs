@@ -56,6 +56,7 @@ public static partial class Scenes
 		BuildShop();
 		BuildHouseMaterials();
 		BuildEarth();
+		BuildCranes();
 
 		// The main camera follows the vehicle being driven.
 		var cameraObject = new GameObject("Main Camera");

@@ -33,6 +33,7 @@ public static partial class Scenes
 		BuildShopHud(canvas.transform, screens);
 		BuildSiteHud(canvas.transform);
 		BuildEarthHud(canvas.transform);
+		BuildCraneHud(canvas.transform);
 
 		// The game view's buttons that open the panels.
 		MakeButton(canvas.transform, "PauseButton", "||").onClick.AddPersistentListener(screens, "CloseAndOpenPanel", pause);

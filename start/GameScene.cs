@@ -23,7 +23,9 @@ public static partial class Scenes
 		var mapServices = new GameObject("MapServices");
 		mapServices.AddComponent<UIMapEvents>();
 		mapServices.AddComponent<TutorialManager>().tutorials = Tutorials();
-		new GameObject("AchievementsManager").AddComponent<AchievementsManager>().achievementsList = s_Achievements;
+		var achievements = new GameObject("AchievementsManager").AddComponent<AchievementsManager>();
+		achievements.achievementsList = s_Achievements;
+		achievements.staticCrane = s_StaticCraneObject;
 
 		// The ground the vehicles stand on.
 		var ground = new GameObject("Ground");

@@ -154,7 +154,7 @@ public class ExtrasTests
 	}
 
 	[Fact]
-	public void AMoveOfTheDrivenVehicleAddsItsDistance()
+	public void AMoveOfTheDrivenVehicleAddsItsDistanceAndTheExcavatorsToItsOwn()
 	{
 		using (var game = new Game())
 		{
@@ -166,6 +166,13 @@ public class ExtrasTests
 			Assert.Equal(0.5f, Game.Controller.currentProfile.profileData.traveledKm, 3);
 			Assert.Contains("0.50 km", game.Run("click Canvas/CompanyButton", "show Canvas/Company/Content/Distance"));
 			Assert.Equal(0f, Game.Controller.currentProfile.profileData.excavatorTraveledKm);
+
+			game.Run("click Canvas/Company/Content/Close", "click Canvas/Controls/Content/SwitchVehicle", "click Canvas/Controls/Content/SwitchVehicle", "click Canvas/Controls/Content/SwitchVehicle");
+			at = GameObject.Find(Scenes.ExcavatorName).transform.position;
+			game.Run("move Excavator " + (at.x + 200f) + " " + at.y + " " + at.z, "wait 1");
+			Assert.IsType<Excavator>(Game.Controller.currentVehicle);
+			Assert.Equal(0.7f, Game.Controller.currentProfile.profileData.traveledKm, 3);
+			Assert.Equal(0.2f, Game.Controller.currentProfile.profileData.excavatorTraveledKm, 3);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

@@ -247,9 +247,9 @@ public static partial class Scenes
 		Add("excavator_distance", 10, "On tracks", "Drive an excavator 10 km.");
 		Add("store_buy", 10, "Regular customer", "Pick up 10 orders at a store.");
 		Add("allplots", 1, "Builder of the town", "Finish every project on the plots.");
-		Add("buy_crane", 1, "Heavy lifting", "Buy a tower crane.");
+		Add("buy_crane", 1, "Heavy lifting", "Buy a site crane.");
 		Add("special_building", 1, "Special order", "Finish a special building.");
-		Add("pipes", 5, "Plumber", "Lay pipes 5 times.");
+		Add("pipes", 5, "Plumber", "Finish 5 pipe projects.");
 		Add("church", 1, "Bells ring", "Build the church.");
 		return list;
 	}

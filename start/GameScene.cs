@@ -22,8 +22,10 @@ public static partial class Scenes
 		// site is tracked while loading) before HudLoader's "GameHUD" is there.
 		var mapServices = new GameObject("MapServices");
 		mapServices.AddComponent<UIMapEvents>();
-		mapServices.AddComponent<TutorialManager>();
-		new GameObject("AchievementsManager").AddComponent<AchievementsManager>().achievementsList = s_Achievements;
+		mapServices.AddComponent<TutorialManager>().tutorials = Tutorials();
+		var achievements = new GameObject("AchievementsManager").AddComponent<AchievementsManager>();
+		achievements.achievementsList = s_Achievements;
+		achievements.staticCrane = s_StaticCraneObject;
 
 		// The ground the vehicles stand on.
 		var ground = new GameObject("Ground");

@@ -111,25 +111,13 @@ public static partial class Scenes
 		var ground = ClearingGround<BuildingGround>(root.transform, "Ground", "Ground", 1.5f, 1.5f, 0.25f, 0f);
 		ground.maxHoleDepth = 1f;
 
-		var slab = ClearingGround<BulldozingGround>(ClearingStep(root, s_BulldozeTask, 0.9f, 20).transform, "Slab", "Building", 1f, 1f, 0.25f, 0.3f);
+		var slab = ClearingGround<BulldozingGround>(TaskStep(root, s_BulldozeTask, 0.9f, 20).transform, "Slab", "Building", 1f, 1f, 0.25f, 0.3f);
 		slab.otherGround = ground;
 
 		var debris = new GameObject("Debris");
-		debris.transform.SetParent(ClearingStep(root, s_RollingTask, 0.9f, 20).transform, false);
+		debris.transform.SetParent(TaskStep(root, s_RollingTask, 0.9f, 20).transform, false);
 		debris.AddComponent<RollingGround>().ground = ground;
 		return root;
-	}
-
-	/// <summary>A task's MonoTask object under the site, named as the task.</summary>
-	static GameObject ClearingStep(GameObject root, ConstructionTask task, float required, int exp)
-	{
-		var step = new GameObject(task.name);
-		step.transform.SetParent(root.transform, false);
-		var mono = step.AddComponent<MonoTask>();
-		mono.scriptableObject = task;
-		mono.minRequiredPercent = required;
-		mono.exp = exp;
-		return step;
 	}
 
 	/// <summary>
@@ -187,7 +175,7 @@ public static partial class Scenes
 		building.size = 2f;
 		building.project = s_TerracePartProjects[part];
 		var receiver = new GameObject("Receiver");
-		receiver.transform.SetParent(ClearingStep(root, s_TerraceDigTask, 0.45f, 20).transform, false);
+		receiver.transform.SetParent(TaskStep(root, s_TerraceDigTask, 0.45f, 20).transform, false);
 		receiver.AddComponent<BuildingGroundProxyReceiver>().targetLayer = 1 << LayerMask.NameToLayer("Building");
 		var area = new GameObject("Area");
 		area.transform.SetParent(receiver.transform, false);

@@ -174,12 +174,7 @@ public static partial class Scenes
 	/// <summary>A task's MonoTask (named as the task) with its "ConcreteFoundation" trigger (Foundation).</summary>
 	static GameObject SlabStep(GameObject root, ConstructionTask task, float minPercent, int exp)
 	{
-		var step = new GameObject(task.name);
-		step.transform.SetParent(root.transform, false);
-		var mono = step.AddComponent<MonoTask>();
-		mono.scriptableObject = task;
-		mono.minRequiredPercent = minPercent;
-		mono.exp = exp;
+		var step = TaskStep(root, task, minPercent, exp);
 		var foundation = Child(step.transform, "Foundation", new Vector3(0f, 1f, 0f));
 		foundation.tag = "ConcreteFoundation";
 		var trigger = foundation.AddComponent<BoxCollider>();

@@ -213,11 +213,7 @@ public static partial class Scenes
 		var root = new GameObject(FoundationName);
 		root.AddComponent<BuildingSaveData>();
 		root.AddComponent<Building>().constructionID = -1;
-		var step = EarthPart(root.transform, s_DiggingTask.name, Vector3.zero);
-		var mono = step.AddComponent<MonoTask>();
-		mono.scriptableObject = s_DiggingTask;
-		mono.minRequiredPercent = 0.6f;
-		mono.exp = 30;
+		var step = TaskStep(root, s_DiggingTask, 0.6f, 30);
 		var ground = DigGround(step.transform, "Ground");
 		ground.maxHoleDepth = 1f;
 		ground.digOnlyInDesignatedPlaces = true;

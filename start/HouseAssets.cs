@@ -124,12 +124,7 @@ public static partial class Scenes
 	/// <summary>A task's MonoTask object under the site (named as the task) and its work object.</summary>
 	static GameObject HouseStep(GameObject root, ConstructionTask task, string workName, int exp)
 	{
-		var step = new GameObject(task.name);
-		step.transform.SetParent(root.transform, false);
-		var mono = step.AddComponent<MonoTask>();
-		mono.scriptableObject = task;
-		mono.minRequiredPercent = 1f;
-		mono.exp = exp;
+		var step = TaskStep(root, task, 1f, exp);
 		var work = new GameObject(workName);
 		work.transform.SetParent(step.transform, false);
 		return work;

@@ -150,6 +150,18 @@ public static partial class Scenes
 		return Resources.Register(path + assetName, project);
 	}
 
+	/// <summary>A task's MonoTask object under a site prefab, named as the task.</summary>
+	static GameObject TaskStep(GameObject root, ConstructionTask task, float minRequiredPercent, int exp)
+	{
+		var step = new GameObject(task.name);
+		step.transform.SetParent(root.transform, false);
+		var mono = step.AddComponent<MonoTask>();
+		mono.scriptableObject = task;
+		mono.minRequiredPercent = minRequiredPercent;
+		mono.exp = exp;
+		return step;
+	}
+
 	/// <summary>
 	/// The site every small project builds: Building (constructionID -1, so Awake numbers it) with
 	/// its save data, and per task a MonoTask holding a plain BuildingTask; the bricks task holds the
@@ -162,11 +174,8 @@ public static partial class Scenes
 		root.AddComponent<Building>().constructionID = -1;
 		foreach (var task in new[] { s_MarkOutTask, s_DigTask, s_BricksTask, s_WallsTask, s_FinishTask })
 		{
-			var step = new GameObject(task.name);
-			step.transform.SetParent(root.transform, false);
-			var mono = step.AddComponent<MonoTask>();
-			mono.scriptableObject = task;
-			mono.minRequiredPercent = 0.9f;
+			var step = TaskStep(root, task, 0.9f, 0);
+			var mono = step.GetComponent<MonoTask>();
 			var work = new GameObject("Task");
 			work.transform.SetParent(step.transform, false);
 			if (task == s_FinishTask)

@@ -271,8 +271,6 @@ public static class Host
 			case JointConnector j: if (j.curDragableProduct != null) sb.Append("  [hooked ").Append(j.curDragableProduct.name).Append(']'); break;
 			case EVP.VehicleController vc:
 				if (vc.steerInput != 0f) sb.Append("  steer=").Append(vc.steerInput.ToString(CultureInfo.InvariantCulture));
-				if (vc.throttleInput != 0f) sb.Append("  throttle=").Append(vc.throttleInput.ToString(CultureInfo.InvariantCulture));
-				if (vc.brakeInput != 0f) sb.Append("  brake=").Append(vc.brakeInput.ToString(CultureInfo.InvariantCulture));
 				break;
 			case Animator a: if (a.Describe() is string state) sb.Append("  [").Append(state).Append(']'); break;
 			case UnityStandardAssets.Vehicles.Car.VehicleAIControlHigh car:

@@ -30,9 +30,6 @@ namespace EVP
 
 		/// <summary>Steering, -1 (left) to 1 (right), written by VehicleStandardInput.</summary>
 		[Range(-1, 1)] public float steerInput = 0.0f;
-		/// <summary>Throttle (-1 reverse to 1) and brake (0 to 1), written by VehicleStandardInput.</summary>
-		[Range(-1, 1)] public float throttleInput = 0.0f;
-		[Range(0, 1)] public float brakeInput = 0.0f;
 
 		/// <summary>Speed along the vehicle's forward direction (m/s), from its rigidbody's velocity.</summary>
 		public float speed

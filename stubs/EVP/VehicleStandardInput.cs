@@ -1,4 +1,4 @@
-// Stand-in for Edy's Vehicle Physics' VehicleStandardInput: feeds the VehicleController's steering, throttle and brake from the game's "SteeringEvent", with the game's stopInput.
+// Stand-in for Edy's Vehicle Physics' VehicleStandardInput: feeds the VehicleController's steering from the game's "SteeringEvent", with the game's stopInput.
 using UnityEngine;
 
 namespace EVP
@@ -7,15 +7,13 @@ namespace EVP
 	{
 		public VehicleController target;
 
-		/// <summary>Names of the "SteeringEvent" channels read for steering, throttle and brake.</summary>
+		/// <summary>Name of the "SteeringEvent" channel read for steering.</summary>
 		public string steerAxis = "SteerX";
-		public string throttleAxis = "Throttle";
-		public string brakeAxis = "Brake";
 
 		/// <summary>Set by the game while a machine works: the vehicle gets no drive input.</summary>
 		public bool stopInput = false;
 
-		float m_Steer, m_Throttle, m_Brake;
+		float m_Steer;
 		MgEventStringFloat m_SteeringEvent;
 
 		void OnEnable()
@@ -36,27 +34,19 @@ namespace EVP
 				m_SteeringEvent -= ReceiveInput;
 			m_SteeringEvent = null;
 			if (target != null)
-				target.steerInput = target.throttleInput = target.brakeInput = 0.0f;
+				target.steerInput = 0.0f;
 		}
 
 		void ReceiveInput(string name, float value)
 		{
 			if (name == steerAxis)
 				m_Steer = Mathf.Clamp(value, -1.0f, 1.0f);
-			else if (name == throttleAxis)
-				m_Throttle = Mathf.Clamp(value, -1.0f, 1.0f);
-			else if (name == brakeAxis)
-				m_Brake = Mathf.Clamp01(value);
 		}
 
 		void Update()
 		{
 			if (target != null)
-			{
 				target.steerInput = stopInput ? 0.0f : m_Steer;
-				target.throttleInput = stopInput ? 0.0f : m_Throttle;
-				target.brakeInput = stopInput ? 0.0f : m_Brake;
-			}
 		}
 	}
 }

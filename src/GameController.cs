@@ -604,6 +604,8 @@ public class GameController : MonoBehaviour
             GameObject veh_go = null;
             foreach (var vd in currentProfile.vehicles)
             {
+                // Read first: pausing a spawned vehicle below saves it back, which clears isOccupied.
+                bool occupied = vd.isOccupied;
                 veh = vehiclesList.Find(n => n.vehicleObject == vd.vehicleObject);
                 // A saved vehicle missing from the scene is instantiated at its saved pose and
                 // starts paused. A scene vehicle that is not available keeps its scene pose.
@@ -680,7 +682,7 @@ public class GameController : MonoBehaviour
                 }
                 // An occupied saved vehicle becomes current only if it is available. If several
                 // are marked occupied, the last one in the profile wins.
-                if (vd.isOccupied && veh != null && veh.isAvailable)
+                if (occupied && veh != null && veh.isAvailable)
                 {
                     currentVehicle = veh;
                 }

@@ -48,7 +48,7 @@ public class StoreTests
 			game.Run("click Canvas/Dealer/Content/Close", "click Canvas/PauseButton", "click Canvas/Pause/Content/SaveAndExit", "wait 1");
 			game.Restart();
 			game.Run("click \"Canvas/Profiles/Content/List/Profile Dealers\"", "frames 2");
-			Assert.NotNull(GameObject.Find("Van(Clone)"));
+			Assert.Same(GameObject.Find("Van(Clone)").GetComponent<Vehicle>(), Game.Controller.currentVehicle);
 			Assert.Equal(11000, Coins);
 			Assert.Empty(Engine.Exceptions);
 		}

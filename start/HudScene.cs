@@ -169,7 +169,8 @@ public static partial class Scenes
 	// ---- the pause panel ----
 	static UIPause BuildPause(Transform canvas)
 	{
-		var panel = Node("Pause", canvas);
+		// Closed until opened, so that each opening runs OnEnable, which refreshes the coins.
+		var panel = Node("Pause", canvas, false);
 		var pause = panel.AddComponent<UIPause>();
 		pause.panelName = "Pause";
 		var content = Node("Content", panel.transform, false).transform;

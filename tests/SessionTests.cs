@@ -71,16 +71,18 @@ public class SessionTests
 	}
 
 	[Fact]
-	public void PauseListsNotificationsAndResumes()
+	public void PauseShowsTheCoinsAndListsNotificationsAndResumes()
 	{
 		using (var game = new Game())
 		{
 			game.EnterWithNewProfile("Pausers");
 			MGNotifications2.GetInstance().ClearNotifications();
 			MGNotifications2.GetInstance().SendNotification(MGNotifications2.NotificationTypes.TRAILER_CONNECTED);
+			MGPaymentSystem.GetInstance().AddCoins(-5000, ref Game.Controller.currentProfile.profileData.coins);
 
 			string pause = game.Run("click Canvas/PauseButton", "show Canvas/Pause");
 			Assert.Contains(MGNotifications2.GetInstance().GetNotifications()[0].GetText(), pause);
+			Assert.Contains("Coins  text=\"15000\"", pause);
 			Assert.DoesNotContain("No notifications", pause);
 
 			game.Run("click Canvas/Pause/Content/Resume");

@@ -9,10 +9,15 @@ public class TextUpdater : MonoBehaviour
 	MgEventIntFloatTask eventInstance;
 
 	/// <summary>
-	/// Paired with OnDisable so a disabled updater gets no progress events.
+	/// Paired with OnDisable so a disabled updater gets no progress events. The selected site's task
+	/// shows at once, as the top bar does, since its progress may have been sent before this loaded.
 	/// </summary>
 	void OnEnable(){
 		EventsManager.OnConstructionProgress += UpdateText;
+		OnMapArea area = GameController.getInstance().currentSelectedConsruction;
+		if (area != null && area.building != null && area.building.currentTask != null) {
+			UpdateText(area.building.constructionID, area.building.currentTaskDonePercentage, area.building.currentTask.scriptableObject);
+		}
 	}
 
 	void OnDisable(){

@@ -183,4 +183,18 @@ public class HouseTests
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
+
+	[Fact]
+	public void TheProgressLineShowsTheFirstTaskAgainAfterAReload()
+	{
+		using (var game = new Game())
+		{
+			StartHouse(game, "Returners");
+			Deliver(game, "Bricks1", "Bricks2", "RoofTiles");
+			SaveAndReenter(game, "Returners");
+			string progress = game.Run("show Canvas/Progress");
+			Assert.Contains("Deliver materials", progress);
+			Assert.Contains("60%", progress);
+		}
+	}
 }

@@ -213,7 +213,14 @@ public static partial class Scenes
 		var root = new GameObject(FoundationName);
 		root.AddComponent<BuildingSaveData>();
 		root.AddComponent<Building>().constructionID = -1;
-		var step = TaskStep(root, s_DiggingTask, 0.6f, 30);
+		FoundationPit(root, s_DiggingTask);
+		return root;
+	}
+
+	/// <summary>A dig task's step over the dig ground "Ground", with the HoleBounds marking the pit at the site's centre.</summary>
+	static void FoundationPit(GameObject root, ConstructionTask task)
+	{
+		var step = TaskStep(root, task, 0.6f, 30);
 		var ground = DigGround(step.transform, "Ground");
 		ground.maxHoleDepth = 1f;
 		ground.digOnlyInDesignatedPlaces = true;
@@ -224,7 +231,6 @@ public static partial class Scenes
 		bounds.AddComponent<HoleBounds>();
 		var shape = EarthPart(bounds.transform, "Shape", Vector3.zero);
 		shape.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "HoleShape", vertices = new[] { new Vector3(-2.6f, -1f, -2.6f), new Vector3(2.6f, 1f, 2.6f) } };
-		return root;
 	}
 
 	/// <summary>A dig ground as the code deforms it: a grid in local x/y, height in z, turned -90 degrees on x, just above the scene's ground.</summary>

@@ -43,6 +43,7 @@ public static partial class Scenes
 		RegisterHouseAssets();
 		RegisterCargoAssets();
 		RegisterEarthAssets();
+		RegisterSiteProjects();
 		RegisterConcreteAssets();
 		RegisterClearingAssets();
 		RegisterCraneAssets();

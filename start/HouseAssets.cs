@@ -77,13 +77,7 @@ public static partial class Scenes
 		root.AddComponent<BuildingSaveData>();
 		root.AddComponent<Building>().constructionID = -1;
 
-		var delivery = HouseStep(root, s_HouseMaterialsTask, "DeliveryArea", 10);
-		delivery.transform.localPosition = new Vector3(10f, 0f, 0f);
-		var area = delivery.AddComponent<BoxCollider>();
-		area.isTrigger = true;
-		area.center = new Vector3(0f, 1f, 0f);
-		area.size = new Vector3(8f, 2f, 6f);
-		delivery.AddComponent<ProductDeliveryTask>();
+		DeliveryArea(root, s_HouseMaterialsTask);
 
 		var frame = HouseStep(root, s_WoodenWallsTask, "Frame", 20);
 		var start = frame.AddComponent<BoxCollider>();
@@ -100,7 +94,32 @@ public static partial class Scenes
 		wooden.finishedObject = HouseMesh(frame.transform, "FinishedFrame", Vector3.zero);
 		wooden.finishedObject.SetActive(false);
 
-		var wallsObject = HouseStep(root, s_BrickWallsTask, "Walls", 30);
+		BrickWalls(root, s_BrickWallsTask);
+
+		var roofObject = HouseStep(root, s_RoofTask, "Roof", 30);
+		var roof = roofObject.AddComponent<RoofBuilding>();
+		roof.requiredProducts = new[] { new RoofBuilding.RequiredProducts { product = s_RoofTiles, amount = 1 } };
+		roof.completeRoof = new[] { HouseMesh(roofObject.transform, "CompleteRoof", new Vector3(0f, 4f, 0f)) };
+		HouseGhost(roofObject.transform, "Ghost", new Vector3(0f, 4f, 0f));
+		return root;
+	}
+
+	/// <summary>A delivery task's step: DeliveryArea, the 8 x 2 x 6 m trigger 10 m east of the site's centre.</summary>
+	static void DeliveryArea(GameObject root, ConstructionTask task)
+	{
+		var delivery = HouseStep(root, task, "DeliveryArea", 10);
+		delivery.transform.localPosition = new Vector3(10f, 0f, 0f);
+		var area = delivery.AddComponent<BoxCollider>();
+		area.isTrigger = true;
+		area.center = new Vector3(0f, 1f, 0f);
+		area.size = new Vector3(8f, 2f, 6f);
+		delivery.AddComponent<ProductDeliveryTask>();
+	}
+
+	/// <summary>A brick walls task's step: Walls (two walls rising as 2 Bricks come, a ghost 6 m in front of each).</summary>
+	static void BrickWalls(GameObject root, ConstructionTask task)
+	{
+		var wallsObject = HouseStep(root, task, "Walls", 30);
 		var walls = wallsObject.AddComponent<BuildingBrickWalls>();
 		walls.bricksSO = s_Bricks;
 		walls.requiredBricksAmount = 2f;
@@ -112,13 +131,6 @@ public static partial class Scenes
 		walls.completeWalls.SetActive(false);
 		HouseGhost(wallsObject.transform, "Ghost1", new Vector3(-4f, 0f, -6f));
 		HouseGhost(wallsObject.transform, "Ghost2", new Vector3(4f, 0f, -6f));
-
-		var roofObject = HouseStep(root, s_RoofTask, "Roof", 30);
-		var roof = roofObject.AddComponent<RoofBuilding>();
-		roof.requiredProducts = new[] { new RoofBuilding.RequiredProducts { product = s_RoofTiles, amount = 1 } };
-		roof.completeRoof = new[] { HouseMesh(roofObject.transform, "CompleteRoof", new Vector3(0f, 4f, 0f)) };
-		HouseGhost(roofObject.transform, "Ghost", new Vector3(0f, 4f, 0f));
-		return root;
 	}
 
 	/// <summary>A task's MonoTask object under the site (named as the task) and its work object.</summary>

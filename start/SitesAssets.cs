@@ -1,6 +1,6 @@
 // The assets of the map's sites, as the project's asset files would hold them: the districts, the
 // PlotObjects ("ScriptableObjects/Plots/"), the construction tasks ("ConstructionTasks/Building/"),
-// the Shed's bricks delivery ("ConstructionTasks/Delivery/"), the building projects
+// the bricks deliveries ("ConstructionTasks/Delivery/"), the building projects
 // ("ScriptableObjects/BuildingProjects/"), the quest project
 // ("ScriptableObjects/AdditionalQuests/"), the project list and the site prefab
 // ("ConstructionPrefabs/SiteShed"). Later projects join here: their tasks, phases and a prefab.
@@ -19,8 +19,8 @@ public static partial class Scenes
 
 	static District s_CityDistrict, s_HillsDistrict;
 	static PlotObject s_RiversidePlot, s_HilltopPlot, s_DepotPlot, s_TowerPlot, s_YardPlot, s_HarbourPlot;
-	static ConstructionTask s_MarkOutTask, s_DigTask, s_WallsTask, s_FinishTask;
-	static ConstructionDeliveryTask s_BricksTask;
+	static ConstructionTask s_DigTask, s_WallsTask, s_FinishTask;
+	static ConstructionDeliveryTask s_BricksTask, s_VanBricksTask;
 	static BuildingProject s_ShedProject, s_GarageProject, s_DepotProject, s_TowerProject;
 	static QuestProject s_YardQuest;
 	static BuildingProjectsList s_SiteProjects;
@@ -45,39 +45,43 @@ public static partial class Scenes
 		s_YardPlot = MakePlot("Yard", "Builders' yard", 0, "800");
 		s_HarbourPlot = MakePlot("Harbour", "Harbour quay", 0, "1000");
 
-		// Excavators are a type the player does not own yet.
-		var excavator = ScriptableObject.CreateInstance<VehicleType>();
-		excavator.name = excavator.categoryName = "Excavator";
-		excavator.iconAtlasName = "Vehicles";
-		excavator.iconName = "Excavator";
-
-		s_MarkOutTask = MakeTask<ConstructionTask>(TasksPath, "SiteMarkOut", "Mark out the site", "Bring a vehicle to the site and mark out the ground.", s_PickupObject.vehicleType);
-		s_DigTask = MakeTask<ConstructionTask>(TasksPath, "SiteDig", "Dig the foundation", "Dig the foundation pit.", excavator);
-		s_WallsTask = MakeTask<ConstructionTask>(TasksPath, "SiteWalls", "Raise the walls", "Put up the walls.", null);
-		s_FinishTask = MakeTask<ConstructionTask>(TasksPath, "SiteFinish", "Clear the site", "Move every vehicle off the site.", null);
-		// The Shed's bricks come from the Depot; how many, the project says (deliveryProducts).
-		s_BricksTask = MakeTask<ConstructionDeliveryTask>(DeliveryTasksPath, "SiteBricks", "Deliver the bricks", "Bring the bricks for the walls to the site.", null);
-		s_BricksTask.products = new[] { s_Bricks };
-		s_BricksTask.productSource = s_DepotStore;
-
-		var ground = MakePhase("ShedGround", "Ground works", 2000f, s_MarkOutTask);
-		var frame = MakePhase("SiteFrame", "Walls and finish", 3000f, s_WallsTask, s_FinishTask);
-		var dig = MakePhase("GarageDig", "Foundation pit", 4000f, s_DigTask);
-		var shedWalls = MakePhase("ShedWalls", "Bricks, walls and finish", 3000f, s_BricksTask, s_WallsTask, s_FinishTask);
-
-		s_ShedProject = MakeProject<BuildingProject>(ProjectsPath, "Shed", "A small brick shed.", 0, ground, shedWalls);
-		s_ShedProject.deliveryProducts.Add(new Mission.RequiredProducts { id = BricksName, prod = s_Bricks, amount = 3 });
-		s_GarageProject = MakeProject<BuildingProject>(ProjectsPath, "Garage", "A garage on a dug foundation.", 0, dig, frame);
-		s_DepotProject = MakeProject<BuildingProject>(ProjectsPath, "Depot", "A storage depot for the city.", 0, ground, frame);
-		s_TowerProject = MakeProject<BuildingProject>(ProjectsPath, "Tower", "A water tower.", 5, ground, frame);
-		s_YardQuest = MakeProject<QuestProject>(QuestsPath, "YardCleanup", "Tidy the builders' yard in time.", 0, MakePhase("YardWork", "Yard works", 1000f, s_MarkOutTask, s_FinishTask));
-
 		s_SiteProjects = ScriptableObject.CreateInstance<BuildingProjectsList>();
 		s_SiteProjects.name = "BuildingProjectsList";
-		s_SiteProjects.list.AddRange(new[] { s_ShedProject, s_GarageProject });
+	}
+
+	/// <summary>The sites' tasks, projects and prefab, once the vehicles and the works they reuse are registered; the Shed and the Garage head the projects list.</summary>
+	static void RegisterSiteProjects()
+	{
+		s_DigTask = MakeTask<ConstructionTask>(TasksPath, "SiteDig", "Dig the foundation", "Dig the foundation pit with the excavator's bucket and truck the dirt away.", s_ExcavatorObject.vehicleType);
+		s_WallsTask = MakeTask<ConstructionTask>(TasksPath, "SiteWalls", "Raise the walls", "Set a pallet of bricks at each wall from the flatbed.", s_FlatbedObject.vehicleType);
+		s_FinishTask = MakeTask<ConstructionTask>(TasksPath, "SiteFinish", "Clear the site", "Move every vehicle off the site.", null);
+		// The bricks come from the Depot; how many, the project says (deliveryProducts). The Garage's need the dealer's van.
+		s_BricksTask = SiteBricks("SiteBricks", null);
+		s_VanBricksTask = SiteBricks("GarageBricks", s_VanObject.vehicleType);
+
+		var pit = MakePhase("SitePit", "Foundation pit", 2000f, s_DigTask);
+		var shedWalls = MakePhase("ShedWalls", "Bricks, walls and finish", 3000f, s_BricksTask, s_WallsTask, s_FinishTask);
+
+		s_ShedProject = MakeProject<BuildingProject>(ProjectsPath, "Shed", "A small brick shed.", 0, pit, shedWalls);
+		s_GarageProject = MakeProject<BuildingProject>(ProjectsPath, "Garage", "A garage on a dug foundation.", 0, MakePhase("GarageDig", "Foundation pit", 4000f, s_DigTask),
+			MakePhase("GarageWalls", "Bricks, walls and finish", 3000f, s_VanBricksTask, s_WallsTask, s_FinishTask));
+		s_DepotProject = MakeProject<BuildingProject>(ProjectsPath, "Depot", "The pit of a storage depot for the city.", 0, pit, MakePhase("SiteClear", "Clearing up", 1000f, s_FinishTask));
+		s_TowerProject = MakeProject<BuildingProject>(ProjectsPath, "Tower", "A water tower.", 5, pit, shedWalls);
+		foreach (var project in new[] { s_ShedProject, s_GarageProject, s_TowerProject })
+			project.deliveryProducts.Add(new Mission.RequiredProducts { id = BricksName, prod = s_Bricks, amount = 3 });
+		s_YardQuest = MakeProject<QuestProject>(QuestsPath, "YardCleanup", "Level the builders' yard and clear it in time.", 0, MakePhase("YardWork", "Yard works", 1000f, s_DigTask, s_FinishTask));
+		s_SiteProjects.list.InsertRange(0, new[] { s_ShedProject, s_GarageProject });
 
 		s_SitePrefab = null;
 		Resources.Register("ConstructionPrefabs/" + SitePrefabName, Prefab(ref s_SitePrefab, BuildSitePrefab));
+	}
+
+	static ConstructionDeliveryTask SiteBricks(string assetName, VehicleType vehicle)
+	{
+		var task = MakeTask<ConstructionDeliveryTask>(DeliveryTasksPath, assetName, "Deliver the bricks", "Bring the bricks for the walls to the site.", vehicle);
+		task.products = new[] { s_Bricks };
+		task.productSource = s_DepotStore;
+		return task;
 	}
 
 	static District MakeDistrict(string name, int minExp, float multiplier)
@@ -164,37 +168,25 @@ public static partial class Scenes
 
 	/// <summary>
 	/// The site every small project builds: Building (constructionID -1, so Awake numbers it) with
-	/// its save data, and per task a MonoTask holding a plain BuildingTask; the bricks task holds the
-	/// ProductDeliveryTask with its drop zone, the last clears the site.
+	/// its save data and a step per task, built as the Foundation's pit, the SmallHouse's delivery
+	/// area and brick walls are; the last, SiteFinish/Task, clears the site.
 	/// </summary>
 	static GameObject BuildSitePrefab()
 	{
 		var root = new GameObject(SitePrefabName);
 		root.AddComponent<BuildingSaveData>();
 		root.AddComponent<Building>().constructionID = -1;
-		foreach (var task in new[] { s_MarkOutTask, s_DigTask, s_BricksTask, s_WallsTask, s_FinishTask })
-		{
-			var step = TaskStep(root, task, 0.9f, 0);
-			var mono = step.GetComponent<MonoTask>();
-			var work = new GameObject("Task");
-			work.transform.SetParent(step.transform, false);
-			if (task == s_FinishTask)
-			{
-				// The finish waits until no vehicle is left in its trigger.
-				var area = work.AddComponent<BoxCollider>();
-				area.isTrigger = true;
-				area.size = new Vector3(30f, 10f, 30f);
-				mono.task = work.AddComponent<FinishConstruction>();
-			}
-			else if (task == s_BricksTask)
-			{
-				work.transform.localPosition = new Vector3(12f, 0f, 0f);
-				work.AddComponent<BoxCollider>().size = new Vector3(8f, 2f, 6f);
-				mono.task = work.AddComponent<ProductDeliveryTask>();
-			}
-			else
-				mono.task = work.AddComponent<BuildingTask>();
-		}
+		FoundationPit(root, s_DigTask);
+		DeliveryArea(root, s_BricksTask);
+		DeliveryArea(root, s_VanBricksTask);
+		BrickWalls(root, s_WallsTask);
+		// The finish waits until no vehicle is left in its trigger.
+		var work = new GameObject("Task");
+		work.transform.SetParent(TaskStep(root, s_FinishTask, 0.9f, 0).transform, false);
+		var area = work.AddComponent<BoxCollider>();
+		area.isTrigger = true;
+		area.size = new Vector3(30f, 10f, 30f);
+		work.AddComponent<FinishConstruction>();
 		return root;
 	}
 }

@@ -90,16 +90,23 @@ public class MapTests
 			game.EnterWithNewProfile("Builders");
 			game.Run("click Canvas/MapButton", "click " + Riverside + "/Buy", "click " + Riverside + "/ChooseProject");
 			Assert.Contains("text=\"Shed\"", game.Run("show Canvas/Projects/Content/Project"));
-			Assert.Contains("Mark out the site", game.Run("show Canvas/Projects/Content/Stages"));
+			Assert.Contains("Dig the foundation", game.Run("show Canvas/Projects/Content/Stages"));
 
 			game.Run("click Canvas/Projects/Content/Next");
 			Assert.Contains("text=\"Garage\"", game.Run("show Canvas/Projects/Content/Project"));
-			Assert.Contains("Excavator", game.Run("show Canvas/Projects/Content/Vehicles"));
+			Assert.Contains("NotOwned  text=\"Not owned\"", game.Run("show Canvas/Projects/Content/Vehicles"));
 			Assert.Contains("[button, disabled]", game.Run("show Canvas/Projects/Content/Build"));
+
+			// The Garage's bricks need the dealer's Van: bought, the Garage can be built.
+			game.Run("click Canvas/DealerButton", "click Canvas/Dealer/Content/Vehicles/VehicleCard(Clone)/Buy", "click Canvas/Dealer/Content/Close",
+				"click Canvas/MapButton", "click " + Riverside + "/ChooseProject");
+			Assert.Contains("text=\"Garage\"", game.Run("show Canvas/Projects/Content/Project"));
+			Assert.DoesNotContain("Not owned", game.Run("show Canvas/Projects/Content/Vehicles"));
+			Assert.DoesNotContain("disabled", game.Run("show Canvas/Projects/Content/Build"));
 
 			game.Run("click Canvas/Projects/Content/Previous", "click Canvas/Projects/Content/Build");
 			string task = TaskBar(game);
-			Assert.Contains("Name  text=\"Mark out the site\"", task);
+			Assert.Contains("Name  text=\"Dig the foundation\"", task);
 			Assert.Contains("Percent  text=\"0%\"", task);
 			Assert.Contains("SiteShed", game.Run("show Plots/Riverside"));
 			Assert.Same(PlotNamed("Riverside"), Game.Controller.currentSelectedConsruction);
@@ -144,7 +151,7 @@ public class MapTests
 			var depot = Object.FindObjectsOfType<SpecialBuilding>().First(s => s.name == "Depot");
 			Assert.True(depot.owned);
 			Assert.NotNull(depot.building);
-			Assert.Contains("Name  text=\"Mark out the site\"", TaskBar(game));
+			Assert.Contains("Name  text=\"Dig the foundation\"", TaskBar(game));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
@@ -164,7 +171,7 @@ public class MapTests
 			var yard = Object.FindObjectsOfType<QuestArea>().First(q => q.name == "Yard");
 			Assert.True(yard.owned);
 			Assert.Contains("SiteShed", game.Run("show Quests/Yard"));
-			Assert.Contains("Name  text=\"Mark out the site\"", TaskBar(game));
+			Assert.Contains("Name  text=\"Dig the foundation\"", TaskBar(game));
 
 			Assert.Contains("is not active", game.Run("click Canvas/OldMapButton", "show " + Tiles + "Plot(Clone)[6]/Buy"));
 			Assert.Empty(Engine.Exceptions);
@@ -177,6 +184,8 @@ public class MapTests
 		using (var game = new Game())
 		{
 			game.EnterWithNewProfile("Drivers");
+			// The first task digs: the route leads the Excavator's driver to the site.
+			game.Run("click Canvas/Controls/Content/SwitchVehicle", "click Canvas/Controls/Content/SwitchVehicle", "click Canvas/Controls/Content/SwitchVehicle");
 			game.Run("click Canvas/MapButton", "click " + Riverside + "/Buy", "click " + Riverside + "/ChooseProject", "click Canvas/Projects/Content/Build", "click Canvas/Map/Content/Close");
 			Assert.True(MapNavigation.GetInstance().isActive);
 
@@ -184,7 +193,7 @@ public class MapTests
 			Assert.Contains("is not active", game.Run("show Gps/Calculating"));
 
 			Vector3 site = PlotNamed("Riverside").transform.position;
-			game.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "move Pickup {0} 57.5 {1} 0 180 0", site.x, site.z - 10f), "wait 1");
+			game.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "move Excavator {0} 57.5 {1} 0 180 0", site.x, site.z - 10f), "wait 1");
 			Assert.False(MapNavigation.GetInstance().isActive);
 			Assert.Empty(Engine.Exceptions);
 		}

@@ -14,6 +14,18 @@ public class MapTests
 	static int Coins { get { return Game.Controller.currentProfile.profileData.coins; } set { Game.Controller.currentProfile.profileData.coins = value; } }
 	static string TaskBar(Game game) { return game.Run("show Canvas/TopBar/Task"); }
 
+	/// <summary>Drives the Excavator and digs the site's pit at (x, z) in two buckets, each emptied into the DumpTruck.</summary>
+	static void DigPit(Game game, string site, int x, int z)
+	{
+		const string B = "Excavator/Body/MainArm/SmallArm/ToolParent/Bucket", Lever = "slide Canvas/SteeringCotainer/Excavator/Working/Bucket ";
+		string g = " " + site + "/SiteShed(Clone)/SiteDig/Ground", at = x + " {0} " + z;
+		game.Run("click Canvas/Controls/Content/SwitchVehicle", "click Canvas/Controls/Content/SwitchVehicle", "click Canvas/Controls/Content/SwitchVehicle");
+		foreach (var (depth, seconds) in new[] { ("58.65", "3.6"), ("58.25", "3") })
+			game.Run("move " + B + " " + string.Format(at, depth), "touch " + B + "/FinishTrigger" + g, "touch " + B + "/DigTrigger" + g, "touch " + B + "/Enter" + g,
+				Lever + "-1", "wait " + seconds, Lever + "0", "part " + B + "/Enter" + g, "part " + B + "/DigTrigger" + g, "part " + B + "/FinishTrigger" + g,
+				"move " + B + " " + string.Format(at, 61), "move DumpTruck " + string.Format(at, 57), Lever + "1", "wait 2.5", Lever + "0", "wait 3");
+	}
+
 	[Fact]
 	public void TheMapListsLotsContractsAndVehiclesAndTheLotsFilterHidesTheLots()
 	{
@@ -152,6 +164,13 @@ public class MapTests
 			Assert.True(depot.owned);
 			Assert.NotNull(depot.building);
 			Assert.Contains("Name  text=\"Dig the foundation\"", TaskBar(game));
+
+			// Dug and cleared by playing: both tasks and the bonus paid, the summary shown.
+			int coins = Coins;
+			DigPit(game, "Sites/Depot", 4476, 2566);
+			Assert.Equal(coins + 2000 + 1000 + 300, Coins);
+			Assert.Contains("Name  text=\"Depot\"", game.Run("show Canvas/ProjectFinished/Content"));
+			Assert.True(depot.finished);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
@@ -174,6 +193,15 @@ public class MapTests
 			Assert.Contains("Name  text=\"Dig the foundation\"", TaskBar(game));
 
 			Assert.Contains("is not active", game.Run("click Canvas/OldMapButton", "show " + Tiles + "Plot(Clone)[6]/Buy"));
+
+			// Dug and cleared by playing: the quest pays its tasks, ends and clears its site.
+			int coins = Coins;
+			game.Run("click Canvas/MapOld/Content/Close");
+			DigPit(game, "Quests/Yard", 4256, 2566);
+			Assert.Equal(coins + 1000 + 1000, Coins);
+			Assert.False(yard.owned);
+			Assert.NotEqual(0, yard.resetDate);
+			Assert.DoesNotContain("SiteShed", game.Run("show Quests/Yard"));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

@@ -14,6 +14,18 @@ public class MapTests
 	static int Coins { get { return Game.Controller.currentProfile.profileData.coins; } set { Game.Controller.currentProfile.profileData.coins = value; } }
 	static string TaskBar(Game game) { return game.Run("show Canvas/TopBar/Task"); }
 
+	/// <summary>Drives the Excavator and digs the site's pit at (x, z) in two buckets, each emptied into the DumpTruck.</summary>
+	static void DigPit(Game game, string site, int x, int z)
+	{
+		const string B = "Excavator/Body/MainArm/SmallArm/ToolParent/Bucket", Lever = "slide Canvas/SteeringCotainer/Excavator/Working/Bucket ";
+		string g = " " + site + "/SiteShed(Clone)/SiteDig/Ground", at = x + " {0} " + z;
+		game.Run("click Canvas/Controls/Content/SwitchVehicle", "click Canvas/Controls/Content/SwitchVehicle", "click Canvas/Controls/Content/SwitchVehicle");
+		foreach (var (depth, seconds) in new[] { ("58.65", "3.6"), ("58.25", "3") })
+			game.Run("move " + B + " " + string.Format(at, depth), "touch " + B + "/FinishTrigger" + g, "touch " + B + "/DigTrigger" + g, "touch " + B + "/Enter" + g,
+				Lever + "-1", "wait " + seconds, Lever + "0", "part " + B + "/Enter" + g, "part " + B + "/DigTrigger" + g, "part " + B + "/FinishTrigger" + g,
+				"move " + B + " " + string.Format(at, 61), "move DumpTruck " + string.Format(at, 57), Lever + "1", "wait 2.5", Lever + "0", "wait 3");
+	}
+
 	[Fact]
 	public void TheMapListsLotsContractsAndVehiclesAndTheLotsFilterHidesTheLots()
 	{
@@ -90,16 +102,23 @@ public class MapTests
 			game.EnterWithNewProfile("Builders");
 			game.Run("click Canvas/MapButton", "click " + Riverside + "/Buy", "click " + Riverside + "/ChooseProject");
 			Assert.Contains("text=\"Shed\"", game.Run("show Canvas/Projects/Content/Project"));
-			Assert.Contains("Mark out the site", game.Run("show Canvas/Projects/Content/Stages"));
+			Assert.Contains("Dig the foundation", game.Run("show Canvas/Projects/Content/Stages"));
 
 			game.Run("click Canvas/Projects/Content/Next");
 			Assert.Contains("text=\"Garage\"", game.Run("show Canvas/Projects/Content/Project"));
-			Assert.Contains("Excavator", game.Run("show Canvas/Projects/Content/Vehicles"));
+			Assert.Contains("NotOwned  text=\"Not owned\"", game.Run("show Canvas/Projects/Content/Vehicles"));
 			Assert.Contains("[button, disabled]", game.Run("show Canvas/Projects/Content/Build"));
+
+			// The Garage's bricks need the dealer's Van: bought, the Garage can be built.
+			game.Run("click Canvas/DealerButton", "click Canvas/Dealer/Content/Vehicles/VehicleCard(Clone)/Buy", "click Canvas/Dealer/Content/Close",
+				"click Canvas/MapButton", "click " + Riverside + "/ChooseProject");
+			Assert.Contains("text=\"Garage\"", game.Run("show Canvas/Projects/Content/Project"));
+			Assert.DoesNotContain("Not owned", game.Run("show Canvas/Projects/Content/Vehicles"));
+			Assert.DoesNotContain("disabled", game.Run("show Canvas/Projects/Content/Build"));
 
 			game.Run("click Canvas/Projects/Content/Previous", "click Canvas/Projects/Content/Build");
 			string task = TaskBar(game);
-			Assert.Contains("Name  text=\"Mark out the site\"", task);
+			Assert.Contains("Name  text=\"Dig the foundation\"", task);
 			Assert.Contains("Percent  text=\"0%\"", task);
 			Assert.Contains("SiteShed", game.Run("show Plots/Riverside"));
 			Assert.Same(PlotNamed("Riverside"), Game.Controller.currentSelectedConsruction);
@@ -144,7 +163,14 @@ public class MapTests
 			var depot = Object.FindObjectsOfType<SpecialBuilding>().First(s => s.name == "Depot");
 			Assert.True(depot.owned);
 			Assert.NotNull(depot.building);
-			Assert.Contains("Name  text=\"Mark out the site\"", TaskBar(game));
+			Assert.Contains("Name  text=\"Dig the foundation\"", TaskBar(game));
+
+			// Dug and cleared by playing: both tasks and the bonus paid, the summary shown.
+			int coins = Coins;
+			DigPit(game, "Sites/Depot", 4476, 2566);
+			Assert.Equal(coins + 2000 + 1000 + 300, Coins);
+			Assert.Contains("Name  text=\"Depot\"", game.Run("show Canvas/ProjectFinished/Content"));
+			Assert.True(depot.finished);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
@@ -164,9 +190,18 @@ public class MapTests
 			var yard = Object.FindObjectsOfType<QuestArea>().First(q => q.name == "Yard");
 			Assert.True(yard.owned);
 			Assert.Contains("SiteShed", game.Run("show Quests/Yard"));
-			Assert.Contains("Name  text=\"Mark out the site\"", TaskBar(game));
+			Assert.Contains("Name  text=\"Dig the foundation\"", TaskBar(game));
 
 			Assert.Contains("is not active", game.Run("click Canvas/OldMapButton", "show " + Tiles + "Plot(Clone)[6]/Buy"));
+
+			// Dug and cleared by playing: the quest pays its tasks, ends and clears its site.
+			int coins = Coins;
+			game.Run("click Canvas/MapOld/Content/Close");
+			DigPit(game, "Quests/Yard", 4256, 2566);
+			Assert.Equal(coins + 1000 + 1000, Coins);
+			Assert.False(yard.owned);
+			Assert.NotEqual(0, yard.resetDate);
+			Assert.DoesNotContain("SiteShed", game.Run("show Quests/Yard"));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
@@ -177,6 +212,8 @@ public class MapTests
 		using (var game = new Game())
 		{
 			game.EnterWithNewProfile("Drivers");
+			// The first task digs: the route leads the Excavator's driver to the site.
+			game.Run("click Canvas/Controls/Content/SwitchVehicle", "click Canvas/Controls/Content/SwitchVehicle", "click Canvas/Controls/Content/SwitchVehicle");
 			game.Run("click Canvas/MapButton", "click " + Riverside + "/Buy", "click " + Riverside + "/ChooseProject", "click Canvas/Projects/Content/Build", "click Canvas/Map/Content/Close");
 			Assert.True(MapNavigation.GetInstance().isActive);
 
@@ -184,7 +221,7 @@ public class MapTests
 			Assert.Contains("is not active", game.Run("show Gps/Calculating"));
 
 			Vector3 site = PlotNamed("Riverside").transform.position;
-			game.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "move Pickup {0} 57.5 {1} 0 180 0", site.x, site.z - 10f), "wait 1");
+			game.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "move Excavator {0} 57.5 {1} 0 180 0", site.x, site.z - 10f), "wait 1");
 			Assert.False(MapNavigation.GetInstance().isActive);
 			Assert.Empty(Engine.Exceptions);
 		}

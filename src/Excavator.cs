@@ -508,7 +508,7 @@ public class Excavator : ToolVehicle
 
 		if (bucketRotation != 0.0f && shovel != null)
 		{
-			if ((angleShovel < bucketMaxAngle && bucketRotation > 0.0f) || (angleShovel > bucketMinAngle && bucketRotation < 0.0f))
+			if ((angleShovel > bucketMinAngle && bucketRotation > 0.0f) || (angleShovel < bucketMaxAngle && bucketRotation < 0.0f))
 			{
 				if (scoop.gameObject.layer == LayerMask.NameToLayer(scoop.ignoreGroundLayerName) && bucketRotation > 0.0f)
 				{

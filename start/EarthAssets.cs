@@ -91,8 +91,8 @@ public static partial class Scenes
 		if (parent != null) bucket.transform.SetParent(parent, false);
 		var tool = bucket.AddComponent<Tool>();
 		tool.toolObject = s_BucketTool;
-		tool.minRotation = -30f;
-		tool.maxRotation = 151f;
+		tool.minRotation = 0f;
+		tool.maxRotation = 150f;
 		var collider = EarthCollider<MeshCollider>(bucket, new Vector3(1.5f, 0f, 0f), false);
 		var scoop = bucket.AddComponent<ExcavatorScoop>();
 		scoop.capacity = 10f;

@@ -107,6 +107,31 @@ public class EarthTests
 	}
 
 	[Fact]
+	public void EachToolTurnsBothWaysWithinItsRange()
+	{
+		using (var game = new Game())
+		{
+			StartFoundation(game, "Turners");
+			var excavator = Object.FindObjectOfType<Excavator>();
+			foreach (var tool in new[] { "Bucket", "Jackhammer" })
+			{
+				if (tool == "Jackhammer") game.Run("click Canvas/SteeringCotainer/Excavator/ChangeTool");
+				var rest = excavator.currentTool.transform.rotation;
+				float Turned(string lever, float seconds)
+				{
+					game.Run("slide " + BucketLever + " " + lever, "wait " + seconds, "slide " + BucketLever + " 0");
+					return Quaternion.Angle(rest, excavator.currentTool.transform.rotation);
+				}
+				// Opening at rest stays at the range's end; closing turns it in, opening brings it back to rest.
+				Assert.Equal(0f, Turned("1", 0.75f));
+				Assert.InRange(Turned("-1", 1f), 40f, 44f);
+				Assert.InRange(Turned("1", 2f), 0f, 1f);
+			}
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void TheBucketEntersTheGroundOnlyAtOrAbove120DegreesAndConnected()
 	{
 		using (var game = new Game())

@@ -50,5 +50,18 @@ public class StaticCrane : Crane, IConvertableVehicle
 		{
 			PrepareToDrive();
 		}
+
+		if (GameController.getInstance().currentVehicle == this)
+			StartVehicle();
+	}
+
+	/// <summary>
+	/// Unpacked, the crane shows its own controls: the Work controls alone.
+	/// </summary>
+	protected override void StartVehicle()
+	{
+		base.StartVehicle();
+		if (isStationary)
+			MgEvents<MgEventString>.instance["VehicleUiCategory"].Run("StaticCrane");
 	}
 }

@@ -1,7 +1,7 @@
 // The cranes' side of "GameHUD": the Crane's controls in its steering container (a
-// MachineSteeringSwitch between Drive and Work), the site crane's Deliver button
-// (Controls/Content/StaticCrane) and its delivery dialog "CraneDelivery" (UIDeliveryCrane) with the
-// prefabs of its rows.
+// MachineSteeringSwitch between Drive and Work), the unpacked site crane's Work controls in its own
+// (SteeringCotainer/StaticCrane), its Deliver button (Controls/Content/StaticCrane) and its delivery
+// dialog "CraneDelivery" (UIDeliveryCrane) with the prefabs of its rows.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -23,11 +23,7 @@ public static partial class Scenes
 		CraneSlider(drive, "LegsDown", "Legs down", "LegsFrontY").clamp01OnEnable = true;
 		var work = Node("Work", container, false).transform;
 		var driveMode = CraneButton(work, "DriveMode", "Drive mode", "ChangeMode", false);
-		CraneSlider(work, "Hook", "Hook", "CraneHookMovement");
-		CraneSlider(work, "Rotate", "Rotate", "ChasisRotation");
-		CraneSlider(work, "Boom", "Boom", "ArmXRotation");
-		CraneSlider(work, "Extend", "Extend", "ArmExtention");
-		CraneButton(work, "Release", "Release", "DetachTheHook", true);
+		CraneWork(work);
 		modes.items.Add(new MachineSteeringSwitch.MachineSteeringSwitchItem { name = "Drive", container = drive.gameObject, button = driveMode });
 		modes.items.Add(new MachineSteeringSwitch.MachineSteeringSwitchItem { name = "Work", container = work.gameObject });
 
@@ -48,6 +44,9 @@ public static partial class Scenes
 		delivery.confirmButton = BuyButton(content, "Confirm", "Confirm").GetComponent<Button>();
 		MakeButton(content, "Close", "Close").onClick.AddPersistentListener(panel, "SetActive", false);
 
+		// The site crane unpacked at a site: the Work controls alone.
+		CraneWork(canvas.Find("SteeringCotainer/StaticCrane"));
+
 		var place = Node("StaticCrane", canvas.Find("Controls/Content"));
 		var spawn = place.AddComponent<SpawnStaticVehicle>();
 		spawn.vehObj = s_StaticCraneObject;
@@ -55,6 +54,15 @@ public static partial class Scenes
 		spawn.isOn = Node("Packed", place.transform).AddComponent<Image>();
 		spawn.isOff = Node("Unpacked", place.transform).AddComponent<Image>();
 		MakeButton(place.transform, "Deliver", "Deliver the crane");
+	}
+
+	static void CraneWork(Transform work)
+	{
+		CraneSlider(work, "Hook", "Hook", "CraneHookMovement");
+		CraneSlider(work, "Rotate", "Rotate", "ChasisRotation");
+		CraneSlider(work, "Boom", "Boom", "ArmXRotation");
+		CraneSlider(work, "Extend", "Extend", "ArmExtention");
+		CraneButton(work, "Release", "Release", "DetachTheHook", true);
 	}
 
 	/// <summary>A press raises "SteeringEvent" NAME with +1 (-1 when not positive), the release 0.</summary>

@@ -131,6 +131,7 @@ public static partial class Scenes
 		Add("CementMixer", "CementMixer");
 		Add("CementPomp", "CementPomp");
 		Add("Crane", "Crane");
+		Add("StaticCrane", "StaticCrane");
 		Add("Loader", "Loader");
 		Add("Forklift", "Forklift");
 		Add("Flatbed", "Flatbed", t =>

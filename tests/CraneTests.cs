@@ -177,8 +177,9 @@ public class CraneTests
 			Assert.True(crane.isUnpacked);
 			Assert.Equal(Riverside, crane.currentArea);
 			Assert.True(Vector3.Distance(Riverside.staticVehiclePosition.position, crane.transform.position) < 1f);
-			// Unpacked at the site it lifts as a crane: its hook takes a part.
+			// Unpacked at the site it lifts as a crane: its hook takes a part, and its Work controls let it go.
 			Assert.Contains("[hooked Bricks1]", game.Run("touch StaticCrane(Clone)/Hook Bricks1", "part StaticCrane(Clone)/Hook Bricks1", "show StaticCrane(Clone)/Hook"));
+			Assert.DoesNotContain("[hooked", game.Run("click Canvas/SteeringCotainer/StaticCrane/Release", "show StaticCrane(Clone)/Hook"));
 
 			game.Run("click Canvas/Controls/Content/StaticCrane/Deliver", "click " + Dialog + "Confirm", "wait 1.5");
 			Assert.Equal(atBase, crane.transform.position);

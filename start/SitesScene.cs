@@ -7,24 +7,29 @@ public static partial class Scenes
 {
 	static void BuildSites()
 	{
-		// A two-way road from the base out to the lots.
+		// Two-way roads, as a real map's: from the base's gates (N1, WestGate) out to a gate at each
+		// site, so that the base and each site lie nearest their own node. TrafficScene adds N5.
 		var roads = new GameObject("Roads");
 		roads.AddComponent<MGRoadManager>();
 		roads.AddComponent<AiControlManager>();
-		Vector3[] nodePositions = { new Vector3(0f, 0f, 25f), new Vector3(0f, 0f, 95f), new Vector3(100f, 0f, 95f), new Vector3(100f, 0f, 155f) };
 		MGNode previous = null;
-		for (int i = 0; i < nodePositions.Length; i++)
+		MGNode Next(string name, float x, float z)
 		{
-			var node = new GameObject("N" + (i + 1)).AddComponent<MGNode>();
+			var node = new GameObject(name).AddComponent<MGNode>();
 			node.transform.SetParent(roads.transform, false);
-			node.transform.position = s_BasePosition + nodePositions[i];
+			node.transform.position = s_BasePosition + new Vector3(x, 0f, z);
 			if (previous != null)
 			{
 				previous.connectedNodes.Add(node);
 				node.connectedNodes.Add(previous);
 			}
-			previous = node;
+			return previous = node;
 		}
+		var n1 = Next("N1", 0f, 25f);
+		Next("N2", 0f, 95f); Next("N3", 100f, 95f); Next("N4", 100f, 155f);
+		Next("RiversideGate", 130f, 150f); Next("DepotGate", 150f, 70f); Next("TowerGate", 175f, -40f); Next("TerracesGate", -130f, -95f);
+		previous = n1;
+		Next("WestGate", -40f, 30f); Next("YardGate", -95f, 85f); Next("HarbourGate", -120f, 140f); Next("HilltopGate", -30f, 165f);
 
 		// The old map's origin (UIMapOld).
 		new GameObject("CenterOfTheMap").transform.position = s_BasePosition + new Vector3(0f, 0f, 100f);

@@ -11,19 +11,19 @@ public class TrafficTests
 	static MGAIPoolManager Pool { get { return MGAIPoolManager.GetInstance(); } }
 	static Vector3 Node(string name) { return GameObject.Find("Roads/" + name).transform.position; }
 
-	/// <summary>How far p lies from the nearest road (N1–N2–N3–N4 and N3–N5), on the ground plane.</summary>
+	/// <summary>How far p lies from the nearest road (a link between two of Roads' nodes), on the ground plane.</summary>
 	static float OffRoad(Vector3 p)
 	{
-		string[,] links = { { "N1", "N2" }, { "N2", "N3" }, { "N3", "N4" }, { "N3", "N5" } };
 		float best = float.MaxValue;
-		for (int i = 0; i < links.GetLength(0); i++)
-		{
-			Vector3 a = Node(links[i, 0]), b = Node(links[i, 1]);
-			float t = Mathf.Clamp01(Vector3.Dot(p - a, b - a) / (b - a).sqrMagnitude);
-			Vector3 d = a + (b - a) * t - p;
-			d.y = 0f;
-			best = Mathf.Min(best, d.magnitude);
-		}
+		foreach (var from in GameObject.Find("Roads").GetComponentsInChildren<MGNode>())
+			foreach (var to in from.connectedNodes)
+			{
+				Vector3 a = from.transform.position, b = to.transform.position;
+				float t = Mathf.Clamp01(Vector3.Dot(p - a, b - a) / (b - a).sqrMagnitude);
+				Vector3 d = a + (b - a) * t - p;
+				d.y = 0f;
+				best = Mathf.Min(best, d.magnitude);
+			}
 		return best;
 	}
 

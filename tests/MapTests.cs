@@ -225,10 +225,10 @@ public class MapTests
 			Assert.False(MapNavigation.GetInstance().isActive);
 
 			// The Yard quest claimed from the base: its route too is found and ends 6 m from it.
-			game.Run("move Pickup 4338 57.5 2506", "click Canvas/OldMapButton", "click " + Tiles + "Plot(Clone)[6]/Buy", "wait 3");
+			game.Run("move Excavator 4338 57.5 2506", "click Canvas/OldMapButton", "click " + Tiles + "Plot(Clone)[6]/Buy", "wait 3");
 			Assert.True(MapNavigation.GetInstance().isActive);
 			Assert.Contains("is not active", game.Run("show Gps/Calculating"));
-			game.Run("move Pickup 4256 57.5 2560 0 180 0", "wait 1");
+			game.Run("move Excavator 4256 57.5 2560 0 180 0", "wait 1");
 			Assert.False(MapNavigation.GetInstance().isActive);
 			Assert.Empty(Engine.Exceptions);
 		}

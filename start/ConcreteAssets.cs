@@ -33,8 +33,8 @@ public static partial class Scenes
 		s_Concrete.productWeightPerUnit = 1f;
 		Resources.Register(ProductsPath + ConcreteName, s_Concrete);
 
-		s_MixerObject = MakeVehicleObject(MixerName, "Concrete mixer", "A truck that carries concrete from the plant and pours it.", "CementMixer", 25000);
-		s_PompObject = MakeVehicleObject(PompName, "Concrete pump", "A pump whose boom pours a connected mixer's concrete.", "CementPomp", 30000);
+		s_MixerObject = MakeVehicleObject(MixerName, "Concrete mixer", "A truck that carries concrete from the plant and pours it.", "Concrete Mixer", 25000);
+		s_PompObject = MakeVehicleObject(PompName, "Concrete pump", "A pump whose boom pours a connected mixer's concrete.", "Concrete pump", 30000);
 		s_MixerPrefab = s_PompPrefab = null;
 		Resources.Register(VehiclePrefabsPath + MixerName, Prefab(ref s_MixerPrefab, BuildConcreteMixer));
 		Resources.Register(VehiclePrefabsPath + PompName, Prefab(ref s_PompPrefab, BuildCementPomp));

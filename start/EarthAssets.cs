@@ -29,7 +29,7 @@ public static partial class Scenes
 		s_Dirt.unit = "t";
 		s_Dirt.productWeightPerUnit = 100f;
 
-		s_ExcavatorObject = MakeVehicleObject(ExcavatorName, "Excavator", "A tracked excavator that digs with a bucket or breaks slabs with a jackhammer.", "Digger", 40000);
+		s_ExcavatorObject = MakeVehicleObject(ExcavatorName, "Excavator", "A tracked excavator that digs with a bucket or breaks slabs with a jackhammer.", "Excavator", 40000);
 		s_DumpTruckObject = MakeVehicleObject(DumpTruckName, "Dump truck", "A tipper truck that carries dirt.", "Tipper", 30000);
 		s_BucketTool = MakeTool("Bucket");
 		s_JackhammerTool = MakeTool("Jackhammer");

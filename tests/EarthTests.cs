@@ -72,6 +72,7 @@ public class EarthTests
 			Assert.Contains("100%", Percent(game));
 			Empty(game, 1.5f);
 			Assert.Equal(coins + 3000 + 300, Data.coins);
+			Assert.True(Game.Controller.currentProfile.profileData.skillDigging > 0);
 			Assert.Equal(Truck.productLocations[Site.constructionID], Truck.cargo, 3);
 
 			// The truck tips its load into the DirtFactory: six times the cargo (dirtMulitplier) at rate 1.

@@ -1061,14 +1061,14 @@ public class Building : MonoBehaviour
     }
 
     /// <summary>
-    /// Reverses EndDelivery when delivered stock falls back under the threshold. It does not rewind
-    /// currentTask if the site has already moved past this delivery.
+    /// Reverses EndDelivery when delivered stock falls back under the threshold. A delivery the
+    /// site has already moved past stays finished (a reload recounts only the pieces still lying).
     /// </summary>
     public void UndoDelivery(ConstructionTask ct, Product prod, float perc)
     {
         MonoTask tmpTask = deliveryTasks.Find(n => n.scriptableObject == ct);
 
-        if (tmpTask != null)
+        if (tmpTask != null && (tmpTask == currentTask || tasks.Contains(tmpTask)))
         {
             tmpTask.IsActive = true;
             tmpTask.isCurrent = true;

@@ -11,8 +11,8 @@ public class HouseTests
 	static Plot Lot { get { return GameObject.Find("Plots/Riverside").GetComponent<Plot>(); } }
 	static Product Product(string name) { return Resources.Load<Product>("Products/" + name); }
 	static MonoTask Step(Building building, string task) { return building.allTasks.Single(t => t.scriptableObject.name == task); }
-	/// <summary>A piece of the product, one not counted by a delivery first.</summary>
-	static DragableProduct Piece(string product) { return Object.FindObjectsOfType<DragableProduct>().Where(p => p.product == Product(product)).OrderBy(p => p.used).First(); }
+	/// <summary>A piece of the product, one counted by a delivery first.</summary>
+	static DragableProduct Piece(string product) { return Object.FindObjectsOfType<DragableProduct>().Where(p => p.product == Product(product)).OrderBy(p => !p.used).First(); }
 	static int Warehouse(string product) { return Game.Controller.currentProfile.products.Where(p => p.product == Product(product) && p.location == ProductData.ProductLocation.WAREHOUSE).Sum(p => p.amount); }
 
 	/// <summary>A new profile owns Riverside and starts the small house on it.</summary>
@@ -129,16 +129,16 @@ public class HouseTests
 	}
 
 	[Fact]
-	public void AReloadRecountsTheDeliveryAndKeepsTheWallsAndTheirPhasePrice()
+	public void AReloadRecountsTheDeliveryAndKeepsTheWallsTheirPhasePriceAndTheRoofsPieces()
 	{
 		using (var game = new Game())
 		{
 			StartHouse(game, "Reloaders");
-			Deliver(game, "Bricks1", "Planks1");
+			Deliver(game, "Bricks1", "Planks1", "RoofTiles");
 			SaveAndReenter(game, "Reloaders");
 			var house = Lot.building;
 			Assert.Equal("DeliverMaterials", house.currentTask.scriptableObject.name);
-			Assert.Equal(0.4f, house.currentTaskDonePercentage, 3);
+			Assert.Equal(0.6f, house.currentTaskDonePercentage, 3);
 
 			Skip(game, house);
 			Skip(game, house);
@@ -155,10 +155,12 @@ public class HouseTests
 			Assert.Equal(("BuildWalls", 0.5f), (house.currentTask.scriptableObject.name, house.currentTaskDonePercentage));
 			Assert.Equal(1, walls.bricksTriggers.Count(t => !t.enabled));
 			int coins = Data.coins;
+			// The last brick lay outside the delivery area: counting it leaves the passed delivery below its mark.
 			walls.BricksDelivered(Piece(Scenes.BricksName));
 			game.Run("wait 3");
 			Assert.Equal(coins + 2000, Data.coins);
 			Assert.Equal("Roof", house.currentTask.scriptableObject.name);
+			Assert.NotNull(GameObject.Find(Scenes.RoofTilesName + "(Clone)"));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

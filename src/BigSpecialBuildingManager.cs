@@ -262,7 +262,8 @@ public class BigSpecialBuildingManager : SpecialBuilding
                     // Finished tasks exclude the current one. Example: 4 tasks with 2 left gives
                     // 1, plus current 0.5, giving 1.5 / 4 = 0.375.
                     taskPercentage += buildings[i].build.allTasks.Count - buildings[i].build.tasks.Count - 1;
-                    taskPercentage += Mathf.Clamp01(buildings[i].build.currentTaskDonePercentage);
+                    // A finished part's last task counts as done.
+                    taskPercentage += buildings[i].build.finished ? 1f : Mathf.Clamp01(buildings[i].build.currentTaskDonePercentage);
                     taskPercentage /= buildings[i].build.allTasks.Count;
                     percentage += taskPercentage;
                 }
@@ -272,12 +273,31 @@ public class BigSpecialBuildingManager : SpecialBuilding
 
             //Show the percentage.
             EventsManager.GetInstance().ConstructionProgressFun(-1, percentage, null);
+        }
+    }
 
-            // Reaching 1 finishes the site. SpawnFinishedBuilding then clears buildings.
-            if (percentage >= 1.0f)
+    /// <summary>
+    /// Asked by a finishing part: false while another part is still at work. Otherwise the other
+    /// parts' task income is added to the last part's, which then pays the contract's bonus and
+    /// becomes building, whose stats fill the contract's summary.
+    /// </summary>
+    public bool PartsFinished(Building last)
+    {
+        if (System.Array.Exists(buildings, b => !b.build.finished))
+            return false;
+
+        foreach (SpecialBuildingPart part in buildings)
+        {
+            if (part.build == last)
+                continue;
+            foreach (var income in part.build.stats.tasksIncome)
             {
-                SpawnFinishedBuilding();
+                int sum;
+                last.stats.tasksIncome.TryGetValue(income.Key, out sum);
+                last.stats.tasksIncome[income.Key] = sum + income.Value;
             }
         }
+        building = last;
+        return true;
     }
 }

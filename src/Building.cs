@@ -619,6 +619,15 @@ public class Building : MonoBehaviour
 
         finished = true;
 
+        // A part of a multi-part contract ends the contract only as its last part done, and then
+        // sends the contract's events (a part at work sends none).
+        if (sb != null)
+        {
+            if (!(area as BigSpecialBuildingManager).PartsFinished(this))
+                return;
+            sendEvents = true;
+        }
+
         MGAnalytics.getInstance().LogEvent("Building", "Finished", name, 1L);
 
         TutorialManager.GetInstance().TriggerTutorial(34, false, false);

@@ -154,8 +154,9 @@ public class UINotifications : MonoBehaviour
         plot = null;
         plot2 = null;
 
-        // This is an exact type comparison, so a subclass of Plot or SpecialBuilding takes neither
-        // branch. The panel is still shown by the steps after the branches.
+        // The Plot check is an exact type comparison, so a subclass of Plot takes neither branch;
+        // a multi-part contract takes the SpecialBuilding one. The panel is still shown by the
+        // steps after the branches.
         if (eventPlot.GetType() == typeof(Plot))
         {
             plot = (Plot)eventPlot;
@@ -265,7 +266,7 @@ public class UINotifications : MonoBehaviour
                 Resources.UnloadUnusedAssets();
             }
         }
-        else if (eventPlot.GetType() == typeof(SpecialBuilding))
+        else if (eventPlot is SpecialBuilding)
         {
             // Follows the same steps as the Plot branch, except that the prefab comes from
             // project.GetPrefab() and no sell price is set.

@@ -156,7 +156,7 @@ public class ClearingTests
 	}
 
 	[Fact]
-	public void ATerraceFinishingLocksItsVertsOnTheSharedGroundAndPays()
+	public void ATerraceFinishingLocksItsVertsOnTheSharedGroundAndPaysAndTheLastEndsTheContract()
 	{
 		using (var game = new Game())
 		{
@@ -164,6 +164,7 @@ public class ClearingTests
 			game.Run("click Canvas/MapButton", "click " + List + "ContractItem(Clone)[3]/Details", "click Canvas/ContractDetails/Content/TakeJob", "wait 2");
 			var ground = GameObject.Find("Sites/Terraces/Ground").GetComponent<BuildingGroundProxy>();
 			var terraceA = GameObject.Find("Sites/Terraces/TerraceA(Clone)").GetComponent<Building>();
+			var terraceB = GameObject.Find("Sites/Terraces/TerraceB(Clone)").GetComponent<Building>();
 			int coins = Coins;
 
 			// A stroke inside TerraceA alone.
@@ -175,7 +176,15 @@ public class ClearingTests
 
 			Assert.NotEmpty(terraceA.buildingVerts);
 			Assert.All(terraceA.buildingVerts, v => Assert.False(ground.IsUnlocked(v)));
-			Assert.Equal(coins + 2000 + 200, Coins);
+			Assert.Equal(coins + 2000, Coins);
+			Assert.NotNull(GameObject.Find("Sites/Terraces/TerraceB(Clone)"));
+
+			// TerraceB's pit reported dug (its receiver's progress): the contract pays it, then its bonus and summary.
+			terraceB.JobProgress(1f, terraceB.currentTask.task);
+			game.Run("wait 2");
+			Assert.Equal(coins + 4000 + 400, Coins);
+			Assert.Contains("Total  text=\"4400\"", game.Run("wait 3", "show Canvas/ProjectFinished/Content"));
+			Assert.Null(GameObject.Find("Sites/Terraces/Ground"));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

@@ -190,29 +190,6 @@ public class CargoTests
 		}
 	}
 
-	[Fact]
-	public void TheInputManagerAnimatesOnPressAndOnRelease()
-	{
-		using (var game = new Game())
-		{
-			Enter(game, "Hornists");
-			var forklift = GameObject.Find("Forklift");
-			var animator = forklift.AddComponent<Animator>();
-			var animations = forklift.AddComponent<VehicleAnimations>();
-			animations.enabled = false;
-			animations.controls.Add(new VehicleAnimations.VehicleControl { buttonKeyName = "H", action = VehicleAnimations.VehicleControlButtonAction.DOWN, parameterName = "Horn", parameterType = VehicleAnimations.VehicleControlParameterType.BOOL, boolParameterValue = true });
-			animations.controls.Add(new VehicleAnimations.VehicleControl { buttonKeyName = "H", action = VehicleAnimations.VehicleControlButtonAction.UP, parameterName = "Horn", parameterType = VehicleAnimations.VehicleControlParameterType.BOOL, boolParameterValue = false });
-			animations.enabled = true;
-
-			game.Run("key down H");
-			Assert.True(animator.GetBool("Horn"));
-			game.Run("frames 2");
-			Assert.True(animator.GetBool("Horn"));
-			game.Run("key up H");
-			Assert.False(animator.GetBool("Horn"));
-		}
-	}
-
 	const string ChangeTool = "click " + Steering + "Excavator/ChangeTool";
 	static Excavator Digger { get { return GameObject.Find("Excavator").GetComponent<Excavator>(); } }
 

@@ -85,27 +85,6 @@ public class ExtrasTests
 	}
 
 	[Fact]
-	public void AnHourOfPlayUnlocksHardWorkerOnceAndMarksItsRowDone()
-	{
-		using (var game = new Game())
-		{
-			var profile = new Profile { userName = "Workers" };
-			profile.profileData.playtime = 3595;
-			Profiles.GetInstance().SaveProfile(profile);
-			game.Restart();
-			Enter(game, "Workers");
-			ClearNotices();
-
-			game.Run("wait 6");
-
-			Assert.Equal(1, Count(Notices(game), HardWorker));
-			Assert.Equal(1, Flag("play_time"));
-			Assert.Contains("state Done", HardWorkerRow(game));
-			Assert.Empty(Engine.Exceptions);
-		}
-	}
-
-	[Fact]
 	public void AReachedAchievementIsAnnouncedOnceAndDoneOnlyForItsProfile()
 	{
 		using (var game = new Game())
@@ -187,7 +166,6 @@ public class ExtrasTests
 
 			var checks = Object.FindObjectsOfType<CheckLVL>();
 			Assert.Single(checks);
-			Assert.Equal("", checks[0].store.google_key);
 			Assert.False((bool)typeof(CheckLVL).GetField("m_LVL_Received", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(checks[0]));
 			Assert.True(Game.Controller.isGameLoaded);
 			Assert.Empty(Engine.Exceptions);

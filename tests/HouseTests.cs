@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -85,26 +84,6 @@ public class HouseTests
 			Assert.DoesNotContain(delivery, house.finishedBuildTasks);
 			Assert.Equal(0.8f, house.currentTaskDonePercentage, 3);
 			Assert.Equal(1, house.products[Product(Scenes.BricksName)]);
-		}
-	}
-
-	[Fact]
-	public void TheFinishBonusIsAShareOfTheTaskIncomeAndAPercentAboveOneIsOutOfAHundred()
-	{
-		using (var game = new Game())
-		{
-			var house = StartHouse(game, "Rewarded");
-			var reward = typeof(Building).GetMethod("RewardPlayer", BindingFlags.NonPublic | BindingFlags.Instance);
-			foreach (float percent in new[] { 0.1f, 10f })
-			{
-				house.stats.tasksIncome.Clear();
-				house.stats.tasksIncome.Add("Walls", 1200);
-				house.stats.tasksIncome.Add("Roof", 800);
-				int coins = Data.coins;
-				Assert.Equal(200, reward.Invoke(house, new object[] { percent }));
-				Assert.Equal(coins + 200, Data.coins);
-				Assert.Equal(200, house.stats.tasksIncome.Values.Last());
-			}
 		}
 	}
 

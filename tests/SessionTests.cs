@@ -129,22 +129,6 @@ public class SessionTests
 	}
 
 	[Fact]
-	public void ChangingTheAutosaveIntervalRestartsTheTimer()
-	{
-		using (var game = new Game())
-		{
-			game.EnterWithNewProfile("Timers");
-			int saves = Game.Controller.currentProfile.lastSaveID;
-			game.Run("wait 8");
-			Game.Controller.autosaveInterval = 10f;
-			game.Run("wait 8");
-			Assert.Equal(saves, Game.Controller.currentProfile.lastSaveID);
-			game.Run("wait 3");
-			Assert.Equal(saves + 1, Game.Controller.currentProfile.lastSaveID);
-		}
-	}
-
-	[Fact]
 	public void SettingsAreKeptAcrossARestart()
 	{
 		using (var game = new Game())

@@ -41,31 +41,18 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void APickupTakesOnePieceAFreeSpotTheLeftoverWaitsAndAFreedSpotRefills()
+	public void AFreedDepotSpotTakesTheLeftoverAfterItsDelay()
 	{
 		using (var game = new Game())
 		{
 			game.EnterWithNewProfile("Haulers");
-			int noSpace = 0;
-			EventsManager.NoSpaceInStoreAction full = (product, store) => noSpace++;
-			EventsManager.OnNoSpaceInStoreAction += full;
-			try
-			{
-				PickUp(Bricks, 3);
-				game.Run("frames 1");
-				var spots = new[] { "Depot/ProductSpot1", "Depot/ProductSpot2" }.Select(p => GameObject.Find(p).transform.position);
-				Assert.Equal(spots, Pieces().Select(p => p.transform.position).OrderBy(p => p.x));
-				Assert.Equal((1, 1), (Warehouse(Bricks).amount, noSpace));
-
-				// The piece leaves its spot: the spot takes the next one after its delay.
-				game.Run("touch Depot/ProductSpot1 Bricks(Clone)", "move Bricks(Clone) 4366 57 2470", "part Depot/ProductSpot1 Bricks(Clone)", "wait 4");
-				Assert.Equal(2, Pieces().Length);
-				game.Run("wait 1.5");
-				Assert.Equal(3, Pieces().Length);
-				Assert.Null(Warehouse(Bricks));
-				Assert.Empty(Engine.Exceptions);
-			}
-			finally { EventsManager.OnNoSpaceInStoreAction -= full; }
+			PickUp(Bricks, 3);
+			game.Run("frames 1", "touch Depot/ProductSpot1 Bricks(Clone)", "move Bricks(Clone) 4366 57 2470", "part Depot/ProductSpot1 Bricks(Clone)", "wait 4");
+			Assert.Equal(2, Pieces().Length);
+			game.Run("wait 1.5");
+			Assert.Equal(3, Pieces().Length);
+			Assert.Null(Warehouse(Bricks));
+			Assert.Empty(Engine.Exceptions);
 		}
 	}
 

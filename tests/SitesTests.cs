@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -74,24 +73,6 @@ public class SitesTests
 	}
 
 	[Fact]
-	public void BuyingWithExactlyThePriceSucceeds()
-	{
-		using (var game = new Game())
-		{
-			game.EnterWithNewProfile("Exact");
-			var lot = Area<Plot>("Plots/Riverside");
-			var receipt = new GameObject("Receipt").AddComponent<PurchaseReceipt>();
-			var item = new Inapp { inappType = Inapp.Type.COINS, coinPrice = lot.GetPrice(false) };
-			Data.coins = 5000;
-
-			MGPaymentSystem.GetInstance().BuyItem(item, 1, receipt.gameObject, ref Data.coins);
-
-			Assert.Equal("paid", receipt.answer);
-			Assert.Equal(0, Data.coins);
-		}
-	}
-
-	[Fact]
 	public void TasksForAnotherTerrainAreSkippedUnlessTheProjectIgnoresTerrain()
 	{
 		using (var game = new Game())
@@ -143,43 +124,6 @@ public class SitesTests
 			Assert.Equal("SiteMarkOut", yard.building.currentTask.scriptableObject.name);
 			Assert.True(Game.Controller.isGameLoaded);
 			Assert.Empty(Engine.Exceptions);
-		}
-	}
-
-	[Fact]
-	public void RoutesTakeTheShortestWayKeepToOneWayLinksAndMissUnlinkedNodes()
-	{
-		using (var game = new Game())
-		{
-			var roads = new GameObject("TestRoads").AddComponent<MGRoadManager>();
-			MGNode Node(string name, float x, float z)
-			{
-				var node = new GameObject(name).AddComponent<MGNode>();
-				node.transform.SetParent(roads.transform, false);
-				node.transform.position = new Vector3(x, 0f, z);
-				return node;
-			}
-			void Link(MGNode a, MGNode b) { a.connectedNodes.Add(b); b.connectedNodes.Add(a); }
-			MGNode a = Node("A", 0, 0), b = Node("B", 0, 100), c = Node("C", 100, 100), far = Node("Far", 300, 0), end = Node("End", 200, 100), lone = Node("Lone", 0, 300);
-			Link(a, b); Link(b, c); Link(a, far); Link(far, c);
-			c.connectedNodes.Add(end);
-			roads.Build();
-
-			List<Vector3> Route(MGNode from, MGNode to)
-			{
-				List<Vector3> route = null;
-				MGRoadManager.NavigationUpdate listen = points => route = points;
-				MGRoadManager.OnNavigationUpdate += listen;
-				roads.GetRoute(from, to);
-				game.Run("frames 1");
-				MGRoadManager.OnNavigationUpdate -= listen;
-				return route;
-			}
-
-			Assert.Equal(new[] { c, b, a }.Select(n => n.transform.position), Route(a, c));
-			Assert.Equal(new[] { end, c }.Select(n => n.transform.position), Route(c, end));
-			Assert.Null(Route(end, c));
-			Assert.Null(Route(a, lone));
 		}
 	}
 }

@@ -104,7 +104,6 @@ public class MGRoadManager : MonoBehaviour
 
 	private List<MGNode> nodes = new List<MGNode>();
 	private List<MGRoadCrossing> crossings = new List<MGRoadCrossing>();
-	private bool built = false;
 
 	private static MGRoadManager instance = null;
 
@@ -138,11 +137,10 @@ public class MGRoadManager : MonoBehaviour
 	#region Graph
 
 	/// <summary>
-	/// (Re)builds lane points, routes and crossings from the MGNode children.
+	/// Builds lane points, routes and crossings from the MGNode children.
 	/// </summary>
-	public void Build()
+	private void Build()
 	{
-		built = true;
 		nodes = new List<MGNode>(GetComponentsInChildren<MGNode>(true));
 		points = new List<NavigationPoint>();
 		crossings = new List<MGRoadCrossing>();
@@ -369,10 +367,6 @@ public class MGRoadManager : MonoBehaviour
 	/// </summary>
 	public MGNode GetClosestNode(Vector3 position)
 	{
-		if (!built)
-		{
-			Build();
-		}
 		MGNode best = null;
 		float bestDist = float.MaxValue;
 		for (int i = 0; i < nodes.Count; i++)
@@ -393,10 +387,6 @@ public class MGRoadManager : MonoBehaviour
 
 	public List<MGNode> GetNodesInRadious(Vector3 position, float radious)
 	{
-		if (!built)
-		{
-			Build();
-		}
 		List<MGNode> result = new List<MGNode>();
 		for (int i = 0; i < nodes.Count; i++)
 		{
@@ -415,10 +405,6 @@ public class MGRoadManager : MonoBehaviour
 	/// </summary>
 	public NavigationPoint GetNearestPoint(Transform t, HashSet<NavigationPoint> ignore, bool anyDirection, bool onlyAIEnabled)
 	{
-		if (!built)
-		{
-			Build();
-		}
 		if (t == null)
 		{
 			return null;

@@ -8,8 +8,7 @@ using Rewired;
 /// Maps named actions ("Steer", "Accelerate", "Scroll", vehicle control keys) to Unity input and
 /// raises action events for registered delegates. A delegate is registered per (action, update
 /// loop, event type); the form without an event type registers for AxisActiveOrJustInactive, so
-/// it is removed by the four-argument Remove with that type. Bindings belong to a category (an
-/// empty category is always active); SetCategory picks the active one.
+/// it is removed by the four-argument Remove with that type.
 /// </summary>
 public class MGInputManager : MonoBehaviour
 {
@@ -17,19 +16,13 @@ public class MGInputManager : MonoBehaviour
 	public class ActionBinding
 	{
 		public string actionName;
-		public string category = string.Empty;
 		/// <summary>
 		/// Unity input axis read for the action ("Horizontal", "Vertical"); may be empty.
 		/// </summary>
 		public string axisName = string.Empty;
-		public KeyCode positiveKey = KeyCode.None;
-		public KeyCode negativeKey = KeyCode.None;
 	}
 
 	public List<ActionBinding> bindings = new List<ActionBinding>();
-
-	[SerializeField]
-	private string currentCategory = string.Empty;
 
 	private struct DelegateKey : IEquatable<DelegateKey>
 	{
@@ -105,13 +98,15 @@ public class MGInputManager : MonoBehaviour
 		return ready;
 	}
 
+	/// <summary>
+	/// The bindings have no categories: every one is always active.
+	/// </summary>
 	public void SetCategory(string category)
 	{
-		currentCategory = category ?? string.Empty;
 	}
 
 	/// <summary>
-	/// The action's value in -1..1: its bound keys and Unity axis, or, without a binding, the Unity
+	/// The action's value in -1..1: its bound Unity axis, or, without a binding, the Unity
 	/// axis of the same name.
 	/// </summary>
 	public float GetAxis(string actionName)
@@ -121,7 +116,7 @@ public class MGInputManager : MonoBehaviour
 		for (int i = 0; i < bindings.Count; i++)
 		{
 			ActionBinding b = bindings[i];
-			if (b == null || b.actionName != actionName || !IsActive(b))
+			if (b == null || b.actionName != actionName)
 			{
 				continue;
 			}
@@ -129,14 +124,6 @@ public class MGInputManager : MonoBehaviour
 			if (!string.IsNullOrEmpty(b.axisName))
 			{
 				value += Input.GetAxis(b.axisName);
-			}
-			if (b.positiveKey != KeyCode.None && Input.GetKey(b.positiveKey))
-			{
-				value += 1f;
-			}
-			if (b.negativeKey != KeyCode.None && Input.GetKey(b.negativeKey))
-			{
-				value -= 1f;
 			}
 		}
 		if (!bound)
@@ -149,11 +136,6 @@ public class MGInputManager : MonoBehaviour
 			}
 		}
 		return Mathf.Clamp(value, -1f, 1f);
-	}
-
-	private bool IsActive(ActionBinding b)
-	{
-		return string.IsNullOrEmpty(b.category) || b.category == currentCategory;
 	}
 
 	private static bool TryKey(string name, out KeyCode key)

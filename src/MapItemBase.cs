@@ -11,11 +11,6 @@ public class MapItemBase : MapItem
 	public string iconAtlas = "icons_atlas";
 	public string iconName = "base";
 
-	protected override void Awake()
-	{
-		base.Awake();
-	}
-
 	public override void Build()
 	{
 		base.Build();

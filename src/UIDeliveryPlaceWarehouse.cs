@@ -90,10 +90,6 @@ public class UIDeliveryPlaceWarehouse : MonoBehaviour{
     /// was typed; a site's share is changed on its own row.
     /// </summary>
     public void ValueChanged(){
-        int tempAmount = 0;
-        if(int.TryParse(amountInput.text, out tempAmount)){
-            availableAmount = tempAmount;
-        }
         ValidateAmount();
     }
 

@@ -20,8 +20,6 @@ namespace UnityStandardAssets.Vehicles.Car
 		public float MaxSpeed = 20f;
 
 		[HideInInspector] public float CurrentSteerAngle;
-		[HideInInspector] public float AccelInput;
-		[HideInInspector] public float BrakeInput;
 
 		private Rigidbody m_Rigidbody;
 
@@ -49,8 +47,8 @@ namespace UnityStandardAssets.Vehicles.Car
 		public void Move(float steering, float accel, float footbrake, float handbrake, bool allowReverse)
 		{
 			steering = Mathf.Clamp(steering, -1f, 1f);
-			AccelInput = accel = Mathf.Clamp(accel, 0f, 1f);
-			BrakeInput = footbrake = Mathf.Clamp01(footbrake);
+			accel = Mathf.Clamp(accel, 0f, 1f);
+			footbrake = Mathf.Clamp01(footbrake);
 			handbrake = Mathf.Clamp(handbrake, 0f, 1f);
 
 			if (m_WheelColliders == null)

@@ -224,12 +224,6 @@ namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode { Single, Additive }
 
-	public struct Scene
-	{
-		readonly string m_Name;
-		internal Scene(string name) { m_Name = name; }
-	}
-
 	/// <summary>Scenes are built by the builders the host registered under their names.</summary>
 	public static class SceneManager
 	{
@@ -238,8 +232,6 @@ namespace UnityEngine.SceneManagement
 		static readonly List<KeyValuePair<string, LoadSceneMode>> s_Pending = new List<KeyValuePair<string, LoadSceneMode>>();
 		static readonly List<AsyncOperation> s_Ops = new List<AsyncOperation>();
 		internal static string CurrentSceneName = "";
-
-		public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
 		/// <summary>The host registers the code that builds a scene; LoadScene runs it.</summary>
 		public static void Register(string name, Action builder) { s_Builders[name] = builder; }
@@ -275,7 +267,6 @@ namespace UnityEngine.SceneManagement
 				CurrentSceneName = p.Key;
 				using (Engine.Building()) s_Builders[p.Key]();
 				if (p.Value == LoadSceneMode.Additive) CurrentSceneName = previous;
-				sceneLoaded?.Invoke(new Scene(p.Key), p.Value);
 			}
 			foreach (var op in s_Ops) op.isDone = true;
 			s_Ops.Clear();

@@ -367,11 +367,11 @@ public class EventsManager : MonoBehaviour {
   /// <summary>
   /// state is forwarded as given.
   /// </summary>
-  public void ConstructionFinishFun() { ConstructionFinishFun(-1, true, null); }
-
   public void ConstructionFinishFun(int building, bool state, ConstructionTask ct) {
     if (OnConstructionFinish != null) {
       OnConstructionFinish(building, state, ct);
     }
   }
+
+  public void ConstructionFinishFun() { ConstructionFinishFun(-1, true, null); }
 }

@@ -689,8 +689,6 @@ public class PartingGround : Ground {
     }
 
     /// <summary> Update "Hm" coordinate or Z in collider verts </summary>
-    public void UpdateColliders() { UpdateColliders(updateAllColliders); }
-
     public virtual void UpdateColliders(bool updateAllColliders) {
         if (points == null || points.Length == 0) {
             return;
@@ -735,6 +733,8 @@ public class PartingGround : Ground {
         }
         collidersToUpdate.Clear();
     }
+
+    public void UpdateColliders() { UpdateColliders(updateAllColliders); }
 
     /// <summary> Save vert and mesh values to ScriptableObject file </summary>
     private bool CanOverrideGroundData() {

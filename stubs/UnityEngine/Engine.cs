@@ -266,15 +266,17 @@ namespace UnityEngine
 			try
 			{
 				Time.Advance();
-				foreach (var mb in Behaviours())
-					if (mb.m_Awoken && !mb.m_Started && mb.isActiveAndEnabled && Object.IsAlive(mb)) { mb.m_Started = true; Send(mb, "Start"); }
+				RunStarts();
 				Phase("FixedUpdate");
 				Animator.EvaluateAll(true);
 				Phase("Update");
 				RunInvokes();
 				RunCoroutines(false);
 				Animator.EvaluateAll(false);
+				// Objects enabled during the frame start before its end, as in Unity.
+				RunStarts();
 				Phase("LateUpdate");
+				RunStarts();
 				RunCoroutines(true);
 				foreach (var p in s_DestroyLater.Where(p => Time.time >= p.Value).ToList()) { s_DestroyLater.Remove(p); Object.Destroy(p.Key); }
 				while (s_DestroyQueue.Count > 0)
@@ -287,6 +289,11 @@ namespace UnityEngine
 			}
 			finally { InFrame = false; }
 			SceneManagement.SceneManager.RunPending();
+		}
+		static void RunStarts()
+		{
+			foreach (var mb in Behaviours())
+				if (mb.m_Awoken && !mb.m_Started && mb.isActiveAndEnabled && Object.IsAlive(mb)) { mb.m_Started = true; Send(mb, "Start"); }
 		}
 		static void Phase(string message)
 		{

@@ -1622,6 +1622,14 @@ public class Building : MonoBehaviour
                 } else
                     loaded = true;
 
+                // A finished part of a multi-part contract (saved with no current task) ends its
+                // last task too, unpaid, and stays finished.
+                if (sb != null && pd.currentTask == null)
+                {
+                    currentTask.End(false);
+                    finished = true;
+                }
+
                 stats = pd.stats;
                 if (stats == null)
                 {

@@ -49,6 +49,8 @@ public class SpecialBuildingPart {
     PlotData pd = new PlotData();
     bsd.PackData(ref pd);
     pd.project = project;
+    // A finished part is saved with no current task, so its load ends its last task too.
+    if (build.finished) pd.currentTask = null;
     return pd;
   }
 

@@ -179,6 +179,11 @@ public class ClearingTests
 			Assert.Equal(coins + 2000, Coins);
 			Assert.NotNull(GameObject.Find("Sites/Terraces/TerraceB(Clone)"));
 
+			// Saved and entered again (the shared ground's heights load for a few frames): TerraceA stays finished.
+			game.Run("click Canvas/PauseButton", "click Canvas/Pause/Content/SaveAndExit", "wait 1", "click \"Canvas/Profiles/Content/List/Profile Finishers\"", "wait 1");
+			terraceB = GameObject.Find("Sites/Terraces/TerraceB(Clone)").GetComponent<Building>();
+			Assert.True(GameObject.Find("Sites/Terraces/TerraceA(Clone)").GetComponent<Building>().finished);
+
 			// TerraceB's pit reported dug (its receiver's progress): the contract pays it, then its bonus and summary.
 			terraceB.JobProgress(1f, terraceB.currentTask.task);
 			game.Run("wait 2");

@@ -172,11 +172,6 @@ public class MGInputManager : MonoBehaviour
 		list.Add(callback);
 	}
 
-	public void RemoveInputEventDelegate(Action<InputActionEventData> callback, UpdateLoopType updateLoop, string actionName)
-	{
-		RemoveInputEventDelegate(callback, updateLoop, InputActionEventType.AxisActiveOrJustInactive, actionName);
-	}
-
 	/// <summary>
 	/// Removes one registration of callback for (action, loop, event type); delegates compare by
 	/// target and method.

@@ -4,24 +4,7 @@ using UnityEngine;
 public class MgEventIntFloatTask : MgEvent {
 		
 	public delegate void IntFloatTaskFunction(int building, float progress, ConstructionTask task);
-	/// <summary>
-	/// Null until the first Add and after the last Remove; Run and GetListenersCount treat null as
-	/// no listeners.
-	/// </summary>
 	private IntFloatTaskFunction ev;
-	
-	public MgEventIntFloatTask Add (IntFloatTaskFunction b){
-		if (showLog) Debug.Log("Event " + name + " --- Add(VoidFunction b)");
-		// Adding a handler twice registers it twice and it runs twice; Remove takes out one
-		// occurrence, and removing an absent handler changes nothing.
-		ev += b;
-		return this;
-	}
-	public MgEventIntFloatTask Remove (IntFloatTaskFunction b){
-		if (showLog) Debug.Log("Event " + name + " --- Remove(VoidFunction b)");
-		ev -= b;
-		return this;
-	}
 	
 	public void Run (int building, float progress, ConstructionTask task){
 		if (showLog) Debug.Log("Event " + name + " --- Run()");
@@ -42,31 +25,8 @@ public class MgEventIntFloatTask : MgEvent {
 			if (showLog) Debug.Log("Event " + name + " is locked - it will not be called");
 		}
 	}
-	public int RunAndReturnListenersCount (int building, float progress, ConstructionTask task){
-		if (showLog) Debug.Log("Event " + name + " --- RunAndReturnListenersCount()");
-		// The count is taken before Run, so it is returned even when the event is locked and
-		// nothing ran, and ignores listeners added or removed during the call.
-		int retValue = GetListenersCount();
-		Run(building, progress, task);
-		return retValue;
-	}
 	public override int GetListenersCount (){
 		if (showLog) Debug.Log("Event " + name + " --- GetListenersCount()");
 		return ev == null ? 0 : ev.GetInvocationList().Length;
-	}
-	
-	public static MgEventIntFloatTask operator +(MgEventIntFloatTask a, IntFloatTaskFunction b){
-		// A null event or null handler yields null, so "e += null" sets the caller's reference to
-		// null instead of leaving it unchanged.
-		if (a != null && b != null) { //make sure a is not null, because an 'event' is never null!
-			return a.Add(b);
-		}
-		return null;
-	}
-	public static MgEventIntFloatTask operator -(MgEventIntFloatTask a, IntFloatTaskFunction b){
-		if (a != null && b != null) { 
-			return a.Remove(b);
-		}
-		return null;
 	}
 }

@@ -42,14 +42,6 @@ public class MgEventVehicle : MgEvent {
 			if (showLog) Debug.Log("Event " + name + " is locked - it will not be called");
 		}
 	}
-	public int RunAndReturnListenersCount (Vehicle vehicle){
-		if (showLog) Debug.Log("Event " + name + " --- RunAndReturnListenersCount()");
-		// The count is taken before Run, so it is returned even when the event is locked and
-		// nothing ran, and ignores listeners added or removed during the call.
-		int retValue = GetListenersCount();
-		Run(vehicle);
-		return retValue;
-	}
 	public override int GetListenersCount (){
 		if (showLog) Debug.Log("Event " + name + " --- GetListenersCount()");
 		return ev == null ? 0 : ev.GetInvocationList().Length;

@@ -1,5 +1,4 @@
 // Game interface: a vehicle that a construction site can take over as a static site machine (the site crane).
-using UnityEngine;
 
 public interface IConvertableVehicle
 {

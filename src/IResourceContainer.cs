@@ -1,5 +1,4 @@
 // Game interface: anything that accepts a bulk load (dirt, concrete) from a dropper or a scoop.
-using UnityEngine;
 
 public interface IResourceContainer
 {

@@ -249,7 +249,7 @@ public class MGInputManager : MonoBehaviour
 			{
 				continue;
 			}
-			InputActionEventData data = new InputActionEventData(key.action, loop, key.type, axis);
+			InputActionEventData data = new InputActionEventData(key.action, axis);
 			Action<InputActionEventData>[] callbacks = entries[i].Value.ToArray();
 			for (int c = 0; c < callbacks.Length; c++)
 			{

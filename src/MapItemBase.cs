@@ -1,5 +1,4 @@
 // Game class: the map list row for the player's main base.
-using UnityEngine;
 
 /// <summary>
 /// Shows the main base with its name and description from the inspector.

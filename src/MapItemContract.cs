@@ -1,5 +1,4 @@
 // Game class: the map list row for a contract (special building).
-using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>

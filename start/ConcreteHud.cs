@@ -2,7 +2,6 @@
 // on and off, and the plant's Plant/Fill toggle it shows while the mixer stands at the plant) and
 // CementPomp/Cargo (pours the connected mixer's concrete).
 using UnityEngine;
-using UnityEngine.UI;
 
 public static partial class Scenes
 {

@@ -1,7 +1,6 @@
 // The earthworks' side of "GameHUD": the Excavator's Working/Bucket lever and its ChangeTool button,
 // the DumpTruck's Tipper lever, in the steering containers BuildSteerings made.
 using UnityEngine;
-using UnityEngine.UI;
 
 public static partial class Scenes
 {

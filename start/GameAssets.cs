@@ -1,7 +1,6 @@
 // The game scene's assets, built in code as the editor would have saved them: the two starting vehicles'
 // VehicleObject assets and prefabs (at the Resources paths the code loads them from), the vehicle
 // map icon, the MgEventsList with every named event, and the achievement catalogue.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -187,7 +187,6 @@ public static partial class Scenes
 		MakeButton(content, "GoToMenu", "Exit without saving").onClick.AddPersistentListener(pause, "GoToMenu");
 		var list = Node("Notifications", content);
 		pause.scrollView = list.AddComponent<ScrollRect>();
-		pause.scrollView.horizontal = false;
 		pause.notificationsContainer = (RectTransform)Node("List", list.transform).transform;
 		pause.scrollView.content = pause.notificationsContainer;
 		pause.emptyNotificationsList = (RectTransform)Label(list.transform, "Empty", "No notifications").transform;

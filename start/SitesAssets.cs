@@ -4,7 +4,6 @@
 // ("ScriptableObjects/BuildingProjects/"), the quest project
 // ("ScriptableObjects/AdditionalQuests/"), the project list and the site prefab
 // ("ConstructionPrefabs/SiteShed"). Later projects join here: their tasks, phases and a prefab.
-using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 

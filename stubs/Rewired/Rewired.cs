@@ -21,16 +21,11 @@ namespace Rewired
 		readonly string m_ActionName;
 		readonly float m_Axis;
 
-		public InputActionEventData(string actionName, UpdateLoopType updateLoop, InputActionEventType eventType, float axis)
+		public InputActionEventData(string actionName, float axis)
 		{
 			m_ActionName = actionName;
-			this.updateLoop = updateLoop;
-			this.eventType = eventType;
 			m_Axis = axis;
 		}
-
-		public readonly UpdateLoopType updateLoop;
-		public readonly InputActionEventType eventType;
 
 		public string actionName
 		{

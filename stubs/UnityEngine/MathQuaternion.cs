@@ -325,8 +325,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs) { return lhs.Equals(rhs); }
-		public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs) { return !lhs.Equals(rhs); }
 		public override bool Equals(object other) { return other is Matrix4x4 m && Equals(m); }
 		public bool Equals(Matrix4x4 other)
 		{

@@ -1,6 +1,5 @@
 // Stand-in for Unity's Random (Range: int max exclusive, float max inclusive) and LayerMask with the game's layer table.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {

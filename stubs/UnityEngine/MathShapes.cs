@@ -24,8 +24,6 @@ namespace UnityEngine
 		public float xMax { get { return m_Width + m_XMin; } set { m_Width = value - m_XMin; } }
 		public float yMax { get { return m_Height + m_YMin; } set { m_Height = value - m_YMin; } }
 
-		public static bool operator ==(Rect lhs, Rect rhs) { return lhs.Equals(rhs); }
-		public static bool operator !=(Rect lhs, Rect rhs) { return !lhs.Equals(rhs); }
 		public override bool Equals(object other) { return other is Rect r && Equals(r); }
 		public bool Equals(Rect other) { return x == other.x && y == other.y && width == other.width && height == other.height; }
 		public override int GetHashCode() { return x.GetHashCode() ^ (width.GetHashCode() << 2) ^ (y.GetHashCode() >> 2) ^ (height.GetHashCode() >> 1); }
@@ -67,8 +65,6 @@ namespace UnityEngine
 			return mn.x <= omx.x && mx.x >= omn.x && mn.y <= omx.y && mx.y >= omn.y && mn.z <= omx.z && mx.z >= omn.z;
 		}
 
-		public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
-		public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
 		public override bool Equals(object other) { return other is Bounds b && Equals(b); }
 		public bool Equals(Bounds other) { return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents); }
 		public override int GetHashCode() { return m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2); }

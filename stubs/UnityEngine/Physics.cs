@@ -155,7 +155,6 @@ namespace UnityEngine
 	// ---- joints ----
 	public struct JointSpring
 	{
-		public float spring;
 		public float targetPosition;
 	}
 	public struct SoftJointLimit
@@ -210,7 +209,7 @@ namespace UnityEngine
 	// ---- hits and contacts ----
 	public struct RaycastHit
 	{
-		internal Vector3 m_Point, m_Normal;
+		internal Vector3 m_Point;
 		internal float m_Distance;
 		internal Collider m_Collider;
 
@@ -298,7 +297,6 @@ namespace UnityEngine
 			Bounds b = c.bounds;
 			Vector3 min = b.min - inflate, max = b.max + inflate;
 			float tEnter = float.NegativeInfinity, tExit = float.PositiveInfinity;
-			int axis = -1;
 			for (int i = 0; i < 3; i++)
 			{
 				float o = Axis(origin, i), d = Axis(dir, i), lo = Axis(min, i), hi = Axis(max, i);
@@ -309,7 +307,7 @@ namespace UnityEngine
 				}
 				float t1 = (lo - o) / d, t2 = (hi - o) / d;
 				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-				if (t1 > tEnter) { tEnter = t1; axis = i; }
+				if (t1 > tEnter) tEnter = t1;
 				if (t2 < tExit) tExit = t2;
 				if (tEnter > tExit) return false;
 			}
@@ -319,21 +317,13 @@ namespace UnityEngine
 				if (!initialOverlaps) return false;
 				hit.m_Collider = c;
 				hit.m_Point = Vector3.zero;
-				hit.m_Normal = -dir;
 				hit.m_Distance = 0f;
 				return true;
 			}
 			if (tEnter > maxDistance) return false;
-			Vector3 normal = Vector3.zero;
-			if (axis >= 0)
-			{
-				float n = Axis(dir, axis) > 0f ? -1f : 1f;
-				normal = new Vector3(axis == 0 ? n : 0f, axis == 1 ? n : 0f, axis == 2 ? n : 0f);
-			}
 			hit.m_Collider = c;
 			hit.m_Distance = tEnter;
 			hit.m_Point = ClampToBox(origin + dir * tEnter, b.min, b.max);
-			hit.m_Normal = normal;
 			return true;
 		}
 

@@ -1,5 +1,4 @@
 // Stand-in for Unity's UI graphics: Graphic, MaskableGraphic, Text, Image, RawImage, plus Canvas, CanvasGroup and TextAnchor (UnityEngine).
-using System;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine

@@ -1,7 +1,6 @@
 // Stand-in for Unity's interactive UI widgets: Selectable, Button, Toggle, ToggleGroup, Slider, Scrollbar, InputField, ScrollRect.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -339,7 +338,6 @@ namespace UnityEngine.UI
 
 		[SerializeField] RectTransform m_Content;
 		[SerializeField] RectTransform m_Viewport;
-		[SerializeField] bool m_Horizontal = true;
 		[SerializeField] MovementType m_MovementType = MovementType.Elastic;
 		[SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 		[NonSerialized] Vector2 m_Velocity;
@@ -347,7 +345,6 @@ namespace UnityEngine.UI
 		protected ScrollRect() { }
 
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-		public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
 		public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
 		public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 		public void StopMovement() { m_Velocity = Vector2.zero; }

@@ -172,11 +172,6 @@ public class MGInputManager : MonoBehaviour
 		list.Add(callback);
 	}
 
-	public void RemoveInputEventDelegate(Action<InputActionEventData> callback, UpdateLoopType updateLoop, string actionName)
-	{
-		RemoveInputEventDelegate(callback, updateLoop, InputActionEventType.AxisActiveOrJustInactive, actionName);
-	}
-
 	/// <summary>
 	/// Removes one registration of callback for (action, loop, event type); delegates compare by
 	/// target and method.
@@ -254,7 +249,7 @@ public class MGInputManager : MonoBehaviour
 			{
 				continue;
 			}
-			InputActionEventData data = new InputActionEventData(key.action, loop, key.type, axis);
+			InputActionEventData data = new InputActionEventData(key.action, axis);
 			Action<InputActionEventData>[] callbacks = entries[i].Value.ToArray();
 			for (int c = 0; c < callbacks.Length; c++)
 			{

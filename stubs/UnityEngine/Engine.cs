@@ -273,9 +273,8 @@ namespace UnityEngine
 				RunInvokes();
 				RunCoroutines(false);
 				Animator.EvaluateAll(false);
-				// Objects enabled during the frame start before its end, as in Unity.
-				RunStarts();
 				Phase("LateUpdate");
+				// Objects enabled during the frame start before its end, as in Unity.
 				RunStarts();
 				RunCoroutines(true);
 				foreach (var p in s_DestroyLater.Where(p => Time.time >= p.Value).ToList()) { s_DestroyLater.Remove(p); Object.Destroy(p.Key); }

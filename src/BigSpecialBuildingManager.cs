@@ -283,18 +283,24 @@ public class BigSpecialBuildingManager : SpecialBuilding
     /// </summary>
     public bool PartsFinished(Building last)
     {
-        if (System.Array.Exists(buildings, b => !b.build.finished))
-            return false;
-
-        foreach (SpecialBuildingPart part in buildings)
+        for (int i = 0; i < buildings.Length; i++)
         {
-            if (part.build == last)
-                continue;
-            foreach (var income in part.build.stats.tasksIncome)
+            if (buildings[i] != null && !buildings[i].build.finished)
             {
-                int sum;
-                last.stats.tasksIncome.TryGetValue(income.Key, out sum);
-                last.stats.tasksIncome[income.Key] = sum + income.Value;
+                return false;
+            }
+        }
+
+        for (int i = 0; i < buildings.Length; i++)
+        {
+            if (buildings[i] != null && buildings[i].build != last)
+            {
+                foreach (var income in buildings[i].build.stats.tasksIncome)
+                {
+                    int sum;
+                    last.stats.tasksIncome.TryGetValue(income.Key, out sum);
+                    last.stats.tasksIncome[income.Key] = sum + income.Value;
+                }
             }
         }
         building = last;

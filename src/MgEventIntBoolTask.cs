@@ -1,4 +1,4 @@
-// Game event asset: Event with a construction id, a finished flag and the construction task (e.g. "DeliveryTaskFinished"). Same pattern as MgEventBuildingBoolTask.
+// Game event asset: an event raised with a construction id, a finished flag and the construction task (e.g. "DeliveryTaskFinished"). The game only raises it (Run); nothing listens, so a run calls no one.
 using UnityEngine;
 
 public class MgEventIntBoolTask : MgEvent {

@@ -1,4 +1,4 @@
-// Game event asset: Event with a construction id, a progress fraction and the construction task (e.g. "DeliveryTaskProgress"). Same pattern as MgEventBuildingBoolTask.
+// Game event asset: an event raised with a construction id, a progress fraction and the construction task (e.g. "DeliveryTaskProgress"). The game only raises it (Run); nothing listens, so a run calls no one.
 using UnityEngine;
 
 public class MgEventIntFloatTask : MgEvent {

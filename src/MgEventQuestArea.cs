@@ -1,4 +1,4 @@
-// Game event asset: Event with one QuestArea argument (e.g. "QuestFinished"). Same pattern as MgEventBuildingBoolTask.
+// Game event asset: an event raised with one QuestArea argument (e.g. "QuestFinished"). The game only raises it (Run); nothing listens, so a run calls no one.
 using UnityEngine;
 
 public class MgEventQuestArea : MgEvent {

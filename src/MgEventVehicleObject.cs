@@ -1,4 +1,4 @@
-// Game event asset: Event with one VehicleObject argument (e.g. "CargoVehicleIsFull"). Same pattern as MgEventBuildingBoolTask.
+// Game event asset: an event raised with one VehicleObject argument (e.g. "CargoVehicleIsFull"). The game only raises it (Run); nothing listens, so a run calls no one.
 using UnityEngine;
 
 public class MgEventVehicleObject : MgEvent {

@@ -68,7 +68,8 @@ public static partial class Scenes
 
 	/// <summary>
 	/// The small house's site: Building (constructionID -1) with its save data, and per task a
-	/// MonoTask over its work: DeliverMaterials/DeliveryArea, WoodenWalls/Frame, BuildWalls/Walls
+	/// MonoTask over its work: DeliverMaterials/DeliveryArea, WoodenWalls/Frame (its FramePart, set on
+	/// FrameTarget by the crane), BuildWalls/Walls
 	/// (a ghost at each wall) and Roof/Roof (one ghost).
 	/// </summary>
 	static GameObject BuildHousePrefab()
@@ -90,7 +91,10 @@ public static partial class Scenes
 		wooden.startTrigger = start;
 		wooden.endTrigger = new[] { end };
 		wooden.requiredProducts = new[] { new BuildingWoodenWalls.RequiredProducts { product = s_Planks, amount = 2 } };
-		wooden.targets.Add(HouseMesh(frame.transform, "FrameTarget", Vector3.zero));
+		var frameMesh = WallMesh("Frame", 8);
+		wooden.targets.Add(WallTarget(frame.transform, "FrameTarget", Vector3.zero, frameMesh));
+		WallPart(frame.transform, "FramePart", new Vector3(-8f, 0f, 6f), frameMesh, 0);
+		wooden.snappableObjects = frame.GetComponentsInChildren<SnappableObject>(true);
 		wooden.finishedObject = HouseMesh(frame.transform, "FinishedFrame", Vector3.zero);
 		wooden.finishedObject.SetActive(false);
 

@@ -58,7 +58,7 @@ public static partial class Scenes
 		s_Stores.name = "StoresList";
 		s_Stores.allStores = new List<ProductsStore> { s_DepotStore, s_MyStock };
 
-		s_VanObject = MakeVehicleObject(VanName, "Van", "A roomy van for tools and small loads.", "Transport", 9000);
+		s_VanObject = MakeVehicleObject(VanName, "Van", "A roomy van for tools and small loads.", "Delivery Truck", 9000);
 		s_VanObject.specs.Add(new VehicleObject.SpecsData { specName = "Speed", specValue = "110 km/h" });
 		s_VanObject.specs.Add(new VehicleObject.SpecsData { specName = "Load", specValue = "1.5 t" });
 		s_CraneTruckObject = MakeVehicleObject(CraneTruckName, "Crane truck", "A truck with a crane that lifts pallets and beams.", "Transport", 35000);

@@ -18,7 +18,7 @@ public static partial class Scenes
 
 	static District s_CityDistrict, s_HillsDistrict;
 	static PlotObject s_RiversidePlot, s_HilltopPlot, s_DepotPlot, s_TowerPlot, s_YardPlot, s_HarbourPlot;
-	static ConstructionTask s_DigTask, s_WallsTask, s_FinishTask;
+	static ConstructionTask s_WallsTask, s_FinishTask;
 	static ConstructionDeliveryTask s_BricksTask, s_VanBricksTask;
 	static BuildingProject s_ShedProject, s_GarageProject, s_DepotProject, s_TowerProject;
 	static QuestProject s_YardQuest;
@@ -51,24 +51,23 @@ public static partial class Scenes
 	/// <summary>The sites' tasks, projects and prefab, once the vehicles and the works they reuse are registered; the Shed and the Garage head the projects list.</summary>
 	static void RegisterSiteProjects()
 	{
-		s_DigTask = MakeTask<ConstructionTask>(TasksPath, "SiteDig", "Dig the foundation", "Dig the foundation pit with the excavator's bucket and truck the dirt away.", s_ExcavatorObject.vehicleType);
 		s_WallsTask = MakeTask<ConstructionTask>(TasksPath, "SiteWalls", "Raise the walls", "Set a pallet of bricks at each wall from the flatbed.", s_FlatbedObject.vehicleType);
 		s_FinishTask = MakeTask<ConstructionTask>(TasksPath, "SiteFinish", "Clear the site", "Move every vehicle off the site.", null);
 		// The bricks come from the Depot; how many, the project says (deliveryProducts). The Garage's need the dealer's van.
 		s_BricksTask = SiteBricks("SiteBricks", null);
 		s_VanBricksTask = SiteBricks("GarageBricks", s_VanObject.vehicleType);
 
-		var pit = MakePhase("SitePit", "Foundation pit", 2000f, s_DigTask);
+		var pit = MakePhase("SitePit", "Foundation pit", 2000f, s_DiggingTask);
 		var shedWalls = MakePhase("ShedWalls", "Bricks, walls and finish", 3000f, s_BricksTask, s_WallsTask, s_FinishTask);
 
 		s_ShedProject = MakeProject<BuildingProject>(ProjectsPath, "Shed", "A small brick shed.", 0, pit, shedWalls);
-		s_GarageProject = MakeProject<BuildingProject>(ProjectsPath, "Garage", "A garage on a dug foundation.", 0, MakePhase("GarageDig", "Foundation pit", 4000f, s_DigTask),
+		s_GarageProject = MakeProject<BuildingProject>(ProjectsPath, "Garage", "A garage on a dug foundation.", 0, MakePhase("GarageDig", "Foundation pit", 4000f, s_DiggingTask),
 			MakePhase("GarageWalls", "Bricks, walls and finish", 3000f, s_VanBricksTask, s_WallsTask, s_FinishTask));
 		s_DepotProject = MakeProject<BuildingProject>(ProjectsPath, "Depot", "The pit of a storage depot for the city.", 0, pit, MakePhase("SiteClear", "Clearing up", 1000f, s_FinishTask));
 		s_TowerProject = MakeProject<BuildingProject>(ProjectsPath, "Tower", "A water tower.", 5, pit, shedWalls);
 		foreach (var project in new[] { s_ShedProject, s_GarageProject, s_TowerProject })
 			project.deliveryProducts.Add(new Mission.RequiredProducts { id = BricksName, prod = s_Bricks, amount = 3 });
-		s_YardQuest = MakeProject<QuestProject>(QuestsPath, "YardCleanup", "Level the builders' yard and clear it in time.", 0, MakePhase("YardWork", "Yard works", 1000f, s_DigTask, s_FinishTask));
+		s_YardQuest = MakeProject<QuestProject>(QuestsPath, "YardCleanup", "Level the builders' yard and clear it in time.", 0, MakePhase("YardWork", "Yard works", 1000f, s_DiggingTask, s_FinishTask));
 		s_SiteProjects.list.InsertRange(0, new[] { s_ShedProject, s_GarageProject });
 
 		s_SitePrefab = null;
@@ -175,7 +174,7 @@ public static partial class Scenes
 		var root = new GameObject(SitePrefabName);
 		root.AddComponent<BuildingSaveData>();
 		root.AddComponent<Building>().constructionID = -1;
-		FoundationPit(root, s_DigTask);
+		FoundationPit(root, s_DiggingTask);
 		DeliveryArea(root, s_BricksTask);
 		DeliveryArea(root, s_VanBricksTask);
 		BrickWalls(root, s_WallsTask);

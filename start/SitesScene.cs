@@ -7,8 +7,11 @@ public static partial class Scenes
 {
 	static void BuildSites()
 	{
-		// Two-way roads, as a real map's: from the base's gates (N1, WestGate) out to a gate at each
-		// site, so that the base and each site lie nearest their own node. TrafficScene adds N5.
+		// Two-way roads, as a real map's: two chains of nodes from N1, each node joined to the one
+		// before it. The east chain runs N1-N2-N3-N4 and on through the gates of Riverside, the Depot,
+		// the Tower and Terraces; the west chain through the base's WestGate and the gates of the
+		// Yard, the Harbour and Hilltop. The base and each site lie nearest their own node.
+		// TrafficScene adds N5.
 		var roads = new GameObject("Roads");
 		roads.AddComponent<MGRoadManager>();
 		roads.AddComponent<AiControlManager>();
@@ -26,10 +29,18 @@ public static partial class Scenes
 			return previous = node;
 		}
 		var n1 = Next("N1", 0f, 25f);
-		Next("N2", 0f, 95f); Next("N3", 100f, 95f); Next("N4", 100f, 155f);
-		Next("RiversideGate", 130f, 150f); Next("DepotGate", 150f, 70f); Next("TowerGate", 175f, -40f); Next("TerracesGate", -130f, -95f);
+		Next("N2", 0f, 95f);
+		Next("N3", 100f, 95f);
+		Next("N4", 100f, 155f);
+		Next("RiversideGate", 130f, 150f);
+		Next("DepotGate", 150f, 70f);
+		Next("TowerGate", 175f, -40f);
+		Next("TerracesGate", -130f, -95f);
 		previous = n1;
-		Next("WestGate", -40f, 30f); Next("YardGate", -95f, 85f); Next("HarbourGate", -120f, 140f); Next("HilltopGate", -30f, 165f);
+		Next("WestGate", -40f, 30f);
+		Next("YardGate", -95f, 85f);
+		Next("HarbourGate", -120f, 140f);
+		Next("HilltopGate", -30f, 165f);
 
 		// The old map's origin (UIMapOld).
 		new GameObject("CenterOfTheMap").transform.position = s_BasePosition + new Vector3(0f, 0f, 100f);

@@ -35,7 +35,7 @@ public class CraneTests
 	}
 
 	/// <summary>Work mode, then the two leg stages out: the controls turn to Work.</summary>
-	static void Unfold(Game game)
+	internal static void Unfold(Game game)
 	{
 		game.Run("click " + Drive + "WorkMode", "slide " + Drive + "LegsOut 1", "wait 2.5", "slide " + Drive + "LegsOut 0", "slide " + Drive + "LegsDown -1", "wait 2.5");
 	}

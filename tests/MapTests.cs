@@ -18,12 +18,18 @@ public class MapTests
 	static void DigPit(Game game, string site, int x, int z)
 	{
 		const string B = "Excavator/Body/MainArm/SmallArm/ToolParent/Bucket", Lever = "slide Canvas/SteeringCotainer/Excavator/Working/Bucket ";
-		string g = " " + site + "/SiteShed(Clone)/SiteDig/Ground", at = x + " {0} " + z;
-		game.Run("click Canvas/Controls/Content/SwitchVehicle", "click Canvas/Controls/Content/SwitchVehicle", "click Canvas/Controls/Content/SwitchVehicle");
+		string g = " " + site + "/SiteShed(Clone)/Digging/Ground", at = x + " {0} " + z;
+		for (int i = 0; i < 3; i++)
+			game.Run("click Canvas/Controls/Content/SwitchVehicle");
 		foreach (var (depth, seconds) in new[] { ("58.65", "3.6"), ("58.25", "3") })
-			game.Run("move " + B + " " + string.Format(at, depth), "touch " + B + "/FinishTrigger" + g, "touch " + B + "/DigTrigger" + g, "touch " + B + "/Enter" + g,
-				Lever + "-1", "wait " + seconds, Lever + "0", "part " + B + "/Enter" + g, "part " + B + "/DigTrigger" + g, "part " + B + "/FinishTrigger" + g,
-				"move " + B + " " + string.Format(at, 61), "move DumpTruck " + string.Format(at, 57), Lever + "1", "wait 2.5", Lever + "0", "wait 3");
+		{
+			game.Run("move " + B + " " + string.Format(at, depth),
+				"touch " + B + "/FinishTrigger" + g, "touch " + B + "/DigTrigger" + g, "touch " + B + "/Enter" + g);
+			game.Run(Lever + "-1", "wait " + seconds, Lever + "0",
+				"part " + B + "/Enter" + g, "part " + B + "/DigTrigger" + g, "part " + B + "/FinishTrigger" + g);
+			game.Run("move " + B + " " + string.Format(at, 61), "move DumpTruck " + string.Format(at, 57),
+				Lever + "1", "wait 2.5", Lever + "0", "wait 3");
+		}
 	}
 
 	[Fact]
@@ -102,11 +108,11 @@ public class MapTests
 			game.EnterWithNewProfile("Builders");
 			game.Run("click Canvas/MapButton", "click " + Riverside + "/Buy", "click " + Riverside + "/ChooseProject");
 			Assert.Contains("text=\"Shed\"", game.Run("show Canvas/Projects/Content/Project"));
-			Assert.Contains("Dig the foundation", game.Run("show Canvas/Projects/Content/Stages"));
+			Assert.Contains("Digging", game.Run("show Canvas/Projects/Content/Stages"));
 
 			game.Run("click Canvas/Projects/Content/Next");
 			Assert.Contains("text=\"Garage\"", game.Run("show Canvas/Projects/Content/Project"));
-			Assert.Contains("NotOwned  text=\"Not owned\"", game.Run("show Canvas/Projects/Content/Vehicles"));
+			Assert.Contains("Name  text=\"Delivery Truck\"\n    NotOwned  text=\"Not owned\"", game.Run("show Canvas/Projects/Content/Vehicles"));
 			Assert.Contains("[button, disabled]", game.Run("show Canvas/Projects/Content/Build"));
 
 			// The Garage's bricks need the dealer's Van: bought, the Garage can be built.
@@ -118,7 +124,7 @@ public class MapTests
 
 			game.Run("click Canvas/Projects/Content/Previous", "click Canvas/Projects/Content/Build");
 			string task = TaskBar(game);
-			Assert.Contains("Name  text=\"Dig the foundation\"", task);
+			Assert.Contains("Name  text=\"Digging\"", task);
 			Assert.Contains("Percent  text=\"0%\"", task);
 			Assert.Contains("SiteShed", game.Run("show Plots/Riverside"));
 			Assert.Same(PlotNamed("Riverside"), Game.Controller.currentSelectedConsruction);
@@ -163,7 +169,7 @@ public class MapTests
 			var depot = Object.FindObjectsOfType<SpecialBuilding>().First(s => s.name == "Depot");
 			Assert.True(depot.owned);
 			Assert.NotNull(depot.building);
-			Assert.Contains("Name  text=\"Dig the foundation\"", TaskBar(game));
+			Assert.Contains("Name  text=\"Digging\"", TaskBar(game));
 
 			// Dug and cleared by playing: both tasks and the bonus paid, the summary shown.
 			int coins = Coins;
@@ -190,7 +196,7 @@ public class MapTests
 			var yard = Object.FindObjectsOfType<QuestArea>().First(q => q.name == "Yard");
 			Assert.True(yard.owned);
 			Assert.Contains("SiteShed", game.Run("show Quests/Yard"));
-			Assert.Contains("Name  text=\"Dig the foundation\"", TaskBar(game));
+			Assert.Contains("Name  text=\"Digging\"", TaskBar(game));
 
 			Assert.Contains("is not active", game.Run("click Canvas/OldMapButton", "show " + Tiles + "Plot(Clone)[6]/Buy"));
 
@@ -213,7 +219,8 @@ public class MapTests
 		{
 			game.EnterWithNewProfile("Drivers");
 			// The first task digs: the route leads the Excavator's driver to the site.
-			game.Run("click Canvas/Controls/Content/SwitchVehicle", "click Canvas/Controls/Content/SwitchVehicle", "click Canvas/Controls/Content/SwitchVehicle");
+			for (int i = 0; i < 3; i++)
+			game.Run("click Canvas/Controls/Content/SwitchVehicle");
 			game.Run("click Canvas/MapButton", "click " + Riverside + "/Buy", "click " + Riverside + "/ChooseProject", "click Canvas/Projects/Content/Build", "click Canvas/Map/Content/Close");
 			Assert.True(MapNavigation.GetInstance().isActive);
 

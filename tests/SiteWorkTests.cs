@@ -39,10 +39,23 @@ public class SiteWorkTests
 		Deliver(game, "Planks2", 4483);
 	}
 
-	/// <summary>Drives the Flatbed and opens its bed.</summary>
+	/// <summary>Drives the Flatbed (SwitchVehicle until it is driven) and opens its bed.</summary>
 	static void DriveFlatbed(Game game)
 	{
-		game.Run("click Canvas/Controls/Content/SwitchVehicle", "click Canvas/Controls/Content/SwitchVehicle", Platforms);
+		for (int i = 0; i < 12 && !(Game.Controller.currentVehicle is Flatbed); i++)
+			game.Run("click Canvas/Controls/Content/SwitchVehicle");
+		game.Run(Platforms);
+	}
+
+	/// <summary>Drives the Crane, unfolds it, hooks the frame's part and carries it onto its target, then lets it go.</summary>
+	static void SetFrame(Game game)
+	{
+		const string Part = Site + "/WoodenWalls/Frame/FramePart";
+		for (int i = 0; i < 12 && !(Game.Controller.currentVehicle is Crane); i++)
+			game.Run("click Canvas/Controls/Content/SwitchVehicle");
+		CraneTests.Unfold(game);
+		game.Run("move Crane 4463 57.5 2676", "touch Crane/Hook " + Part, "move Crane 4471 57.5 2670", "frames 3",
+			"click Canvas/SteeringCotainer/Crane/Work/Release", "wait 2");
 	}
 
 	/// <summary>A piece onto the open bed, the bed closed (it fastens after 1 s), the piece carried to X Y Z, the bed opened there.</summary>
@@ -103,15 +116,18 @@ public class SiteWorkTests
 	}
 
 	[Fact]
-	public void TheFlatbedSetsBricksAtTheGhostsAndAPieceReleasedOutOfRangeIsNotTaken()
+	public void TheCraneSetsTheFrameAndTheFlatbedSetsBricksAtTheGhostsButNotAPieceReleasedOutOfRange()
 	{
 		using (var game = new Game())
 		{
 			StartHouse(game, "Bricklayers");
 			DeliverAll(game);
-			game.Run("wait 2", "click Canvas/Debug/Debug", "click Canvas/Debug/Buttons/Skip", "wait 2");
-			Assert.Contains("Build walls", Task(game));
+			game.Run("wait 2");
 			int before = Coins;
+			SetFrame(game);
+			Assert.Contains("Build walls", Task(game));
+			Assert.Equal(before + 2000, Coins);
+			before = Coins;
 			DriveFlatbed(game);
 
 			Assert.Contains("The cargo is in place and can be unhooked.", Carry(game, "Bricks1", "4467 57 2671"));

@@ -82,12 +82,12 @@ public class SitesTests
 
 			var riverside = Area<Plot>("Plots/Riverside");
 			StartProject(riverside, "Shed");
-			Assert.Equal(new[] { "SiteDig", "SiteBricks", "SiteFinish" }, riverside.building.allTasks.Select(t => t.scriptableObject.name));
+			Assert.Equal(new[] { "Digging", "SiteBricks", "SiteFinish" }, riverside.building.allTasks.Select(t => t.scriptableObject.name));
 
 			Project("Shed").ignoreTerrainType = true;
 			var hilltop = Area<Plot>("Plots/Hilltop");
 			StartProject(hilltop, "Shed");
-			Assert.Equal(new[] { "SiteDig", "SiteBricks", "SiteWalls", "SiteFinish" }, hilltop.building.allTasks.Select(t => t.scriptableObject.name));
+			Assert.Equal(new[] { "Digging", "SiteBricks", "SiteWalls", "SiteFinish" }, hilltop.building.allTasks.Select(t => t.scriptableObject.name));
 		}
 	}
 
@@ -109,8 +109,8 @@ public class SitesTests
 			yard.Claim();
 			Assert.Contains(Game.Controller.currentProfile.plots, p => p.plotObject == yard.plotObj && p.owned);
 			game.Run("wait 2");
-			Assert.Equal("SiteDig", Area<SpecialBuilding>("Sites/Depot").building.currentTask.scriptableObject.name);
-			Assert.Equal("SiteDig", yard.building.currentTask.scriptableObject.name);
+			Assert.Equal("Digging", Area<SpecialBuilding>("Sites/Depot").building.currentTask.scriptableObject.name);
+			Assert.Equal("Digging", yard.building.currentTask.scriptableObject.name);
 
 			game.Run("click Canvas/PauseButton", "click Canvas/Pause/Content/SaveAndExit", "wait 1.5");
 			game.Run("click \"Canvas/Profiles/Content/List/Profile Keepers\"", "wait 3");
@@ -118,10 +118,10 @@ public class SitesTests
 			riverside = Area<Plot>("Plots/Riverside");
 			Assert.True(riverside.owned);
 			Assert.Equal("SiteBricks", riverside.building.currentTask.scriptableObject.name);
-			Assert.Equal("SiteDig", Area<SpecialBuilding>("Sites/Depot").building.currentTask.scriptableObject.name);
+			Assert.Equal("Digging", Area<SpecialBuilding>("Sites/Depot").building.currentTask.scriptableObject.name);
 			yard = Area<QuestArea>("Quests/Yard");
 			Assert.True(yard.owned);
-			Assert.Equal("SiteDig", yard.building.currentTask.scriptableObject.name);
+			Assert.Equal("Digging", yard.building.currentTask.scriptableObject.name);
 			Assert.True(Game.Controller.isGameLoaded);
 			Assert.Empty(Engine.Exceptions);
 		}

@@ -12,7 +12,7 @@ public static partial class Scenes
 	static readonly string[] s_TerracePartNames = { "TerraceA", "TerraceB" };
 
 	static VehicleObject s_LoaderObject;
-	static ConstructionTask s_BulldozeTask, s_RollingTask, s_TerraceDigTask;
+	static ConstructionTask s_BulldozeTask, s_RollingTask;
 	static BuildingProject s_ClearingProject, s_TerracesProject;
 	static BuildingProject[] s_TerracePartProjects;
 	static SpecialBuildingProject s_TerracesSpecial;
@@ -36,19 +36,18 @@ public static partial class Scenes
 		s_ClearingPrefab = null;
 		Resources.Register("ConstructionPrefabs/" + ClearingPrefabName, Prefab(ref s_ClearingPrefab, BuildClearingPrefab));
 
-		// The contract: one dig task per part, each part its own project and site prefab.
+		// The contract: the Digging task in each part, each part its own project and site prefab.
 		s_TerracesPlot = MakePlot("Terraces", "Terraces", 0, "1800");
-		s_TerraceDigTask = MakeTask<ConstructionTask>(TasksPath, "TerraceDig", "Digging", "Dig the terrace out of the shared ground.", s_ExcavatorObject.vehicleType);
 		s_TerracePartProjects = new BuildingProject[s_TerracePartNames.Length];
 		s_TerracePartPrefabs = new GameObject[s_TerracePartNames.Length];
 		for (int i = 0; i < s_TerracePartNames.Length; i++)
 		{
 			string name = s_TerracePartNames[i];
-			s_TerracePartProjects[i] = MakeProject<BuildingProject>(ProjectsPath + "SpecialBuildings/", name, "One terrace of the contract.", 0, MakePhase(name + "Dig", "Terrace pit", 2000f, s_TerraceDigTask));
+			s_TerracePartProjects[i] = MakeProject<BuildingProject>(ProjectsPath + "SpecialBuildings/", name, "One terrace of the contract.", 0, MakePhase(name + "Dig", "Terrace pit", 2000f, s_DiggingTask));
 			int part = i;
 			Resources.Register("ConstructionPrefabs/" + name, Prefab(ref s_TerracePartPrefabs[i], () => BuildTerracePart(part)));
 		}
-		s_TerracesProject = MakeProject<BuildingProject>(ProjectsPath + "SpecialBuildings/", "Terraces", "Two terraces dug from one shared ground.", 0, MakePhase("TerracesDig", "Terrace pits", 4000f, s_TerraceDigTask));
+		s_TerracesProject = MakeProject<BuildingProject>(ProjectsPath + "SpecialBuildings/", "Terraces", "Two terraces dug from one shared ground.", 0, MakePhase("TerracesDig", "Terrace pits", 4000f, s_DiggingTask));
 		s_TerracesSpecial = ScriptableObject.CreateInstance<SpecialBuildingProject>();
 		s_TerracesSpecial.name = "Terraces";
 		s_TerracesSpecial.buildingProject = s_TerracesProject;
@@ -162,7 +161,7 @@ public static partial class Scenes
 
 	/// <summary>
 	/// A terrace of the contract: Building (its own project) with its save data and the dig task
-	/// TerraceDig/Receiver, a BuildingGroundProxyReceiver over a 4 x 2 x 4 m box (Area) that looks
+	/// Digging/Receiver, a BuildingGroundProxyReceiver over a 4 x 2 x 4 m box (Area) that looks
 	/// down for the shared ground on layer "Building". The prefab's position is its place on the site.
 	/// </summary>
 	static GameObject BuildTerracePart(int part)
@@ -175,7 +174,7 @@ public static partial class Scenes
 		building.size = 2f;
 		building.project = s_TerracePartProjects[part];
 		var receiver = new GameObject("Receiver");
-		receiver.transform.SetParent(TaskStep(root, s_TerraceDigTask, 0.45f, 20).transform, false);
+		receiver.transform.SetParent(TaskStep(root, s_DiggingTask, 0.45f, 20).transform, false);
 		receiver.AddComponent<BuildingGroundProxyReceiver>().targetLayer = 1 << LayerMask.NameToLayer("Building");
 		var area = new GameObject("Area");
 		area.transform.SetParent(receiver.transform, false);

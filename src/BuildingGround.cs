@@ -642,6 +642,7 @@ public class BuildingGround : PartingGround{
         {
             revers2FillQueue = new Queue<ushort>(150);
         }
+        else revers2FillQueue.Clear();
         if (usedIndexes == null)
         {
             usedIndexes = new HashSet<ushort>();
@@ -1377,7 +1378,6 @@ public class BuildingGround : PartingGround{
                 {
                     allHeight += verts[i].z;
                 }
-                all++;
             }
         }
         if (all == 0 || allHeight == 0)

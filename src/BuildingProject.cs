@@ -61,10 +61,12 @@ public class BuildingProject : Mission{
 			}
 		}
 
-		// Counts each owned vehicle whose type is in that set. With 3 distinct types, 3 matching
-		// vehicles pass, even if two share a type.
+		// Counts each distinct owned vehicle type that is in that set, so every required type
+		// must be owned at least once.
+		HashSet<VehicleType> ownedTypes = new HashSet<VehicleType>();
 		for (int i = 0; i < GameController.getInstance().vehiclesList.Count; i++) {
-			if (vehicleTypes.Contains(GameController.getInstance().vehiclesList[i].vehicleObject.vehicleType)) {
+			VehicleType ownedType = GameController.getInstance().vehiclesList[i].vehicleObject.vehicleType;
+			if (vehicleTypes.Contains(ownedType) && ownedTypes.Add(ownedType)) {
 				numberOfUsableVehicles += 1;
 			}
 		}

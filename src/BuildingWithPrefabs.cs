@@ -135,7 +135,7 @@ public class BuildingWithPrefabs : SnappableTarget {
 				{
 					int loops = tmpSO.queue - stages.Count;
 					for(int i = 0; i < loops; i++)
-						stages.Add(new Stage());
+						stages.Add(new Stage{ objects = new List<GameObject>() });
 
 					Stage tmpStage = new Stage();
 					tmpStage.objects = new List<GameObject>();

@@ -120,7 +120,7 @@ public class BuildingWoodenWalls : SnappableTarget
 
     private void OnTriggerExit(Collider col)
     {
-        if ((col.GetComponentInParent<Vehicle>() != null) && (this.vehicles.Contains(col)))
+        if (((col.GetComponentInParent<Vehicle>() != null) || (col.GetComponentInChildren<Vehicle>() != null)) && (this.vehicles.Contains(col)))
         {
             this.vehicles.Remove(col);
         }

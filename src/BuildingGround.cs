@@ -1534,7 +1534,7 @@ public class BuildingGround : PartingGround{
         if (calculateNormals)
             mesh.RecalculateNormals();
         if (!preview)
-            mesh.Optimize();
+            mesh.OptimizeIndexBuffers();
         mesh.RecalculateBounds();
         filter.mesh = mesh;
         hasChanges = true;

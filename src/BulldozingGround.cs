@@ -36,6 +36,11 @@ public class BulldozingGround : PartingGround
         {
             rolling = build.GetComponentInChildren<RollingGround>();
 
+            if (otherGround.rollingGround == null)
+            {
+                otherGround.rollingGround = new List<RollingGround>();
+            }
+
             // The Contains check keeps the rolling list free of duplicates.
             if (!otherGround.rollingGround.Contains(rolling))
             {
@@ -229,7 +234,7 @@ public class BulldozingGround : PartingGround
         if (!preview)
         {
             // Optimize is skipped in preview.
-            mesh.Optimize();
+            mesh.OptimizeIndexBuffers();
         }
 
         filter.mesh = mesh;

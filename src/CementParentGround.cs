@@ -35,7 +35,7 @@ public class CementParentGround : Ground {
 		}
 		mesh.vertices=verts;
 		mesh.RecalculateNormals();
-		mesh.Optimize();
+		mesh.OptimizeIndexBuffers();
 		filter.mesh=mesh;
 		hasChanges= true;
 		loaded =true;

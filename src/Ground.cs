@@ -124,7 +124,7 @@ public class Ground : BuildingTask {
     }      
     mesh.vertices = verts;
     mesh.RecalculateNormals();
-    mesh.Optimize();
+    mesh.OptimizeIndexBuffers();
     filter.mesh = mesh;
     hasChanges = true;
   }
@@ -150,7 +150,7 @@ public class Ground : BuildingTask {
     } 
     mesh.vertices = verts;
     mesh.RecalculateNormals();
-    mesh.Optimize();
+    mesh.OptimizeIndexBuffers();
     filter.mesh = mesh;
     hasChanges = true;
     loaded = true;

@@ -93,7 +93,7 @@ namespace UnityEngine
 		}
 		public void RecalculateNormals() { }
 		public void MarkDynamic() { }
-		public void Optimize() { }
+		public void OptimizeIndexBuffers() { }
 	}
 
 	public sealed class MeshFilter : Component

@@ -176,7 +176,7 @@ public class CameraFollow : MonoBehaviour
 						oldRenderer = goRend;
 					}
 				}
-				else
+				else if(go.transform.parent != null)
 				{
 					goRend = go.transform.parent.GetComponent<Renderer> ();
 					if(goRend != null)

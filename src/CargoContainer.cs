@@ -433,13 +433,13 @@ public class CargoContainer : MonoBehaviour
                 isOpen = true;
             }
         }
-        // The order matters here. DisconectAllJoints frees joints only when isOpen is false, and
-        // then sets it to true, which is what lets ConnectJointsCor below run its closing branch.
-        this.isOpen = isOpen;
-        // Rebuilds cargo from a box sweep over the trigger's volume rather than from trigger
+        // The order matters here. isOpen is cleared so that DisconectAllJoints always frees joints,
+        // and it then sets it to true, which is what lets ConnectJointsCor below run its closing branch.
+        this.isOpen = false;
+        // Rebuilds cargo from a box overlap over the trigger's volume rather than from trigger
         // events, then replays each hit through OnTriggerEnter.
-        RaycastHit[] hits = Physics.BoxCastAll(cargoTrigger.transform.position, cargoTrigger.bounds.extents, Vector3.forward,
-                                        cargoTrigger.transform.rotation, 100, productsMask, QueryTriggerInteraction.Ignore);
+        Collider[] hits = Physics.OverlapBox(cargoTrigger.transform.position, cargoTrigger.bounds.extents,
+                                        cargoTrigger.transform.rotation, productsMask, QueryTriggerInteraction.Ignore);
         DisconectAllJoints();
         cargo.Clear();
         for(int i = 0; i < pointInstructions.Count; i++)
@@ -449,7 +449,7 @@ public class CargoContainer : MonoBehaviour
 
         for (int i = 0; i < hits.Length; i++)
         {
-            OnTriggerEnter(hits[i].collider);
+            OnTriggerEnter(hits[i]);
         }
         if (!isOpen)
         {
@@ -556,6 +556,10 @@ public class CargoContainer : MonoBehaviour
                     vehicle.ResolveDisconnection(dp);
                 }
                 usedJoints.Remove(item);
+                for (int j = 0; j < pointInstructions.Count; j++)
+                {
+                    pointInstructions[j].RemoveWhere(n => n.Key == r.transform);
+                }
                 break;
             }
         }

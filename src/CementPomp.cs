@@ -268,6 +268,7 @@ public class CementPomp : ConnectingVehicle
                         if (!canDwoningBooms)
                         {
                             canDwoningBooms = true;
+                            StopCoroutine("ClosingBooms");
                             StartCoroutine("ClosingBooms");
                         }
                         else
@@ -549,7 +550,7 @@ public class CementPomp : ConnectingVehicle
 
         if (connector != null && connector.curDragableProduct != null)
         {
-            ResetHookAndProduct(this.transform, this.transform.rotation, connector.curDragableProduct.transform.position - this.transform.position);
+            ResetHookAndProduct(this.transform, Quaternion.identity, connector.curDragableProduct.transform.position - this.transform.position);
         }
     }
 
@@ -577,7 +578,7 @@ public class CementPomp : ConnectingVehicle
 
     protected override void OnUnpauseRigidbodies()
     {
-        base.OnPauseRigidbodies();
+        base.OnUnpauseRigidbodies();
     }
 
     protected override void OnPauseRigidbodies()
@@ -681,7 +682,7 @@ public class CementPomp : ConnectingVehicle
             {
                 if (turretTmp.targetPosition >= 0.1f || turretTmp.targetPosition <= -0.1f)
                 {
-                    turretTmp.targetPosition += downingSpeed * Time.deltaTime;
+                    turretTmp.targetPosition = Mathf.MoveTowards(turretTmp.targetPosition, 0, downingSpeed * Time.deltaTime);
                     turretTmp.targetPosition = Mathf.Lerp(turretTmp.targetPosition, 0, Time.deltaTime * 2);
                     turret.spring = turretTmp;
                 }

@@ -569,7 +569,10 @@ public class ConcreteGround : CementParentGround
 		this.meshCollider.enabled = false;
 
 		frame.SetActive(false);
-		finalMesh.SetActive(true);
+		if (finalMesh != null)
+		{
+			finalMesh.SetActive(true);
+		}
 		yield return new WaitForEndOfFrame();
 		yield break;
 	}

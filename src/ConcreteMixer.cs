@@ -477,9 +477,9 @@ public class ConcreteMixer : CargoVehicle
             unloadingSpeed = maxUnloadingSpeed * Time.deltaTime;
             // Concrete is still dropped only while the stream reaches the chute end, so cargo runs
             // out as the stream withdraws.
-            if (wetConcrete.GetFloat("_FlowCutoff2") >= cementOffsetPerChute[chuteControl.currChuteIndex + 1])
+            if (cargo > 0 && wetConcrete.GetFloat("_FlowCutoff2") >= cementOffsetPerChute[chuteControl.currChuteIndex + 1])
             {
-                amountUsed = dropper.DoADrop(unloadingSpeed);
+                amountUsed = dropper.DoADrop(Mathf.Min(unloadingSpeed, cargo));
                 if (amountUsed > 0)
                 {
                     cargo -= amountUsed;

@@ -90,8 +90,8 @@ public class ContainerRubble : MonoBehaviour, IResourceContainer
             cargoQuantityChanged = MgEvents<MgEventVehicleFloat>.instance["ChangedCargoQuantity"];
         }
 
-        // Every SetUp call, including the one at the end of the three-argument ReceiveLoad, starts
-        // with a new empty per-building map.
+        // Every SetUp call starts with a new empty per-building map; the three-argument
+        // ReceiveLoad puts its own map back after the call.
         productLocations = new Dictionary<int, float>();
 
         if (currentProductType != null)
@@ -126,6 +126,11 @@ public class ContainerRubble : MonoBehaviour, IResourceContainer
         }
         float oldCargo = cargo;
         cargo += load;
+        fillPercentage = Mathf.Clamp01(cargo / maxCargo);
+        if (cargoMesh != null && fillPercentage < 1)
+        {
+            cargoMesh.quantity = fillPercentage / maxFillRatio;
+        }
         return cargo - oldCargo;
     }
 
@@ -160,7 +165,9 @@ public class ContainerRubble : MonoBehaviour, IResourceContainer
             }
         }
 
+        var locations = productLocations;
         SetUp();
+        productLocations = locations;
         return load;
     }
 

@@ -766,7 +766,7 @@ public class Crane : ConnectingVehicle {
 	}
 
     protected override void OnUnpauseRigidbodies() {
-		base.OnPauseRigidbodies();
+		base.OnUnpauseRigidbodies();
         if (pullObj != null) {
             if (pullObj.isConencted) {
 				hooksRigidbody.isKinematic = true; 

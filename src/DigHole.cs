@@ -130,6 +130,8 @@ public class DigHole : Ground
 
         mesh.vertices = verts;
         filter.mesh = mesh;
+        meshCollider.sharedMesh = null;
+        meshCollider.sharedMesh = mesh;
         return radious;
     }
 

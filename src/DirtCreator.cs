@@ -24,7 +24,10 @@ public class DirtCreator : MonoBehaviour {
         if (index > -1)
         {
             Vector3[] vertices = mesh.vertices;
-            IndexHolder<Vector3>[] sortedVertices = GetVerticesSortedArray(vertices[index]);
+            // GetVerticesSortedArray expects a world point, so map the local vertex back to world.
+            Vector3 p = transform.position;
+            Vector3 v = vertices[index];
+            IndexHolder<Vector3>[] sortedVertices = GetVerticesSortedArray(new Vector3(v.x + p.x, v.z + p.y, p.z - v.y));
             if (sortedVertices.Length > 0)
             {
                 SolveGroup(sortedVertices, vertices, 0, 1, height);
@@ -98,7 +101,7 @@ public class DirtCreator : MonoBehaviour {
             int groupCount = groupEndIndex - groupStartIndex;
 
             
-            SolveGroup(holders, vertices, groupEndIndex, groupEndIndex + groupCount + (groupCount == 1 ? 8 : 4), -height + delta - maxVertexHeightDelta);
+            SolveGroup(holders, vertices, groupEndIndex, groupEndIndex + groupCount + (groupCount == 1 ? 8 : 4), delta - maxVertexHeightDelta);
 
             
 

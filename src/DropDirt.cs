@@ -33,7 +33,10 @@ public class DropDirt : MonoBehaviour
         var ground = col.gameObject.GetComponent<Ground>();
         if (ground != null)
         {
-            dd.building = ground.build.constructionID;
+            if (ground.build != null)
+            {
+                dd.building = ground.build.constructionID;
+            }
             // The value returned by Dig becomes the last argument of the next call.
             frad = ground.Dig(col.contacts[0].point, transform.position, 0, tmpQuantity, transform.position.y-1, frad);
         }
@@ -44,7 +47,10 @@ public class DropDirt : MonoBehaviour
         var ground = col.gameObject.GetComponent<Ground>();
         if (ground != null)
         {
-            dd.building = ground.build.constructionID;
+            if (ground.build != null)
+            {
+                dd.building = ground.build.constructionID;
+            }
             // The first contact uses a fixed 0.6 and resets frad.
             frad = ground.Dig(col.contacts[0].point, transform.position, 0, tmpQuantity, transform.position.y - 1, 0.6f);
         }
@@ -54,7 +60,8 @@ public class DropDirt : MonoBehaviour
     {
         RaycastHit hit;
         hit = new RaycastHit();
-        Physics.Raycast(new Ray(transform.position, Vector3.up* (-1)), out hit);
+        if (!Physics.Raycast(new Ray(transform.position, Vector3.up* (-1)), out hit))
+            return;
         var ground = hit.collider.GetComponent<Ground>();
         if (ground != null)
         {
@@ -71,7 +78,8 @@ public class DropDirt : MonoBehaviour
     {
         RaycastHit hit;
         hit = new RaycastHit();
-        Physics.Raycast(new Ray(transform.position, Vector3.up* (-1)), out hit);
+        if (!Physics.Raycast(new Ray(transform.position, Vector3.up* (-1)), out hit))
+            return;
         var ground = hit.collider.GetComponentInParent<BuildingGround>();
         if (ground != null)
         {

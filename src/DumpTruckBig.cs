@@ -31,7 +31,7 @@ public class DumpTruckBig : DumpTruck
         // Made positive so the Abs comparison in Update and the divisor in the centering curve
         // work even if a negative limit is set in the inspector.
         steeringLimitAngles = Mathf.Abs(steeringLimitAngles);
-        currentRotation = front.localEulerAngles.y;
+        currentRotation = Mathf.DeltaAngle(0f, front.localEulerAngles.y);
     }
 
 

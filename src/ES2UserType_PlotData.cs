@@ -104,13 +104,13 @@ public class ES2UserType_PlotData : ES2Type
 
 
         //Quests
-        data.qProject = Resources.Load<QuestProject>("ScriptableObjects/AdditionalQuests/" + reader.Read<string>());
-        // The test uses the assets just loaded. If neither the project nor the quest project
-        // loads, this block is skipped even though it was written, and resetDate and deadline are
-        // read from the wrong position.
+        string qProjectName = reader.Read<string>();
+        data.qProject = Resources.Load<QuestProject>("ScriptableObjects/AdditionalQuests/" + qProjectName);
+        // The test uses the names as written, not the assets just loaded, so the block is read
+        // whenever it was written, even if neither the project nor the quest project loads.
         if (data.finishedBuilding == false && data.owned == true)
         {
-            if (data.project != null || data.qProject != null)
+            if (!string.IsNullOrEmpty(projectName) || !string.IsNullOrEmpty(qProjectName))
             {
                 string taskName = reader.Read<string>();
                 // Tasks are searched under Building first, then Delivery, so a name found in both

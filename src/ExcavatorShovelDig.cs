@@ -157,7 +157,8 @@ public class ExcavatorShovelDig : MonoBehaviour
         var rh = new RaycastHit();
         // The ray starts one unit below dropPoint and points down, so the hit is the ground under
         // the bucket.
-        Physics.Raycast(new Ray(dropPoint.position + Vector3.down, Vector3.down), out rh);
+        if (!Physics.Raycast(new Ray(dropPoint.position + Vector3.down, Vector3.down), out rh))
+            return;
 
         var temp = rh.collider.GetComponentInParent<BuildingGround>();
         if (temp != null)

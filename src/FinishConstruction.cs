@@ -115,7 +115,7 @@ public class FinishConstruction : BuildingTask
 							}
 						}
 					}
-					this.vehicles.RemoveAll((Collider n) => !n.gameObject.activeInHierarchy || !n.enabled);
+					this.vehicles.RemoveAll((Collider n) => n == null || !n.gameObject.activeInHierarchy || !n.enabled);
 					loops = 0;
 				}
 			}

@@ -62,6 +62,7 @@ public class FlatbedTrailer : MonoBehaviour
             // String-based StopCoroutine only stops coroutines started by name, which is how
             // AddToClosedCargo is started.
             StopCoroutine("AddToClosedCargo");
+            StopCoroutine("ConnectJoints");
             isOpen = !isOpen;
             if (!isOpen)
                 StartCoroutine("ConnectJoints");
@@ -79,7 +80,7 @@ public class FlatbedTrailer : MonoBehaviour
         if (cargo.Count > availableJoints.Count)
             RaiseJointsLimit(cargo.Count);
         foreach (var item in cargo)
-            if (item != null)
+            if (item != null && !IsFastened(item))
             {
                 tmpJoint = availableJoints.Dequeue();
                 tmpJoint.connectedBody = item;
@@ -98,7 +99,7 @@ public class FlatbedTrailer : MonoBehaviour
         if (availableJoints.Count == 0)
             RaiseJointsLimit(numberOfJoints + 1);
         // The body may have left the trigger while it was settling.
-        if (!cargo.Contains(r))
+        if (!cargo.Contains(r) || IsFastened(r))
             return;
         {
             var dp = r.GetComponent<DragableObject>();
@@ -108,6 +109,14 @@ public class FlatbedTrailer : MonoBehaviour
             usedJoints.Add(tmpJoint);
             ConnectRope(r);
         }
+    }
+
+    bool IsFastened(Rigidbody r)
+    {
+        foreach (var j in usedJoints)
+            if (j.connectedBody == r)
+                return true;
+        return false;
     }
 
     public void DisconectJoint(Rigidbody r)
@@ -135,9 +144,12 @@ public class FlatbedTrailer : MonoBehaviour
     {
         foreach (var item in usedJoints)
         {
-            item.connectedBody.interpolation = RigidbodyInterpolation.None;
+            if (item.connectedBody != null)
+            {
+                item.connectedBody.interpolation = RigidbodyInterpolation.None;
 
-            var dp = item.connectedBody.GetComponent<DragableObject>();
+                var dp = item.connectedBody.GetComponent<DragableObject>();
+            }
 
             item.connectedBody = rig;
             availableJoints.Enqueue(item);
@@ -348,7 +360,7 @@ public class FlatbedTrailer : MonoBehaviour
         // Cargo is rebuilt from a physics scan of the cargo trigger volume, not from saved values.
         // Each hit goes through OnTriggerEnter, so on a closed trailer it is fastened once it
         // settles.
-        var objects = Physics.BoxCastAll(cargoTrigger.transform.position, cargoTrigger.bounds.extents, Vector3.forward, cargoTrigger.transform.rotation, 100, (int)productsMask, QueryTriggerInteraction.Ignore);
+        var objects = Physics.OverlapBox(cargoTrigger.transform.position, cargoTrigger.bounds.extents, cargoTrigger.transform.rotation, (int)productsMask, QueryTriggerInteraction.Ignore);
         // Joints are released before cargo is cleared, since their release goes through
         // usedJoints.
         DisconectAllJoints();
@@ -356,7 +368,7 @@ public class FlatbedTrailer : MonoBehaviour
         for (int i = 0; i < pointInstructions.Count; i++)
             pointInstructions[i].Clear();
         for (int i = 0; i < objects.Length; i++)
-            OnTriggerEnter(objects[i].collider);
+            OnTriggerEnter(objects[i]);
 
     }
 
@@ -380,13 +392,13 @@ public class FlatbedTrailer : MonoBehaviour
             if (item != null)
                 positions.Add(item, item.transform.position - transform.position);
 
-        var rot = Quaternion.FromToRotation(transform.rotation.eulerAngles, t.rotation.eulerAngles);
+        var rot = t.rotation * Quaternion.Inverse(transform.rotation);
 
         foreach (var item in cargo)
             if (item != null)
             {
-                item.transform.position = transform.position + positions[item];
-                item.transform.Rotate(rot.eulerAngles);
+                item.transform.position = t.position + rot * positions[item];
+                item.transform.rotation = rot * item.transform.rotation;
             }
 
         // Destroyed bodies are dropped from cargo.

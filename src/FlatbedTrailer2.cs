@@ -40,7 +40,7 @@ public class FlatbedTrailer2 : MonoBehaviour {
 					cargo.Add(other.gameObject);
 
 				}
-				other.transform.root.transform.parent=this.transform;
+				other.transform.parent=this.transform;
 				isInCollision=false;
 			} 
 		}
@@ -67,7 +67,10 @@ public class FlatbedTrailer2 : MonoBehaviour {
 			{
 				go.transform.parent=null;
 
-				go.GetComponent<Rigidbody>().isKinematic=false;
+				if(go.GetComponent<Rigidbody>()!=null)
+				{
+					go.GetComponent<Rigidbody>().isKinematic=false;
+				}
 			}
 
 		}

@@ -316,7 +316,7 @@ public class GameController : MonoBehaviour
         if (currentProfile != null)
 		{	
             LoadAllProductsOnScene (true);
-            if (productsList.Count == 0)
+            if (productsList.Count == 0 && currentProfile.lastSaveID <= 1)
             {
                 productsList = new List<DragableProduct>(FindObjectsOfType<DragableProduct>());
             }
@@ -703,9 +703,9 @@ public class GameController : MonoBehaviour
 
             for (int i = 0; i < currentProfile.products.Count; i++)
             {
-                // Only products placed in the world are instantiated. Warehouse and NONE (store)
-                // entries stay as profile data only.
-                if (currentProfile.products[i] != null && currentProfile.products[i].location != ProductData.ProductLocation.NONE && currentProfile.products[i].location != ProductData.ProductLocation.WAREHOUSE)
+                // Only products placed in the world are instantiated. Warehouse, NONE (store) and
+                // quest entries stay as profile data only.
+                if (currentProfile.products[i] != null && currentProfile.products[i].location != ProductData.ProductLocation.NONE && currentProfile.products[i].location != ProductData.ProductLocation.WAREHOUSE && currentProfile.products[i].location != ProductData.ProductLocation.QUEST)
                 {
                     GameObject go = Instantiate(currentProfile.products[i].product.prefab) as GameObject;
                     Vector3 ve = currentProfile.products[i].position.ClampAxis(0f, 6000f);
@@ -776,6 +776,7 @@ public class GameController : MonoBehaviour
 
     public void LoadAllOnMapAreas()
     {
+        isGameLoaded = false;
         if (parcelsList == null)
         {
             parcelsList = new List<Plot>();
@@ -820,7 +821,7 @@ public class GameController : MonoBehaviour
 
         // If no plot is pending, nothing will ever call FinishedLoadingPlot, so the game counts as
         // loaded right away.
-        if (loadingPlots.Count == 0)
+        if (loadingPlots.Count == 0 && !isGameLoaded)
         {
             GameLoaded();
         }
@@ -1125,16 +1126,19 @@ public class GameController : MonoBehaviour
                     }
                     else
                     {
+                        found = false;
                         PlotData data = onMapAreaList[i].SaveData();
                         for (int j = 0; j < currentProfile.plots.Count; j++)
                         {
                             if (currentProfile.plots[j].plotObject == data.plotObject)
                             {
                                 currentProfile.plots[j] = data;
+                                found = true;
+                                break;
                             }
                         }
 
-                        if (data != null)
+                        if (data != null && !found)
                             currentProfile.plots.Add(data);
                     }
                 }

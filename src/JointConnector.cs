@@ -141,6 +141,7 @@ public class JointConnector : MonoBehaviour
 
                     lRenderer.enabled = true;
                 }
+                if (curDragableProduct != p) return;
                 // The camera rides on the load until DisconnectAll puts it back under the hook.
                 if (productCamera != null) {
                     productCamera.transform.SetParent( curDragableProduct.transform );

@@ -63,7 +63,7 @@ public class Loader : Vehicle
         {
             rollingTool = GetComponentInChildren<RollingTool>();
         }
-		if(rollingRigidbody == null)
+		if(rollingRigidbody == null && rollingTool != null)
 		{
 			rollingRigidbody = rollingTool.GetComponent<Rigidbody>();
 		}
@@ -78,9 +78,9 @@ public class Loader : Vehicle
     {
         base.OnEnable();
         // The limit is made positive so a negative setting still works; localEulerAngles.y reads
-        // in the 0 to 360 range.
+        // in the 0 to 360 range, so DeltaAngle turns it into -180 to 180.
         steeringLimitAngles = Mathf.Abs(steeringLimitAngles);
-        currentRotation = front.localEulerAngles.y;
+        currentRotation = Mathf.DeltaAngle(0, front.localEulerAngles.y);
     }
 
     protected override void StartVehicle()

@@ -71,7 +71,7 @@ public class MGDepthCollider: MonoBehaviour
 				lastTime = Time.time;
 				// Only movement within 90 degrees of the last facing yields a force; otherwise
 				// zero is returned.
-				if (cos > 0)
+				if (cos > 0 && dif.magnitude > magnitudeMinValue)
 				{
 					Debug.DrawRay(lastPos, dif * 100, Color.blue, 1);
 					Debug.DrawRay(transform.position, force, Color.red, 1);

@@ -153,7 +153,7 @@ public class MGNotifications2
 	{
 		foreach (MGNotification2 notification in queue)
 		{
-			if (notification.notificationObject.isTimeBlockable)
+			if (notification.notificationObject != null && notification.notificationObject.isTimeBlockable)
 			{
 				if (notification.notificationType == type)
 				{
@@ -274,7 +274,7 @@ public class MGNotifications2
 
 		public Sprite GetIcon()
 		{
-			return notificationObject.icon;
+			return notificationObject != null ? notificationObject.icon : null;
 		}
 
 		public void Deactivate()

@@ -91,6 +91,7 @@ public class MainBase : MonoBehaviour
 		int num2 = 0;
 		// Switching through the property sends anything left on the pads back to the warehouse
 		// before the new spawn.
+		this.availableProducts = GameController.getInstance().currentProfile.products;
 		if (prod != this.currentProduct)
 		{
 			this.currentProduct = prod;
@@ -106,11 +107,12 @@ public class MainBase : MonoBehaviour
 				// Only the first warehouse entry of this product that has stock is used.
 				if (this.availableProducts[i].product == prod && this.availableProducts[i].location == ProductData.ProductLocation.WAREHOUSE && this.availableProducts[i].amount > 0)
 				{
-					// The number of spawn attempts is capped by the stock. For example, amount 5
-					// with stock 3 gives 3 attempts.
-					if (amount > this.availableProducts[i].amount)
+					// The number of spawn attempts is capped by the whole pieces the stock covers.
+					// For example, amount 5 with stock 30 and storeSellUnit 10 gives 3 attempts.
+					int num3 = (prod.storeSellUnit > 0) ? (this.availableProducts[i].amount / prod.storeSellUnit) : this.availableProducts[i].amount;
+					if (amount > num3)
 					{
-						num = this.availableProducts[i].amount;
+						num = num3;
 					}
 					else
 					{

@@ -54,7 +54,7 @@ public class MapDisplay : MonoBehaviour, IPointerDownHandler, IPointerClickHandl
         }
 
         // local 0 is on center of transform
-        int posX = (int)pos.x + (int)rect.rect.width;
+        int posX = (int)pos.x + (int)(rect.rect.width / 2);
         // downlooking camera, so "height" on map is same as width
         int posY = (int)pos.y + (int)(rect.rect.width / 2);
 

@@ -67,6 +67,8 @@ public class MapIconPoint : MonoBehaviour
 
     public bool mapIsOn = false;
 
+    private Coroutine turnAnimatorOffRoutine;
+
     private void Awake()
     {
         // The Animator stays off until ShowPulse, so an idle icon runs no animation.
@@ -98,14 +100,17 @@ public class MapIconPoint : MonoBehaviour
             clicked = specialBuilding;
         }
 
-        if (GameController.getInstance().currentSelectedConsruction != null &&
-            GameController.getInstance().currentSelectedConsruction == clicked)
+        if (currentTargetRend != null)
         {
-            currentTargetRend.enabled = true;
-        }
-        else
-        {
-            currentTargetRend.enabled = false;
+            if (GameController.getInstance().currentSelectedConsruction != null &&
+                GameController.getInstance().currentSelectedConsruction == clicked)
+            {
+                currentTargetRend.enabled = true;
+            }
+            else
+            {
+                currentTargetRend.enabled = false;
+            }
         }
     }
 
@@ -321,10 +326,11 @@ public class MapIconPoint : MonoBehaviour
 
     public void ShowPulse()
     {
-        if (gameObject.activeInHierarchy)
+        if (gameObject.activeInHierarchy && turnAnimatorOffRoutine != null)
         {
-            StopCoroutine(TurnAnimatorOff());
+            StopCoroutine(turnAnimatorOffRoutine);
         }
+        turnAnimatorOffRoutine = null;
         Animator animator = GetComponent<Animator>();
         if (animator != null)
         {
@@ -345,7 +351,11 @@ public class MapIconPoint : MonoBehaviour
         // animation finish before the Animator is disabled.
         if (gameObject.activeInHierarchy)
         {
-            StartCoroutine(TurnAnimatorOff());
+            if (turnAnimatorOffRoutine != null)
+            {
+                StopCoroutine(turnAnimatorOffRoutine);
+            }
+            turnAnimatorOffRoutine = StartCoroutine(TurnAnimatorOff());
         }
     }
 

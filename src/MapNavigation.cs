@@ -307,7 +307,7 @@ public class MapNavigation : MonoBehaviour {
 
 
                         int max = Mathf.Clamp(navPointPositions.Count - 2 - pIndex, 0, navPointPositions.Count);
-                        int min = Mathf.Clamp(pIndex + 1, 0, max);
+                        int min = Mathf.Clamp(pIndex + 1, 0, navPointPositions.Count);
                         navPointPositions.RemoveRange(min, max);
 
                         lastPointPos = navPointPositions[navPointPositions.Count - 1];

@@ -71,6 +71,11 @@ public class MeshMixer : MonoBehaviour {
             lastQuantity = quantity;
             lastBfactor = meshBfactor;
         }
+        else if (lastNormalUpdate != currLoop)
+        {
+            meshFilter.mesh.RecalculateNormals();
+            lastNormalUpdate = currLoop;
+        }
     }
 
     public void UpdateCollider()
@@ -100,20 +105,20 @@ public class MeshMixer : MonoBehaviour {
         }
 
         currLoop++;
-        // Normals are recalculated once every 11 updates, before the new vertices are assigned, so
-        // they lag one update behind.
+        // Normals are recalculated once every 11 updates, after the new vertices are assigned, and
+        // once more when the mesh stops changing.
+        meshFilter.mesh.vertices = verticesCurrent;
         if( currLoop - 10 >  lastNormalUpdate)
         {
             meshFilter.mesh.RecalculateNormals();
             lastNormalUpdate = currLoop;
         }
         
-        meshFilter.mesh.vertices = verticesCurrent;
         UpdateCollider();
     }
 
     /// <summary>
-    /// verticesCurrent is not reallocated, so new meshes need the vertex count of the first meshA.
+    /// verticesCurrent is allocated only once, so new meshes need the vertex count of the first meshA.
     /// </summary>
     public void SetMeshes(Mesh meshA, Mesh meshB)
     {
@@ -121,5 +126,7 @@ public class MeshMixer : MonoBehaviour {
         this.meshB = meshB;
         verticesA = this.meshA.vertices;
         verticesB = this.meshB.vertices;
+        if (verticesCurrent == null)
+            verticesCurrent = new Vector3[verticesA.Length];
     }
 }

@@ -76,13 +76,13 @@ public class MgEventBool : MgEvent
 	public static MgEventBool operator+(MgEventBool a, BoolFunction b){
 		if( a != null && b != null ) 
 			return a.Add(b);
-		return null;
+		return a;
 	}
 	
 	public static MgEventBool operator-(MgEventBool a, BoolFunction b){
 		if( a != null && b != null ) 
 			return a.Remove(b);
-		return null;
+		return a;
 	}
 
 }

@@ -85,18 +85,16 @@ public class MgEventBuildingBoolTask : MgEvent {
 	}
 	
 	public static MgEventBuildingBoolTask operator +(MgEventBuildingBoolTask a, BuildingBoolTaskFunction b){
-		// A null event or null handler yields null, so "e += null" sets the caller's reference to
-		// null instead of leaving it unchanged.
 		if (a != null && b != null) { //make sure a is not null, because an 'event' is never null!
 			return a.Add(b);
 		}
-		return null;
+		return a;
 	}
 	public static MgEventBuildingBoolTask operator -(MgEventBuildingBoolTask a, BuildingBoolTaskFunction b){
 		if (a != null && b != null) { 
 			return a.Remove(b);
 		}
-		return null;
+		return a;
 	}
 }
 /// <summary>
@@ -150,13 +148,13 @@ public class MgEventBuildingFloat : MgEvent {
 		if (a != null && b != null) { //make sure a is not null, because an 'event' is never null!
 			return a.Add(b);
 		}
-		return null;
+		return a;
 	}
 	public static MgEventBuildingFloat operator -(MgEventBuildingFloat a, BuildingFloatFunction b){
 		if (a != null && b != null) { 
 			return a.Remove(b);
 		}
-		return null;
+		return a;
 	}
 }
 /// <summary>
@@ -210,13 +208,13 @@ public class MgEventBuildingFloatTask : MgEvent {
 		if (a != null && b != null) { //make sure a is not null, because an 'event' is never null!
 			return a.Add(b);
 		}
-		return null;
+		return a;
 	}
 	public static MgEventBuildingFloatTask operator -(MgEventBuildingFloatTask a, BuildingFloatTaskFunction b){
 		if (a != null && b != null) { 
 			return a.Remove(b);
 		}
-		return null;
+		return a;
 	}
 }
 /// <summary>
@@ -270,13 +268,13 @@ public class MgEventBuildingProject : MgEvent {
 		if (a != null && b != null) { //make sure a is not null, because an 'event' is never null!
 			return a.Add(b);
 		}
-		return null;
+		return a;
 	}
 	public static MgEventBuildingProject operator -(MgEventBuildingProject a, VoidFunction b){
 		if (a != null && b != null) { 
 			return a.Remove(b);
 		}
-		return null;
+		return a;
 	}
 }
 /// <summary>
@@ -330,13 +328,13 @@ public class MgEventException : MgEvent {
 		if (a != null && b != null) { //make sure a is not null, because an 'event' is never null!
 			return a.Add(b);
 		}
-		return null;
+		return a;
 	}
 	public static MgEventException operator -(MgEventException a, ExceptionFunction b){
 		if (a != null && b != null) { 
 			return a.Remove(b);
 		}
-		return null;
+		return a;
 	}
 }
 /// <summary>
@@ -390,13 +388,13 @@ public class MgEventFloat : MgEvent {
 		if (a != null && b != null) { //make sure a is not null, because an 'event' is never null!
 			return a.Add(b);
 		}
-		return null;
+		return a;
 	}
 	public static MgEventFloat operator -(MgEventFloat a, FloatFunction b){
 		if (a != null && b != null) { 
 			return a.Remove(b);
 		}
-		return null;
+		return a;
 	}
 }
 /// <summary>
@@ -508,13 +506,13 @@ public class MgEventProductIntObject : MgEvent {
 		if (a != null && b != null) { //make sure a is not null, because an 'event' is never null!
 			return a.Add(b);
 		}
-		return null;
+		return a;
 	}
 	public static MgEventProductIntObject operator -(MgEventProductIntObject a, VoidFunction b){
 		if (a != null && b != null) { 
 			return a.Remove(b);
 		}
-		return null;
+		return a;
 	}
 }
 /// <summary>
@@ -568,12 +566,12 @@ public class MgEventStoreObject : MgEvent {
 		if (a != null && b != null) { //make sure a is not null, because an 'event' is never null!
 			return a.Add(b);
 		}
-		return null;
+		return a;
 	}
 	public static MgEventStoreObject operator -(MgEventStoreObject a, VoidFunction b){
 		if (a != null && b != null) { 
 			return a.Remove(b);
 		}
-		return null;
+		return a;
 	}
 }

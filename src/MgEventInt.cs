@@ -74,7 +74,7 @@ public class MgEventInt : MgEvent
 		if(a != null && b != null)
 		{	return a.Add(b);	}	
 		
-		return null;
+		return a;
 	}
 	
 	public static MgEventInt operator -(MgEventInt a, IntFunction b)
@@ -82,6 +82,6 @@ public class MgEventInt : MgEvent
 		if(a != null && b != null)
 		{	return a.Remove(b);	}	
 		
-		return null;
+		return a;
 	}	
 }

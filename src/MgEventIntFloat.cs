@@ -65,14 +65,14 @@ public class MgEventIntFloat : MgEvent {
 		if ((a != null) && (b != null)) {
 			return a.Add(b);
 		}
-		return null;
+		return a;
 	}
 	
 	public static MgEventIntFloat operator-(MgEventIntFloat a, IntFloatFunction b) {
 		if ((a != null) && (b != null)) {
 			return a.Remove(b);
 		}
-		return null;
+		return a;
 	}
 	
 }

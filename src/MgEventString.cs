@@ -53,12 +53,12 @@ public class MgEventString : MgEvent {
 		if (a != null && b != null) { //make sure a is not null, because an 'event' is never null!
 			return a.Add(b);
 		}
-		return null;
+		return a;
 	}
 	public static MgEventString operator -(MgEventString a, StringFunction b){
 		if (a != null && b != null) { 
 			return a.Remove(b);
 		}
-		return null;
+		return a;
 	}
 }

@@ -116,9 +116,10 @@ public class MonoTask : MonoBehaviour{
 	}
 	
 	public virtual Transform SetQuestTarget(){
+		if(task!=null)
+			questTarget=task.GetQuestTarget();
 		if(questTarget==null)
 			questTarget=transform;
-		questTarget=task.GetQuestTarget();
 		return questTarget;
 	}
 

@@ -519,14 +519,15 @@ public class OnMapArea : MonoBehaviour
 	{
 		if(currentStaticVehicle != null)
 		{
+			Vehicle staticVehicle	=	currentStaticVehicle;
 			float waitTime			=	GameController.getInstance().environmentConfiguration.fadeInOutSpeed;
 			EventsManager.GetInstance().FadeOutInScreen(waitTime);
 			yield return new WaitForSeconds(waitTime);
 			
 			IConvertableVehicle conVeh	=	null;
-			if(currentStaticVehicle is IConvertableVehicle)
+			if(staticVehicle is IConvertableVehicle)
 			{
-				conVeh	=	currentStaticVehicle as IConvertableVehicle;
+				conVeh	=	staticVehicle as IConvertableVehicle;
 			}
 			
 			if(conVeh != null)
@@ -536,7 +537,7 @@ public class OnMapArea : MonoBehaviour
 				conVeh.Convert(false);	
 			}
 			
-			GameController.getInstance().mainBase.vsp.DeliverVehicle(currentStaticVehicle, true);
+			GameController.getInstance().mainBase.vsp.DeliverVehicle(staticVehicle, true);
 			
 			if(conVeh != null)
 			{
@@ -623,7 +624,7 @@ public class OnMapArea : MonoBehaviour
 			yield return new WaitForSeconds(waitTime);
 		}
 		// Vehicles are left alone while the current task is the finish step.
-		if(vCounter != null && !(building.currentTask.task is FinishConstruction) && vCounter.count > 0)
+		if(vCounter != null && building != null && building.currentTask != null && !(building.currentTask.task is FinishConstruction) && vCounter.count > 0)
 		{
 			foreach(Vehicle v in vCounter.vehicles)
 			{

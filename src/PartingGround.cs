@@ -288,7 +288,7 @@ public class PartingGround : Ground {
         // Each vert goes into every fragment whose range, widened by one vert spacing on both
         // sides, contains it, so verts near seams belong to several fragments and triangles
         // crossing a seam can lie wholly inside one.
-        if (!readGroundSO || CanOverrideGroundData()) {
+        if (!readGroundSO || !CanReadGroundData()) {
             for (int i = 0; i < verts.Length; i++) {
                 chosenFragmentsX.Clear();
                 chosenFragmentsY.Clear();
@@ -337,7 +337,7 @@ public class PartingGround : Ground {
             }
         }
 
-        if (!readGroundSO || CanOverrideGroundData()) {
+        if (!readGroundSO || !CanReadGroundData()) {
 
             bool good = false;
             ushort[] triangle = new ushort[3];
@@ -447,6 +447,7 @@ public class PartingGround : Ground {
 
                     meshes[i, j].vertices = groundData.meshes[tmpInt].verts;
                     meshes[i, j].triangles = groundData.meshes[tmpInt].triangles;
+                    trianglesOther[i, j] = new List<ushort>(Array.ConvertAll(groundData.meshes[tmpInt].triangles, n => (ushort)n));
 
                 }
             }
@@ -728,8 +729,10 @@ public class PartingGround : Ground {
                     vectorsColliderUpdateArray[k] = verts[points[i1, j1][k]];
             }
             meshes[i1, j1].vertices = vectorsColliderUpdateArray;
-            mc1[i1, j1].sharedMesh = null;
-            mc1[i1, j1].sharedMesh = meshes[i1, j1];
+            if (mc1 != null) {
+                mc1[i1, j1].sharedMesh = null;
+                mc1[i1, j1].sharedMesh = meshes[i1, j1];
+            }
         }
         collidersToUpdate.Clear();
     }
@@ -738,14 +741,14 @@ public class PartingGround : Ground {
 
     /// <summary> Save vert and mesh values to ScriptableObject file </summary>
     private bool CanOverrideGroundData() {
-        // Both need groundData set; they are exact opposites, so data is either read or
-        // overwritten, never both.
-        return groundData.isOverridable;
+        // Both are false without groundData; otherwise they are exact opposites, so data is
+        // either read or overwritten, never both.
+        return groundData != null && groundData.isOverridable;
     }
 
     /// <summary> Load vert and mesh values from ScriptableObject file </summary>
     private bool CanReadGroundData() {
-        return !groundData.isOverridable;
+        return groundData != null && !groundData.isOverridable;
     }
 
     /// <summary>

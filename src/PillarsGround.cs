@@ -266,7 +266,7 @@ public class PillarsGround : CementParentGround
                 {
                     for (int j = 0; j < groups[i].vertsList.Count; j++)
                     {
-                        if (verts[groups[i].vertsList[j]].z > maxHeight)
+                        if (verts[groups[i].vertsList[j]].z < maxHeight)
                         {
                             verts[groups[i].vertsList[j]].z = Mathf.Clamp(verts[groups[i].vertsList[j]].z + (stepDepthSize * 300), 0, maxHeight);
                         }
@@ -351,6 +351,9 @@ public class PillarsGround : CementParentGround
                 break;
             }
         }
+
+        if (hitGroup.vertsList == null)
+            return -1;
         
         float processed = 0;
         float depthChange = stepDepthSize * vehilceDropSpeed;

@@ -184,9 +184,9 @@ public class Plot : OnMapArea {
 				if(pd.product == dProducts[i].product 
 					&& pd.location == ProductData.ProductLocation.WAREHOUSE) {
 					pd.amount += dProducts[i].product.storeSellUnit;
-
+					first = true;
 				}
-				if(first && pd != null) {
+				if(first && data != null) {
                     break;
                 }
 

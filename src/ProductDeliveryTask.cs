@@ -216,7 +216,10 @@ public class ProductDeliveryTask : BuildingTask {
 			yield return new WaitForEndOfFrame();
 		}
 		pendingProducts.Remove(dp);
-		AddProduct(dp);
+		// A product released after it has left the zone is not counted.
+		if(allProducts.Contains(dp)) {
+			AddProduct(dp);
+		}
 	}
 
 	private void OnTriggerExit(Collider col) {
@@ -334,7 +337,7 @@ public class ProductDeliveryTask : BuildingTask {
 				if(Physics.CheckSphere(psp + Vector3.up*i, prodExtents.z, GameController.getInstance().vehiclesMask)) {
 					continue;
 				}
-				return psp;
+				return psp + Vector3.up*i;
 			}
 		}
 		return new Vector3();
@@ -350,7 +353,7 @@ public class ProductDeliveryTask : BuildingTask {
 					continue;
 				}
 
-				return psp;
+				return psp + Vector3.up*i;
 			}
 		}
 
@@ -407,7 +410,7 @@ public class ProductDeliveryTask : BuildingTask {
 		bool found = true;
 		for(int i = 0; i < products.Count; i++) {
 			found = true;
-			if(spawnInStore && !(build.area as QuestArea).loadedData) {
+			if(spawnInStore && !(build.area is QuestArea && (build.area as QuestArea).loadedData)) {
 				PlotObject po = null;
 				if(build.area != null) {
 					po = build.area.plotObj;
@@ -467,7 +470,7 @@ public class ProductDeliveryTask : BuildingTask {
 				cargo = (GameController.getInstance().vehiclesList[i] as CargoVehicle);
 				if(cargo == GameController.getInstance().currentVehicle) {
 					if(products.Contains(cargo.currentProductType)) {
-						GetStoreTransform();
+						return GetStoreTransform();
 					}
 				} else {
 					return cargo.transform;

@@ -76,6 +76,11 @@ public class SiteWorkTests
 			Object.Instantiate(GameObject.Find("Bricks1")).name = "Bricks3";
 			Deliver(game, "Bricks1", 4479);
 			Assert.Contains("20%", Task(game));
+			// Carried through the area on the closed bed and let go outside it: not delivered.
+			DriveFlatbed(game);
+			game.Run("move Planks1 4446 59 2650", "touch Flatbed/Cargo Planks1", Platforms, "wait 1.5", "move Planks1 4482 57 2675",
+				"touch " + Area + " Planks1", "move Planks1 4446 59 2650", "part " + Area + " Planks1", Platforms, "part Flatbed/Cargo Planks1", "wait 3");
+			Assert.Contains("20%", Task(game));
 			Deliver(game, "Pipes", 4483);
 			Deliver(game, "Bricks2", 4480);
 			Deliver(game, "Bricks3", 4481);

@@ -106,6 +106,8 @@ public class Roller : MonoBehaviour
         }
         else
         {
+            lastCollision = null;
+            lastCollider = null;
             dropAngle = Vector3.Angle(Vector3.up, transform.up);
             if (isLoader && dropAngle < minDropXAngle)
             {

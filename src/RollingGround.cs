@@ -218,6 +218,11 @@ public class RollingGround : BuildingTask
             vertsQueue.Clear();
         }
 
+        en = ground.vertsLinks[world].GetEnumerator();
+        while (en.MoveNext())
+        {
+            vertsQueue.Enqueue(en.Current);
+        }
         vertsList.AddRange(ground.vertsLinks[world]);
         ushort actualVert;
         int iterations = 0;
@@ -417,6 +422,9 @@ public class RollingGround : BuildingTask
 
         isGroundInteractable = ground.IsUnlocked(65535);
 
+        limitX = ground.boundsExtentX;
+        limitY = ground.boundsExtentY;
+
         int length = ground.verts.Length;
         changedVerts = pd.amountToRoll;
         Vector3 tranPos = ground.transform.InverseTransformPoint(transform.position);
@@ -440,8 +448,12 @@ public class RollingGround : BuildingTask
                 {
                     ground.vertColors[i] = Color.white;
                     ground.verts[i].z = 0;
-                    if(Mathf.Abs(ground.verts[i].x) < limitX && Mathf.Abs(ground.verts[i].y) < limitX)
+                    if(Mathf.Abs(ground.verts[i].x) < limitX && Mathf.Abs(ground.verts[i].y) < limitY)
+                    {
                         rolled++;
+                        if (changedVertsList.Contains(i) == false)
+                            changedVertsList.Add(i);
+                    }
                 }
             }
         }

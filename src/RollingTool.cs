@@ -75,7 +75,10 @@ public class RollingTool : MonoBehaviour
             bounds = mFilter.sharedMesh.bounds;
             bounds.extents = bounds.extents * 1.1f;
         }
-        rootRigidbody = GetComponent<Rigidbody>();
+        if (rootRigidbody == null)
+        {
+            rootRigidbody = GetComponent<Rigidbody>();
+        }
         if(loader == null)
         {
             loader = GetComponentInParent<Loader>();

@@ -64,7 +64,7 @@ public class RoofBuilding : BuildingTask{
 		Renderer[] rr = GetComponentsInChildren<Renderer>();
 		foreach(Renderer r in rr)
 		{
-			r.enabled = false;
+			r.enabled = true;
 		}
 
 		for(int i = 0; i < requiredProducts.Length; i++)

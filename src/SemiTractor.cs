@@ -110,7 +110,8 @@ public class SemiTractor : ConnectingVehicle
 	    switch(mod){
 		    case VehicleState.Active:
 			    PrepareToWork();
-			    chuteControl.Prepare();
+			    if (chuteControl != null)
+				    chuteControl.Prepare();
 			    break;
 		    case VehicleState.None:
 			    PrepareToDrive();

@@ -115,6 +115,9 @@ public class SnappableObject : DragableObject {
             // 0.525.
             if (tempMinDist < (minDistToSnap * 0.95f) && currAngle <minRotationToSnap) {
                 if (snappedTarget != targetPostions[index]) {
+                    if (canSnapp) {
+                        CantSnappAnymore();
+                    }
                     snappedTarget = targetPostions[index];
                     
 
@@ -134,7 +137,7 @@ public class SnappableObject : DragableObject {
                 }
 
             }
-            else if (tempMinDist > (minDistToSnap * 1.05f) && snappedTarget == targetPostions[index] && canSnapp){
+            else if (canSnapp && (tempMinDist > (minDistToSnap * 1.05f) || snappedTarget != targetPostions[index])){
                 CantSnappAnymore();
                 snappedTarget = null;                
 

@@ -46,7 +46,7 @@ public class SnappableTarget : BuildingTask
 			for (int i = 0; i < targets.Count; i++) 
 				targets [i].SetActive (false);
 		}
-        if (disableSnappableObjects)
+        if (disableSnappableObjects && !inited)
         {
             for (int i = 0; i < snappableObjects.Length; i++)
                 snappableObjects[i].gameObject.SetActive(false);
@@ -267,6 +267,11 @@ public class SnappableTarget : BuildingTask
 
         if(finishedObject != null)
             finishedObject.SetActive(false);
+
+        if (snappedObjectsSet != null)
+            snappedObjectsSet.Clear();
+        connectedObjects = 0;
+        percentage = 0;
     }
 
     public override void LoadVariables(PlotData pd)

@@ -235,7 +235,8 @@ public class SpecialBuilding : OnMapArea
         }
 
         //Show the percentage.
-        EventsManager.GetInstance().ConstructionProgressFun(-1, building.currentTaskDonePercentage, null);
+        if (building != null)
+            EventsManager.GetInstance().ConstructionProgressFun(-1, building.currentTaskDonePercentage, null);
     }
 
 	// Add difference between the real with project price

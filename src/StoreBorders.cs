@@ -109,8 +109,6 @@ public class StoreBorders : MonoBehaviour
                     DragableProduct dp = dr as DragableProduct;
                     if (spawnedProducts.ContainsKey(dp))
                     {
-                        spawnedProducts[dp]--;
-
                         if (spawnedProducts[dp] <= 1)
                         {
                             spawnedProducts.Remove(dp);
@@ -175,6 +173,11 @@ public class StoreBorders : MonoBehaviour
             for (int i = 0; i < removeColliders.Count; i++)
             {
                 inside.Remove(removeColliders[i]);
+            }
+
+            if (inside.Count <= 0)
+            {
+                rentalVehicle.isAvailable = false;
             }
         }
 

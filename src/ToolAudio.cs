@@ -69,6 +69,11 @@ public class ToolAudio : MonoBehaviour
 
     private float                   mTimer;
 
+    private float                   mRotationMainTimer;
+    private bool                    mRotationIsEnabled;
+    private float                   mTranslationMainTimer;
+    private bool                    mTranslationIsEnabled;
+
 	#region UNITY_FUNCTIONS
 
 	void Start()
@@ -80,9 +85,9 @@ public class ToolAudio : MonoBehaviour
     void ProcessSound(AudioSource source, AudioClip startClip, AudioClip stopClip, float speed,
         float minSpeed, float maxSpeed, float minPitch, float maxPitch, float minVolume, float maxVolume)
     {
-        // mEffectTimer, mMainTimer and mIsEnabled are shared by the rotation and translation
-        // calls. A start or stop one-shot plays at most once per 1.5 s of accumulated evaluation
-        // time.
+        // mEffectTimer is shared by the rotation and translation calls; mMainTimer and mIsEnabled
+        // hold the state of the current call. A start or stop one-shot plays at most once per
+        // 1.5 s of accumulated evaluation time.
         mEffectTimer += soundEvaluationTime;
 
         if (speed > minSpeed)
@@ -144,8 +149,12 @@ public class ToolAudio : MonoBehaviour
                 // Degrees per second over the nominal interval. Example: 3 degrees in 0.1 s gives
                 // 30, which equals the default maxAngularSpeed.
                 mAngularSpeed = ((Vector3)(processedTransform.localEulerAngles - mPrevEulerAngles) / soundEvaluationTime).magnitude;
+                mMainTimer = mRotationMainTimer;
+                mIsEnabled = mRotationIsEnabled;
                 ProcessSound(rotationSource, rotationStartSound, rotationStopSound, mAngularSpeed, minAngularSpeed, maxAngularSpeed,
                     rotationMinPitch, rotationMaxPitch, rotationMinVolume, rotationMaxVolume);
+                mRotationMainTimer = mMainTimer;
+                mRotationIsEnabled = mIsEnabled;
                 // Stored after processing, so the next interval measures from this sample.
                 mPrevEulerAngles = processedTransform.localEulerAngles;
             }
@@ -153,8 +162,12 @@ public class ToolAudio : MonoBehaviour
             if(translationSource != null)
             {
                 mSpeed = ((Vector3)(processedTransform.localPosition - mPrevPosition) / soundEvaluationTime).magnitude;
+                mMainTimer = mTranslationMainTimer;
+                mIsEnabled = mTranslationIsEnabled;
                 ProcessSound(translationSource, translationStartSound, translationStopSound, mSpeed, minSpeed, maxSpeed,
                     translationMinPitch, translationMaxPitch, translationMinVolume, translationMaxVolume);
+                mTranslationMainTimer = mMainTimer;
+                mTranslationIsEnabled = mIsEnabled;
                 mPrevPosition = processedTransform.localPosition;
             }
         }

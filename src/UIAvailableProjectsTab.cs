@@ -16,7 +16,7 @@ public class UIAvailableProjectsTab : MonoBehaviour
     public GameObject panel;
     
     /// <summary>
-    /// The getter caches the Toggle on first read; the setter relies on that having happened.
+    /// The getter and the setter cache the Toggle on first use.
     /// </summary>
     public bool isActive { 
         get { 
@@ -28,6 +28,10 @@ public class UIAvailableProjectsTab : MonoBehaviour
             return toggle.isOn; 
         } 
         set { 
+            if(toggle == null)
+            {
+                toggle = GetComponent<Toggle>();
+            }
             toggle.isOn = value;
             animator.SetBool("IsActive", value);
         } 

@@ -38,16 +38,16 @@ public class UIDeliveryCrane : MonoBehaviour
     }
 
     /// <summary>
-    /// This runs on every value change, both on and off. An entry switching off hands the selection
-    /// back to the warehouse entry.
+    /// This runs on every value change, both on and off. An entry switching off while no other entry
+    /// is on hands the selection back to the warehouse entry.
     /// </summary>
     public void Toggled(UIDeliveryCraneItem item)
     {
-        if (!item.toggleButton.isOn)
+        if (!item.toggleButton.isOn && !toggleGroup.AnyTogglesOn())
         {
             toggleGroup.NotifyToggleOn(uiDeliveryCraneBase.toggleButton);
             currentActive = uiDeliveryCraneBase;
-        } else
+        } else if (item.toggleButton.isOn)
         {
             currentActive = item;
         }

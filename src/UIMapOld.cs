@@ -258,7 +258,7 @@ public class UIMapOld : UIPanel
             {
                 var temp = Instantiate(plotPrefab) as RectTransform;
                 temp.SetParent(plotsParent);
-                temp.GetComponent<UIMapPlot>().area = areas[i];
+                temp.GetComponent<UIMapPlot>().area = areas[plotRectTranPool.Count];
                 temp.localScale = Vector3.one;
                 temp.localPosition = Vector3.zero;
                 temp.GetComponent<UIMapPlot>().map = this;

@@ -16,7 +16,7 @@ public class UIPanelCompany : UIPanel
 
         for (int i = 0; i < count; i++)
         {
-            Destroy(content.transform.GetChild(0).gameObject);
+            Destroy(content.transform.GetChild(i).gameObject);
         }
 
         

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Vehicle shop panel; each Open adds one item per entry in vehiclesDataList.
+/// Vehicle shop panel; each Open rebuilds the list with one item per entry in vehiclesDataList.
 /// </summary>
 public class UIPanelShop : UIPanel
 {
@@ -11,6 +11,10 @@ public class UIPanelShop : UIPanel
     public override void Open()
     {
         base.Open();
+        foreach (Transform child in content)
+        {
+            Destroy(child.gameObject);
+        }
         foreach (VehicleObjectData obj in VehiclesManager.GetInstance().vehiclesDataList)
         {
             GameObject item = (GameObject)Instantiate(vehicleUIPrefab, Vector3.zero, Quaternion.identity);

@@ -132,7 +132,7 @@ public class UIProductItem : MonoBehaviour {
 
 			lastInc = Time.time;
 
-			slider.value = (float)amount;
+			slider.value = (float)(amount / product.storeSellUnit);
 		}
 	}
 
@@ -173,7 +173,7 @@ public class UIProductItem : MonoBehaviour {
 		// Caps the amount to what the coins allow, then raises it to at least one sell unit. For
 		// example, coins 100, delivery 30, price 10 and unit 1 give 7.
 		if ((productPrice * (amount / product.storeSellUnit) + deliveryPriceValue) > GameController.getInstance().currentProfile.profileData.coins) {
-			amount = (int)Mathf.Floor(((GameController.getInstance().currentProfile.profileData.coins - (deliveryPriceValue)) / (productPrice)));
+			amount = (int)Mathf.Floor(((GameController.getInstance().currentProfile.profileData.coins - (deliveryPriceValue)) / (productPrice))) * product.storeSellUnit;
 			amount -= amount % product.storeSellUnit;
 		}
 		if (amount < product.storeSellUnit) {

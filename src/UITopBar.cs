@@ -74,7 +74,7 @@ public class UITopBar : MonoBehaviour {
 		// With no construction selected, the circle and the modal are hidden until UpdateText
 		// shows them again.
 		if(GameController.getInstance().currentSelectedConsruction != null) {
-			if(GameController.getInstance().currentSelectedConsruction.building != null) {
+			if(GameController.getInstance().currentSelectedConsruction.building != null && GameController.getInstance().currentSelectedConsruction.building.currentTask != null) {
 				UpdateContentStart(GameController.getInstance().currentSelectedConsruction.building.constructionID, GameController.getInstance().currentSelectedConsruction.building.currentTaskDonePercentage, GameController.getInstance().currentSelectedConsruction.building.currentTask.scriptableObject);
 			}
 		} else {
@@ -185,11 +185,13 @@ public class UITopBar : MonoBehaviour {
 				} else {
 					taskName.text = ct.taskName;
 				}
-				modalWindowUI.headerText = GameController.getInstance().currentSelectedConsruction.building.currentTask.name;
-				if(GameController.getInstance().currentSelectedConsruction.building.currentTask.customDescription.Length < 1) {
-					modalWindowUI.descriptionText = GameController.getInstance().currentSelectedConsruction.building.currentTask.scriptableObject.taskDescription;
-				} else {
-					modalWindowUI.descriptionText = GameController.getInstance().currentSelectedConsruction.building.currentTask.customDescription;
+				if(GameController.getInstance().currentSelectedConsruction.building.currentTask != null) {
+					modalWindowUI.headerText = GameController.getInstance().currentSelectedConsruction.building.currentTask.name;
+					if(GameController.getInstance().currentSelectedConsruction.building.currentTask.customDescription.Length < 1) {
+						modalWindowUI.descriptionText = GameController.getInstance().currentSelectedConsruction.building.currentTask.scriptableObject.taskDescription;
+					} else {
+						modalWindowUI.descriptionText = GameController.getInstance().currentSelectedConsruction.building.currentTask.customDescription;
+					}
 				}
 			}
 		} else if(taskName.text != ct.taskName) {

@@ -164,6 +164,10 @@ public class Vehicle : MonoBehaviour
     {
 
         InitVehicle();
+        if (bodiesListFilled)
+        {
+            StartCoroutine("checkForActive");
+        }
 
         // Replaces input with the first VehicleStandardInput on this object or its children.
         input = GetComponentInChildren<EVP.VehicleStandardInput>();
@@ -207,6 +211,8 @@ public class Vehicle : MonoBehaviour
         }
         // checkForActive was started by name, so it can only be stopped by name.
         StopCoroutine("checkForActive");
+        checkingCoroutine = false;
+        pausing = false;
     }
 
 
@@ -475,7 +481,7 @@ public class Vehicle : MonoBehaviour
             {
                 controller.isActive = false;
             }
-            if (!isStationary)
+            if (!isStationary && GameController.getInstance().currentProfile != null)
             {
                 GameController.getInstance().currentProfile.ApplyVehicleChanges(this);
             }

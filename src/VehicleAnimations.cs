@@ -97,7 +97,7 @@ public class VehicleAnimations : MonoBehaviour
         // Inactive controls are skipped; EnableAnimtion registers them later.
         foreach (VehicleControl c in controls)
         {
-            if (!c.isActive)
+            if (!c.isActive || HasActiveTwin(c, true))
                 continue;
             if (c.controlType == VehicleControlControlType.BUTTON)
             {
@@ -122,7 +122,7 @@ public class VehicleAnimations : MonoBehaviour
         // Must mirror OnEnable: removal relies on isActive matching what was registered.
         foreach (VehicleControl c in controls)
         {
-            if (!c.isActive)
+            if (!c.isActive || HasActiveTwin(c, true))
                 continue;
             if (c.controlType == VehicleControlControlType.BUTTON)
             {
@@ -226,6 +226,26 @@ public class VehicleAnimations : MonoBehaviour
         }
         return null;
     }
+
+    // True if another active control with the same type, action and input name shares c's
+    // delegate, looking only before c in the list when earlierOnly is set.
+    private bool HasActiveTwin(VehicleControl c, bool earlierOnly)
+    {
+        foreach (VehicleControl o in controls)
+        {
+            if (o == c)
+            {
+                if (earlierOnly)
+                    return false;
+                continue;
+            }
+            if (o.isActive && o.controlType == c.controlType && o.buttonKeyName == c.buttonKeyName
+                && (c.controlType == VehicleControlControlType.AXIS || o.action == c.action))
+                return true;
+        }
+        return false;
+    }
+
     public void EnableAnimtion(string AnimationId)
     {
         foreach (VehicleControl c in controls)
@@ -233,7 +253,8 @@ public class VehicleAnimations : MonoBehaviour
             // Already active controls are skipped, so a delegate is not registered twice.
             if (c.id == AnimationId && !c.isActive)
             {
-                if (c.controlType == VehicleControlControlType.BUTTON)
+                bool register = isActiveAndEnabled && _input && !HasActiveTwin(c, false);
+                if (c.controlType == VehicleControlControlType.BUTTON && register)
                 {
                     if (c.action == VehicleControlButtonAction.DOWN)
                     {
@@ -244,9 +265,9 @@ public class VehicleAnimations : MonoBehaviour
                         MGInputManager.GetInstance().AddInputEventDelegate(OnButtonUp, UpdateLoopType.Update, InputActionEventType.ButtonJustReleased, c.buttonKeyName);
                     }
                 }
-                if (c.controlType == VehicleControlControlType.AXIS)
+                if (c.controlType == VehicleControlControlType.AXIS && register)
                 {
-                    MGInputManager.GetInstance().AddInputEventDelegate(OnAxisUpdate, UpdateLoopType.Update, c.buttonKeyName);
+                    MGInputManager.GetInstance().AddInputEventDelegate(OnAxisUpdate, UpdateLoopType.Update, InputActionEventType.AxisActiveOrJustInactive, c.buttonKeyName);
                 }
                 c.isActive = true;
             }
@@ -260,7 +281,8 @@ public class VehicleAnimations : MonoBehaviour
             // Only active controls are removed, matching what was registered.
             if (c.id == AnimationId && c.isActive)
             {
-                if (c.controlType == VehicleControlControlType.BUTTON)
+                bool unregister = !HasActiveTwin(c, false);
+                if (c.controlType == VehicleControlControlType.BUTTON && unregister)
                 {
                     if (c.action == VehicleControlButtonAction.DOWN)
                     {
@@ -271,7 +293,7 @@ public class VehicleAnimations : MonoBehaviour
                         MGInputManager.GetInstance().RemoveInputEventDelegate(OnButtonUp, UpdateLoopType.Update, InputActionEventType.ButtonJustReleased, c.buttonKeyName);
                     }
                 }
-                if (c.controlType == VehicleControlControlType.AXIS)
+                if (c.controlType == VehicleControlControlType.AXIS && unregister)
                 {
                     MGInputManager.GetInstance().RemoveInputEventDelegate(OnAxisUpdate, UpdateLoopType.Update, InputActionEventType.AxisActiveOrJustInactive, c.buttonKeyName);
                 }

@@ -66,7 +66,9 @@ public class VehicleCounter : MonoBehaviour
 		int layerMask = 1<< col.gameObject.layer;
 		if((vehiclesMask.value & layerMask) == layerMask ){
 			allColliders.Remove(col);
-			vehicles.Remove(col.gameObject.GetComponentInParent<Vehicle>());
+			Vehicle v = col.gameObject.GetComponentInParent<Vehicle>();
+			if (!allColliders.Exists(c => c != null && c.GetComponentInParent<Vehicle>() == v))
+				vehicles.Remove(v);
 		}
 	}
 

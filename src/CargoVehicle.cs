@@ -4,12 +4,8 @@ using System.Text;
 using EVP;
 using UnityEngine;
 
-// Token: 0x02000907 RID: 2311
 public class CargoVehicle : Vehicle, IResourceContainer
 {
-	// Token: 0x17000249 RID: 585
-	// (get) Token: 0x060039D8 RID: 14808 RVA: 0x0020BE88 File Offset: 0x0020A088
-	// (set) Token: 0x060039D9 RID: 14809 RVA: 0x0020BE90 File Offset: 0x0020A090
 	public float cargo
 	{
 		get
@@ -70,7 +66,6 @@ public class CargoVehicle : Vehicle, IResourceContainer
 		}
 	}
 
-	// Token: 0x060039DA RID: 14810 RVA: 0x0020C0F6 File Offset: 0x0020A2F6
 	public override void Start()
 	{
 		base.Start();
@@ -84,7 +79,6 @@ public class CargoVehicle : Vehicle, IResourceContainer
 		}
 	}
 
-	// Token: 0x060039DB RID: 14811 RVA: 0x0020C130 File Offset: 0x0020A330
 	public bool ChangeCurrentProduct(Product prod)
 	{
 		// A product switch needs the new type to be allowed and the vehicle to be at most 1% full.
@@ -101,14 +95,12 @@ public class CargoVehicle : Vehicle, IResourceContainer
 		return false;
 	}
 
-	// Token: 0x060039DC RID: 14812 RVA: 0x0020C199 File Offset: 0x0020A399
 	protected virtual void WeightChange()
 	{
 		// Wakes the body so a sleeping rigidbody reacts to the new mass.
 		this._rigidbody.WakeUp();
 	}
 
-	// Token: 0x060039DD RID: 14813 RVA: 0x0020C1A8 File Offset: 0x0020A3A8
 	protected override void SetUp()
 	{
 		base.SetUp();
@@ -147,7 +139,6 @@ public class CargoVehicle : Vehicle, IResourceContainer
 		this.maxTireFriction = this.controller.tireFriction;
 	}
 
-	// Token: 0x060039DE RID: 14814 RVA: 0x0020C2CC File Offset: 0x0020A4CC
 	public virtual float ReceiveLoad(float load)
 	{
 		// An untyped load always goes in as the first listed product, so availableProducts must
@@ -162,7 +153,6 @@ public class CargoVehicle : Vehicle, IResourceContainer
 		return this.cargo - num;
 	}
 
-	// Token: 0x060039DF RID: 14815 RVA: 0x0020C318 File Offset: 0x0020A518
 	public float ReceiveLoad(float load, Product prod, int building = -1)
 	{
 		// Returns 0 when the vehicle cannot switch to prod.
@@ -188,7 +178,6 @@ public class CargoVehicle : Vehicle, IResourceContainer
 		return num;
 	}
 
-	// Token: 0x060039E0 RID: 14816 RVA: 0x0020C394 File Offset: 0x0020A594
 	public override void LoadVariables(Dictionary<string, string> variables)
 	{
 		if (this.maxPrefabWeight == -1f)
@@ -219,7 +208,6 @@ public class CargoVehicle : Vehicle, IResourceContainer
 		}
 	}
 
-	// Token: 0x060039E1 RID: 14817 RVA: 0x0020C49C File Offset: 0x0020A69C
 	public override Dictionary<string, string> SaveVariables()
 	{
 		Dictionary<string, string> dictionary = new Dictionary<string, string>();
@@ -240,7 +228,6 @@ public class CargoVehicle : Vehicle, IResourceContainer
 		return dictionary;
 	}
 
-	// Token: 0x060039E2 RID: 14818 RVA: 0x0020C58F File Offset: 0x0020A78F
 	public virtual void StartUnloadingCargo()
 	{
 		if (this.cargoSource != null)
@@ -249,7 +236,6 @@ public class CargoVehicle : Vehicle, IResourceContainer
 		}
 	}
 
-	// Token: 0x060039E3 RID: 14819 RVA: 0x0020C5A8 File Offset: 0x0020A7A8
 	public virtual void StopUnloadingCargo()
 	{
 		if (this.cargoSource != null)
@@ -258,96 +244,70 @@ public class CargoVehicle : Vehicle, IResourceContainer
 		}
 	}
 
-	// Token: 0x060039E4 RID: 14820 RVA: 0x0020C5C1 File Offset: 0x0020A7C1
 	public override float GetCargoPercentage()
 	{
 		// Tops out at maxFillRatio, not 1.
 		return this.cargo / this.maxCargo;
 	}
 
-	// Token: 0x0400341D RID: 13341
 	[Header("Vehicle Cargo")]
 	public List<Product> availableProducts;
 
-	// Token: 0x0400341E RID: 13342
 	public Product currentProductType;
 
-	// Token: 0x0400341F RID: 13343
 	public float maxCargo;
 
-	// Token: 0x04003420 RID: 13344
 	public float maxCargoWeight;
 
-	// Token: 0x04003421 RID: 13345
 	public Dictionary<int, float> productLocations;
 
-	// Token: 0x04003422 RID: 13346
 	[SerializeField]
 	protected float _cargo;
 
-	// Token: 0x04003423 RID: 13347
 	public float fillPercentage;
 
-	// Token: 0x04003424 RID: 13348
 	protected float maxTireFriction;
 
-	// Token: 0x04003425 RID: 13349
 	[Tooltip("Betoniarki napełnia sie tylko do ok 50-60%")]
 	[Range(0f, 1f)]
 	public float maxFillRatio = 1f;
 
-	// Token: 0x04003426 RID: 13350
 	[Tooltip("Ile co klatke ma wysypywac z cargo")]
 	public float unloadingSpeed = 1f;
 
-	// Token: 0x04003427 RID: 13351
 	[Tooltip("Ile maksymalnie co klatke ma się wysypywac z cargo")]
 	public float maxUnloadingSpeed = 1f;
 
-	// Token: 0x04003428 RID: 13352
 	public bool unloading;
 
-	// Token: 0x04003429 RID: 13353
 	[Range(0f, 1f)]
 	public float minTireFriction = 0.65f;
 
-	// Token: 0x0400342A RID: 13354
 	[Header("Cargo physics")]
 	[Tooltip("Powoduje, ze pojazd osiada pod naporem cargo")]
 	protected float cargoWeight;
 
-	// Token: 0x0400342B RID: 13355
 	public Transform CoM;
 
-	// Token: 0x0400342C RID: 13356
 	public Transform CoMWithFullCargo;
 
-	// Token: 0x0400342D RID: 13357
 	public float startMass = -1f;
 
-	// Token: 0x0400342E RID: 13358
 	public float maxPrefabWeight = -1f;
 
-	// Token: 0x0400342F RID: 13359
 	[Header("Sound")]
 	public AudioSource cargoSource;
 
-	// Token: 0x04003430 RID: 13360
 	[Header("Other")]
 	public MeshMixer cargoMesh;
 
-	// Token: 0x04003431 RID: 13361
 	public float startParticleSize;
 
-	// Token: 0x04003432 RID: 13362
 	public ParticleSystem unloadingParticleSystem;
 
-	// Token: 0x04003433 RID: 13363
 	public Animator anim;
 
-	// Token: 0x04003434 RID: 13364
 	protected float particlesStartEmmisionRate;
 
-	// Token: 0x04003435 RID: 13365
 	private MgEventVehicleFloat cargoQuantityChanged;
 }

@@ -3,10 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-// Token: 0x020008F7 RID: 2295
 public class FinishConstruction : BuildingTask
 {
-	// Token: 0x06003942 RID: 14658 RVA: 0x0020840B File Offset: 0x0020660B
 	private void Awake()
 	{
 		this.vehicles = new List<Collider>();
@@ -18,7 +16,6 @@ public class FinishConstruction : BuildingTask
 		}
 	}
 
-	// Token: 0x06003943 RID: 14659 RVA: 0x0020843A File Offset: 0x0020663A
 	private void OnTriggerEnter(Collider col)
 	{
 		Vehicle vehicle = col.GetComponentInParent<Vehicle>();
@@ -46,7 +43,6 @@ public class FinishConstruction : BuildingTask
 		}
 	}
 
-	// Token: 0x06003944 RID: 14660 RVA: 0x00208474 File Offset: 0x00206674
 	private void OnTriggerExit(Collider col)
 	{
 		Vehicle vehicle = col.GetComponentInParent<Vehicle>();
@@ -69,7 +65,6 @@ public class FinishConstruction : BuildingTask
 		}
 	}
 
-	// Token: 0x06003945 RID: 14661 RVA: 0x002084B4 File Offset: 0x002066B4
 	public override void Init()
 	{
 		this.build = base.GetComponentInParent<Building>();
@@ -88,7 +83,6 @@ public class FinishConstruction : BuildingTask
 		base.StartCoroutine("CheckForProgress");
 	}
 
-	// Token: 0x06003946 RID: 14662 RVA: 0x00208523 File Offset: 0x00206723
 	private IEnumerator CheckForProgress()
 	{
 		// Polls every 0.1 s. On every eleventh tick, about 1.1 s, it drops colliders of
@@ -127,7 +121,6 @@ public class FinishConstruction : BuildingTask
 		yield break;
 	}
 
-	// Token: 0x06003947 RID: 14663 RVA: 0x00208534 File Offset: 0x00206734
 	public void RemoveAllProducts()
 	{
 		for (int i = 0; i < this.products.Count; i++)
@@ -140,13 +133,11 @@ public class FinishConstruction : BuildingTask
 		this.products.Clear();
 	}
 
-	// Token: 0x06003948 RID: 14664 RVA: 0x002085A6 File Offset: 0x002067A6
 	public override void Finish(bool skippded = false)
 	{
 		base.StartCoroutine("FinishCoroutine");
 	}
 
-	// Token: 0x06003949 RID: 14665 RVA: 0x002085B4 File Offset: 0x002067B4
 	private IEnumerator FinishCoroutine()
 	{
 		do
@@ -177,7 +168,6 @@ public class FinishConstruction : BuildingTask
 		yield break;
 	}
 
-	// Token: 0x0600394A RID: 14666 RVA: 0x002085C7 File Offset: 0x002067C7
 	public override void ResetTask(Building build = null)
 	{
 		if (this.finalMesh != null)
@@ -186,7 +176,6 @@ public class FinishConstruction : BuildingTask
 		}
 	}
 
-	// Token: 0x0600394B RID: 14667 RVA: 0x002085E6 File Offset: 0x002067E6
 	public override void Preview()
 	{
 		base.Preview();
@@ -194,27 +183,19 @@ public class FinishConstruction : BuildingTask
 		this.Finish(false);
 	}
 
-	// Token: 0x040033E1 RID: 13281
 	private List<Collider> vehicles;
 
-	// Token: 0x040033E2 RID: 13282
 	private List<DragableProduct> products;
 
-	// Token: 0x040033E3 RID: 13283
 	private bool _reportState;
 
-	// Token: 0x040033E4 RID: 13284
 	public GameObject finalMesh;
 
-	// Token: 0x040033E5 RID: 13285
 	public GameObject[] buildingMesh;
 
-	// Token: 0x040033E6 RID: 13286
 	public int countV;
 
-	// Token: 0x040033E7 RID: 13287
 	public int countP;
 
-	// Token: 0x040033E8 RID: 13288
 	public BuildingGround digingGround;
 }

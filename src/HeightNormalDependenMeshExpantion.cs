@@ -1,10 +1,8 @@
 using System;
 using UnityEngine;
 
-// Token: 0x02000665 RID: 1637
 public class HeightNormalDependenMeshExpantion : MonoBehaviour
 {
-	// Token: 0x06002A82 RID: 10882 RVA: 0x00147FE3 File Offset: 0x001461E3
 	public void Init()
 	{
 		// Each instance gets its own copy of the mesh, marked dynamic for per-frame edits.
@@ -76,50 +74,37 @@ public class HeightNormalDependenMeshExpantion : MonoBehaviour
 		return totalDisplacement;
 	}
 
-	// Token: 0x06002A83 RID: 10883 RVA: 0x00147FEC File Offset: 0x001461EC
 	private void Awake()
 	{
 		this.Init();
 	}
 
-	// Token: 0x06002A84 RID: 10884 RVA: 0x00147FF4 File Offset: 0x001461F4
 	private void Update()
 	{
 		// The mesh is reapplied every frame from percent.
 		this.SetMeshPercentage(-1f);
 	}
 
-	// Token: 0x04002880 RID: 10368
 	public Vector3[] verts;
 
-	// Token: 0x04002881 RID: 10369
 	public Vector3[] originalVerts;
 
-	// Token: 0x04002882 RID: 10370
 	private Vector3[] normals;
 
-	// Token: 0x04002883 RID: 10371
 	private MeshFilter filter;
 
-	// Token: 0x04002884 RID: 10372
 	private Mesh m;
 
-	// Token: 0x04002885 RID: 10373
 	[Range(0f, 1f)]
 	public float percent;
 
-	// Token: 0x04002886 RID: 10374
 	public float maxVertHeight;
 
-	// Token: 0x04002887 RID: 10375
 	public float minVertHeight;
 
-	// Token: 0x04002888 RID: 10376
 	public float heightDiff;
 
-	// Token: 0x04002889 RID: 10377
 	public float maxMultiplier = -0.005f;
 
-	// Token: 0x0400288A RID: 10378
 	public float offset = 0.2f;
 }

@@ -1,9 +1,7 @@
 using UnityEngine;
 
-// Token: 0x020008E0 RID: 2272
 public class HoleBounds : MonoBehaviour
 {
-	// Token: 0x060038C9 RID: 14537 RVA: 0x0020500E File Offset: 0x0020320E
 	public void Init(Ground g)
 	{
 		this.col = base.GetComponent<Collider>();
@@ -27,12 +25,9 @@ public class HoleBounds : MonoBehaviour
 		}
 	}
 
-	// Token: 0x040033B2 RID: 13234
 	public bool used;
 
-	// Token: 0x040033B3 RID: 13235
 	public LayerMask targetLayer;
 
-	// Token: 0x040033B4 RID: 13236
 	private Collider col;
 }

@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-// Token: 0x0200080F RID: 2063
 public class MainBase : MonoBehaviour
 {
-	// Token: 0x1700019C RID: 412
-	// (get) Token: 0x06003346 RID: 13126 RVA: 0x00191298 File Offset: 0x0018F498
-	// (set) Token: 0x06003347 RID: 13127 RVA: 0x001912A9 File Offset: 0x0018F4A9
 	public Product currentProduct
 	{
 		// Reading returns the stored field; the setter below is the path that clears the spawn
@@ -25,7 +21,6 @@ public class MainBase : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06003348 RID: 13128 RVA: 0x001912B9 File Offset: 0x0018F4B9
 	private void Awake()
 	{
 		// The field is set directly so that nothing on the pads is cleared at startup.
@@ -37,19 +32,16 @@ public class MainBase : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06003349 RID: 13129 RVA: 0x001912EA File Offset: 0x0018F4EA
 	public Transform GetVehicleSpawnPoint()
 	{
 		return this.vsp.GetPosition();
 	}
 
-	// Token: 0x0600334A RID: 13130 RVA: 0x001912F9 File Offset: 0x0018F4F9
 	public void ResetVehiclesOnParkingSpots()
 	{
 		this.vsp.ResetVehicles();
 	}
 
-	// Token: 0x0600334B RID: 13131 RVA: 0x00191308 File Offset: 0x0018F508
 	public Transform GetProductSpawnPoint()
 	{
 		int num = 0;
@@ -67,7 +59,6 @@ public class MainBase : MonoBehaviour
 		return null;
 	}
 
-	// Token: 0x0600334C RID: 13132 RVA: 0x00191370 File Offset: 0x0018F570
 	public Transform GetToolSpawnPoint()
 	{
 		// A null or empty array gives null, the same as all points being occupied.
@@ -84,7 +75,6 @@ public class MainBase : MonoBehaviour
 		return null;
 	}
 
-	// Token: 0x0600334D RID: 13133 RVA: 0x001913D8 File Offset: 0x0018F5D8
 	public bool SpawnProduct(Product prod, int amount = 1)
 	{
 		int num = 0;
@@ -151,7 +141,6 @@ public class MainBase : MonoBehaviour
 		return false;
 	}
 
-	// Token: 0x0600334E RID: 13134 RVA: 0x00191660 File Offset: 0x0018F860
 	private void ChangeProduct(Product newProduct)
 	{
 		if (this._currentProduct == newProduct)
@@ -220,30 +209,21 @@ public class MainBase : MonoBehaviour
 		hashSet.Clear();
 	}
 
-	// Token: 0x04002D33 RID: 11571
 	public GameObject[] productsSpawnPoints;
 
-	// Token: 0x04002D34 RID: 11572
 	public VehicleSpawnpoints vsp;
 
-	// Token: 0x04002D35 RID: 11573
 	public Transform prefabsSpawnPoint;
 
-	// Token: 0x04002D36 RID: 11574
 	public Transform[] toolsSpawnPoints;
 
-	// Token: 0x04002D37 RID: 11575
 	private Product _currentProduct;
 
-	// Token: 0x04002D38 RID: 11576
 	public Product bricks;
 
-	// Token: 0x04002D39 RID: 11577
 	public Product notBricks;
 
-	// Token: 0x04002D3A RID: 11578
 	private RaycastHit hr;
 
-	// Token: 0x04002D3B RID: 11579
 	private List<ProductData> availableProducts;
 }

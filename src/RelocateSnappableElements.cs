@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Token: 0x020007BB RID: 1979
 public class RelocateSnappableElements : MonoBehaviour
 {
-	// Token: 0x06003081 RID: 12417 RVA: 0x0017979C File Offset: 0x0017799C
 	public void SetSnappablesPosition(List<SnappableObject> snappables)
 	{
 		// The loop is driven by spawnLocations, so snappables needs at least as many entries.
@@ -17,6 +15,5 @@ public class RelocateSnappableElements : MonoBehaviour
 		}
 	}
 
-	// Token: 0x04002B42 RID: 11074
 	public List<Transform> spawnLocations;
 }

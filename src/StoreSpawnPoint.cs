@@ -2,16 +2,13 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-// Token: 0x020008B5 RID: 2229
 public class StoreSpawnPoint : SpawnPoint
 {
-	// Token: 0x06003794 RID: 14228 RVA: 0x002005C6 File Offset: 0x001FE7C6
 	private void Awake()
 	{
 		this.place = base.GetComponentInParent<Place>();
 	}
 
-	// Token: 0x06003795 RID: 14229 RVA: 0x002005D4 File Offset: 0x001FE7D4
 	public virtual GameObject SpawnProduct(ProductData productData, bool showNotification = false)
 	{
 		// Nothing is spawned or recorded before the game has loaded.
@@ -43,7 +40,6 @@ public class StoreSpawnPoint : SpawnPoint
 		return this.spawnedProduct;
 	}
 
-	// Token: 0x06003796 RID: 14230 RVA: 0x002006D8 File Offset: 0x001FE8D8
 	protected override void EmptyTrigger()
 	{
 		base.EmptyTrigger();
@@ -51,7 +47,6 @@ public class StoreSpawnPoint : SpawnPoint
 		base.StartCoroutine("NextProductShowDelay");
 	}
 
-	// Token: 0x06003797 RID: 14231 RVA: 0x002006F0 File Offset: 0x001FE8F0
 	private IEnumerator NextProductShowDelay()
 	{
 		yield return new WaitForSeconds(5f);
@@ -59,7 +54,6 @@ public class StoreSpawnPoint : SpawnPoint
 		yield break;
 	}
 
-	// Token: 0x06003798 RID: 14232 RVA: 0x00200704 File Offset: 0x001FE904
 	public bool Contains(Product prod)
 	{
 		for (int i = 0; i < this.products.Length; i++)
@@ -73,15 +67,11 @@ public class StoreSpawnPoint : SpawnPoint
 		return false;
 	}
 
-	// Token: 0x04003132 RID: 12594
 	public Product[] products;
 
-	// Token: 0x04003133 RID: 12595
 	private GameObject spawnedProduct;
 
-	// Token: 0x04003134 RID: 12596
 	public Place place;
 
-	// Token: 0x04003135 RID: 12597
 	private MgEventBool storeAmountChanged;
 }

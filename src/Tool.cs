@@ -3,10 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-// Token: 0x020007A8 RID: 1960
 public class Tool : MonoBehaviour
 {
-	// Token: 0x060030A6 RID: 12454 RVA: 0x0017ACB0 File Offset: 0x00178EB0
 	protected virtual void Start()
 	{
 		// Each tool is registered in the global list once.
@@ -29,7 +27,6 @@ public class Tool : MonoBehaviour
 		}
 	}
 
-	// Token: 0x060030A7 RID: 12455 RVA: 0x0017AD10 File Offset: 0x00178F10
 	public virtual void LoadData(GameObjectData god)
 	{
 		this.connected = false;
@@ -71,7 +68,6 @@ public class Tool : MonoBehaviour
 		this.loaded = true;
 	}
 
-	// Token: 0x060030A8 RID: 12456 RVA: 0x0017AE6C File Offset: 0x0017906C
 	public virtual void Connect(ToolVehicle v = null)
 	{
 		// Reconnecting an attached tool first makes its current vehicle fall back to its default
@@ -105,7 +101,6 @@ public class Tool : MonoBehaviour
 		}
 	}
 
-	// Token: 0x060030A9 RID: 12457 RVA: 0x0017AF8C File Offset: 0x0017918C
 	public virtual void OnDisconnect()
 	{
 		// Does nothing while the tool already has its own rigidbody.
@@ -149,7 +144,6 @@ public class Tool : MonoBehaviour
 		}
 	}
 
-	// Token: 0x060030AA RID: 12458 RVA: 0x0017B0AC File Offset: 0x001792AC
 	protected virtual void OnTriggerEnter(Collider col)
 	{
 		// Auto-connects only when the tool has no vehicle, the vehicle type is allowed, and the
@@ -165,7 +159,6 @@ public class Tool : MonoBehaviour
 		}
 	}
 
-	// Token: 0x060030AB RID: 12459 RVA: 0x0017B11A File Offset: 0x0017931A
 	private IEnumerator ClearVehicleRef()
 	{
 		yield return new WaitForEndOfFrame();
@@ -174,7 +167,6 @@ public class Tool : MonoBehaviour
 		yield break;
 	}
 
-	// Token: 0x060030AC RID: 12460 RVA: 0x0017B130 File Offset: 0x00179330
 	public virtual GameObjectData SaveData()
 	{
 		GameObjectData gameObjectData = new GameObjectData();
@@ -194,43 +186,31 @@ public class Tool : MonoBehaviour
 		return gameObjectData;
 	}
 
-	// Token: 0x060030AD RID: 12461 RVA: 0x0017B1E8 File Offset: 0x001793E8
 	public bool CanConnectToVehicle(ToolVehicle vehicle)
 	{
 		return vehicle != null && this.toolObject.connectableVehicles.Contains(vehicle.vehicleObject);
 	}
 
-	// Token: 0x04002B89 RID: 11145
 	[Header("Tool")]
 	public ToolObject toolObject;
 
-	// Token: 0x04002B8A RID: 11146
 	private Vector3 connectedPosition;
 
-	// Token: 0x04002B8B RID: 11147
 	private Quaternion oldRot;
 
-	// Token: 0x04002B8C RID: 11148
 	public Rigidbody thisRig;
 
-	// Token: 0x04002B8D RID: 11149
 	public ToolVehicle veh;
 
-	// Token: 0x04002B8E RID: 11150
 	public bool connected;
 
-	// Token: 0x04002B8F RID: 11151
 	public Transform frameParent;
 
-	// Token: 0x04002B90 RID: 11152
 	public string connectorTag = "ToolConnector";
 
-	// Token: 0x04002B91 RID: 11153
 	public float maxRotation;
 
-	// Token: 0x04002B92 RID: 11154
 	public float minRotation;
 
-	// Token: 0x04002B93 RID: 11155
 	private bool loaded;
 }

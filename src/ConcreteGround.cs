@@ -352,114 +352,111 @@ public class ConcreteGround : CementParentGround
 		{
 			this.vertsToRise = new Queue<ushort>(base.verts.Length);
 		}
-		float num = vehilceDropSpeed;
-		float num2 = 0f;
-		int num3 = -1;
-		Vector3 b = base.transform.InverseTransformPoint(point);
-		Vector2 b2 = new Vector2(b.x, b.y);
-		Vector3 v = base.transform.InverseTransformPoint(sourcePosition);
-		int num4 = -1;
-		float num5 = 0f;
-		float num6 = 3.40282347E+38f;
-		float num8;
-		float x = base.transform.localScale.x;
-		for (ushort num7 = 0; (int)num7 < base.verts.Length; num7 += 1)
+		float peakAmount = vehilceDropSpeed;
+		float usedAmount = 0f;
+		int peakIndex = -1;
+		Vector3 localPoint = base.transform.InverseTransformPoint(point);
+		Vector2 localPoint2D = new Vector2(localPoint.x, localPoint.y);
+		int vertsInRadius = -1;
+		float storedDistance = 0f;
+		float closestDistance = 3.40282347E+38f;
+		float distance;
+		for (ushort vert = 0; (int)vert < base.verts.Length; vert += 1)
 		{
-			num8 = Vector2.Distance(VectorUtils.xy(base.verts[(int)num7]), VectorUtils.xy(b)) * radiousFactor;
-			if (num8 <= radious)
+			distance = Vector2.Distance(VectorUtils.xy(base.verts[(int)vert]), VectorUtils.xy(localPoint)) * radiousFactor;
+			if (distance <= radious)
 			{
-				num4++;
-				if (!this.indexDic.TryGetValue(num7, out num5))
+				vertsInRadius++;
+				if (!this.indexDic.TryGetValue(vert, out storedDistance))
 				{
-					this.indexDic.Add(num7, num8);
+					this.indexDic.Add(vert, distance);
 				}
-				if (num8 < num6)
+				if (distance < closestDistance)
 				{
-					num6 = num8;
-					num3 = (int)num7;
+					closestDistance = distance;
+					peakIndex = (int)vert;
 				}
 			}
 		}
 		// The counter starts at -1, so 0 means exactly one vertex was inside the radius.
-		if (num4 == 0 || num3 == -1)
+		if (vertsInRadius == 0 || peakIndex == -1)
 		{
 			return -1f;
 		}
-		float num9 = Mathf.Abs(this.stepDepthSize * vehilceDropSpeed);
-		num2 = num9 * CementParentGround.literToMeterConverter / this.vertDensityPerSqMeter;
-		num2 = (num = Mathf.Abs(num2));
+		float riseStep = Mathf.Abs(this.stepDepthSize * vehilceDropSpeed);
+		usedAmount = riseStep * CementParentGround.literToMeterConverter / this.vertDensityPerSqMeter;
+		usedAmount = (peakAmount = Mathf.Abs(usedAmount));
 		// The closest vertex is the peak. It rises by one step but never above maxHeapHeight.
-		if (base.verts[num3].z <= this.maxHeapHeight)
+		if (base.verts[peakIndex].z <= this.maxHeapHeight)
 		{
-			if (base.verts[num3].z + num9 > this.maxHeapHeight)
+			if (base.verts[peakIndex].z + riseStep > this.maxHeapHeight)
 			{
-				num = this.maxHeapHeight - base.verts[num3].z;
-				base.verts[num3].z = this.maxHeapHeight;
+				peakAmount = this.maxHeapHeight - base.verts[peakIndex].z;
+				base.verts[peakIndex].z = this.maxHeapHeight;
 			}
 			else
 			{
-				base.verts[num3].z = base.verts[num3].z + num9;
-				num2 += num;
+				base.verts[peakIndex].z = base.verts[peakIndex].z + riseStep;
+				usedAmount += peakAmount;
 			}
 		}
 		// The radius follows the peak height. A 0.1 rise × scale 1 × speed 20 gives 2, clamped to
 		// between 1 and maxHeapOuterRadious.
-		radious = Mathf.Clamp((base.verts[num3].z - this.defaultVertHeight) * base.transform.lossyScale.z * this.radiousIncreeseSpeed, 1f, this.maxHeapOuterRadious);
-		foreach (ushort item in this.vertsLinks[num3])
+		radious = Mathf.Clamp((base.verts[peakIndex].z - this.defaultVertHeight) * base.transform.lossyScale.z * this.radiousIncreeseSpeed, 1f, this.maxHeapOuterRadious);
+		foreach (ushort item in this.vertsLinks[peakIndex])
 		{
 			this.vertsToRise.Enqueue(item);
 		}
-		bool flag = false;
-		ushort num10;
-		float num11;
-		float num12 = 0f;
-		float num13 = 0f;
-		float num14 = 0f;
+		bool raised = false;
+		ushort nextVert;
+		float maxFalloff = 0f;
+		float maxHeight = 0f;
+		float maxDistance = 0f;
 		// Breadth-first spread outward from the peak's neighbours.
 		while (this.vertsToRise.Count > 0)
 		{
-			num10 = this.vertsToRise.Dequeue();
-			if (this.indexDic.ContainsKey(num10))
+			nextVert = this.vertsToRise.Dequeue();
+			if (this.indexDic.ContainsKey(nextVert))
 			{
-				num8 = this.indexDic[num10];
+				distance = this.indexDic[nextVert];
 			}
 			else
 			{
-				num8 = Vector2.Distance(VectorUtils.xy(base.verts[(int)num10]), b2);
+				distance = Vector2.Distance(VectorUtils.xy(base.verts[(int)nextVert]), localPoint2D);
 			}
-			num8 *= base.transform.localScale.x;
-			if (num8 <= this.maxHeapOuterRadious)
+			distance *= base.transform.localScale.x;
+			if (distance <= this.maxHeapOuterRadious)
 			{
-				if (num8 > num14)
+				if (distance > maxDistance)
 				{
-					num14 = num8;
+					maxDistance = distance;
 				}
-				this.usedIndexes.Add(num10);
+				this.usedIndexes.Add(nextVert);
 				// Falloff is 1 at the centre and 0 at the radius. Radius 2 and distance 0.5 give
 				// 0.75.
-				float num15 =  (radious - num8) / radious;
-				float num16 = base.verts[(int)num10].z + num15 * num9;
-				if (num16 > num13)
+				float falloff =  (radious - distance) / radious;
+				float newHeight = base.verts[(int)nextVert].z + falloff * riseStep;
+				if (newHeight > maxHeight)
 				{
-					num13 = num16;
+					maxHeight = newHeight;
 				}
-				if (num15 > num12)
+				if (falloff > maxFalloff)
 				{
-					num12 = num15;
+					maxFalloff = falloff;
 				}
 				// A vertex rises only while it stays under the cone set by the peak, which keeps
 				// the heap sloped.
-				if (num16 > base.verts[(int)num10].z && num16 - defaultVertHeight < (base.verts[num3].z - defaultVertHeight) * num15)
+				if (newHeight > base.verts[(int)nextVert].z && newHeight - defaultVertHeight < (base.verts[peakIndex].z - defaultVertHeight) * falloff)
 				{
-					num15 = num16 - base.verts[(int)num10].z;
-					base.verts[(int)num10].z = num16;
-					num2 += this.cementAmountPerVert * num15;
-					flag = true;
+					falloff = newHeight - base.verts[(int)nextVert].z;
+					base.verts[(int)nextVert].z = newHeight;
+					usedAmount += this.cementAmountPerVert * falloff;
+					raised = true;
 					// Only vertices raised more than 0.003 above the base pass the spread on, so
 					// tiny raises don't flood the mesh.
-					if (base.verts[(int)num10].z - defaultVertHeight > 0.003f)
+					if (base.verts[(int)nextVert].z - defaultVertHeight > 0.003f)
 					{
-						foreach (ushort item2 in this.vertsLinks[(int)num10])
+						foreach (ushort item2 in this.vertsLinks[(int)nextVert])
 						{
 							if (!this.usedIndexes.Contains(item2))
 							{
@@ -469,19 +466,19 @@ public class ConcreteGround : CementParentGround
 					}
 				}
 				// Stop once the vehicle's quantity is used up.
-				if (num2 >= vehilcQuantity)
+				if (usedAmount >= vehilcQuantity)
 				{
 					break;
 				}
 			}
 		}
-		if (flag)
+		if (raised)
 		{
 			this.receivedCargo += vehilceDropSpeed;
 		}
 		else if (this.maxHeapOuterRadious <= radious)
 		{
-			base.verts[num3].z = base.verts[num3].z - num9;
+			base.verts[peakIndex].z = base.verts[peakIndex].z - riseStep;
 		}
 
 		percentage = GetPercentage(true);
@@ -489,9 +486,9 @@ public class ConcreteGround : CementParentGround
 		this.mesh.vertices = base.verts;
 		this.mesh.RecalculateNormals();
 		this.filter.mesh = this.mesh;
-		this.lastClosestPoint = num3;
+		this.lastClosestPoint = peakIndex;
 		this.usedIndexes.Clear();
-		return num2;
+		return usedAmount;
 	}
 
 	/// <summary>

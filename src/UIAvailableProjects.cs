@@ -120,9 +120,9 @@ public class UIAvailableProjects : UIPanel
 	{
 		RectTransform component = stagesContainer.GetComponent<RectTransform>();
 		int childCount = component.childCount;
-		for (int num = childCount - 1; num >= 0; num--)
+		for (int i = childCount - 1; i >= 0; i--)
 		{
-			UnityEngine.Object.Destroy(component.GetChild(num).gameObject);
+			UnityEngine.Object.Destroy(component.GetChild(i).gameObject);
 		}
 		UIRequiredTechnology[] componentsInChildren = requiredTechnologiesContainer.GetComponentsInChildren<UIRequiredTechnology>();
 		foreach (UIRequiredTechnology uIRequiredTechnology in componentsInChildren)
@@ -137,11 +137,11 @@ public class UIAvailableProjects : UIPanel
 	/// </summary>
 	private void OnDisable()
 	{
-		if (modelViewer.model != null && (bool)modelViewer.model.parent.gameObject)
+		if (modelViewer.model != null && modelViewer.model.parent.gameObject)
 		{
 			UnityEngine.Object.Destroy(modelViewer.model.parent.gameObject);
 		}
-		if (modelViewer.cameraTransform != null && (bool)modelViewer.cameraTransform.gameObject)
+		if (modelViewer.cameraTransform != null && modelViewer.cameraTransform.gameObject)
 		{
 			UnityEngine.Object.Destroy(modelViewer.cameraTransform.gameObject);
 		}
@@ -157,12 +157,12 @@ public class UIAvailableProjects : UIPanel
 		buildingProjects = new List<BuildingProject>();
 		RectTransform component = projectsListContainer.GetComponent<RectTransform>();
 		int childCount = component.childCount;
-		for (int num = childCount - 1; num >= 0; num--)
+		for (int i = childCount - 1; i >= 0; i--)
 		{
-			UnityEngine.Object.Destroy(component.GetChild(num).gameObject);
+			UnityEngine.Object.Destroy(component.GetChild(i).gameObject);
 		}
 		// Counts only matching projects, so it lines up with positions in buildingProjects.
-		int num2 = 0;
+		int projectIndex = 0;
 		foreach (BuildingProject item in buildProjectsList.list)
 		{
 			if ((plot.plotObj.parcelType & item.parcelType) != 0L)
@@ -174,7 +174,7 @@ public class UIAvailableProjects : UIPanel
 				rectTransform.GetComponent<Toggle>().group = projectsListContainer;
 				UILotProjectLeftItem component2 = rectTransform.GetComponent<UILotProjectLeftItem>();
 				component2.buildingProject = item;
-				if (selectedProjectIndex == num2)
+				if (selectedProjectIndex == projectIndex)
 				{
 					component2.SetStatus(true);
 					DisplayProjectData(item);
@@ -184,7 +184,7 @@ public class UIAvailableProjects : UIPanel
 					component2.SetStatus(false);
 				}
 				component2.Build();
-				num2++;
+				projectIndex++;
 				buildingProjects.Add(item);
 			}
 		}
@@ -202,24 +202,24 @@ public class UIAvailableProjects : UIPanel
 		currentBuildingProject = buildingProject;
 		vehicleTypes = new Dictionary<VehicleType, VehicleObject.VehicleLevel>();
 		// Total cost, summed only over stages that end up visible.
-		int num = 0;
+		int predictedValue = 0;
 		if (stagesContainer == null)
 		{
 			return;
 		}
 		RectTransform rectTransform = stagesContainer;
-		int num2 = 0;
+		int stageIndex = 0;
 		if (stageLabelsPool == null)
 		{
 			stageLabelsPool = new List<RectTransform>();
 		}
 		if (stageLabelsPool.Count < buildingProject.phases.Length)
 		{
-			int num3 = buildingProject.phases.Length - stageLabelsPool.Count;
-			for (int i = 0; i < num3; i++)
+			int missingStageLabels = buildingProject.phases.Length - stageLabelsPool.Count;
+			for (int i = 0; i < missingStageLabels; i++)
 			{
 				RectTransform rectTransform2 = UnityEngine.Object.Instantiate(stageItem);
-				if ((bool)rectTransform2)
+				if (rectTransform2)
 				{
 					rectTransform2.SetParent(rectTransform);
 					rectTransform2.localPosition = Vector3.one;
@@ -231,7 +231,7 @@ public class UIAvailableProjects : UIPanel
 		}
 		// Numbers the visible stages in order, e.g. with stage 2 hidden, stages 1 and 3 show as 1
 		// and 2.
-		int num4 = 1;
+		int visibleStageNumber = 1;
 		for (int j = 0; j < stageLabelsPool.Count; j++)
 		{
 			if (!(stageLabelsPool[j] == null))
@@ -241,39 +241,39 @@ public class UIAvailableProjects : UIPanel
 					int count = buildingProject.phases[j].tasks.Count;
 					// A stage stays visible only if at least one task is active on the plot's
 					// terrain type. With ignoreTerrainType set, every stage shows.
-					bool flag = true;
+					bool hiddenOnTerrain = true;
 					if (!buildingProject.ignoreTerrainType)
 					{
 						for (int k = 0; k < count; k++)
 						{
 							if ((buildingProject.phases[j].tasks[k].activePlotTypes & plot.terrainType) != 0L)
 							{
-								flag = false;
+								hiddenOnTerrain = false;
 							}
 						}
-						if (flag)
+						if (hiddenOnTerrain)
 						{
 							stageLabelsPool[j].gameObject.SetActive(false);
 							continue;
 						}
 					}
 					stageLabelsPool[j].gameObject.SetActive(true);
-					if ((bool)stageLabelsPool[j])
+					if (stageLabelsPool[j])
 					{
 						ProjectStage component = stageLabelsPool[j].GetComponent<ProjectStage>();
-						if ((bool)component)
+						if (component)
 						{
 							component.phase = buildingProject.phases[j];
-							component.stageDelay = (float)num2 * 0.5f;
-							component.stageNumber.text = (num2 + 1).ToString();
+							component.stageDelay = (float)stageIndex * 0.5f;
+							component.stageNumber.text = (stageIndex + 1).ToString();
 							component.panel = this;
 							component.isClickable = false;
 							component.Build();
-							component.stageNumber.text = num4.ToString();
-							num4++;
+							component.stageNumber.text = visibleStageNumber.ToString();
+							visibleStageNumber++;
 						}
 					}
-					num += (int)buildingProject.phases[j].price;
+					predictedValue += (int)buildingProject.phases[j].price;
 				}
 				else
 				{
@@ -287,13 +287,13 @@ public class UIAvailableProjects : UIPanel
 		}
 		if (reqTechLabelsPool.Count < vehicleTypes.Count)
 		{
-			int num5 = vehicleTypes.Count - reqTechLabelsPool.Count;
-			if ((bool)technologyItem)
+			int missingTechLabels = vehicleTypes.Count - reqTechLabelsPool.Count;
+			if (technologyItem)
 			{
-				for (int l = 0; l < num5; l++)
+				for (int l = 0; l < missingTechLabels; l++)
 				{
 					RectTransform rectTransform3 = UnityEngine.Object.Instantiate(technologyItem);
-					if ((bool)rectTransform3)
+					if (rectTransform3)
 					{
 						rectTransform3.SetParent(requiredTechnologiesContainer);
 						rectTransform3.localScale = Vector3.one;
@@ -304,20 +304,20 @@ public class UIAvailableProjects : UIPanel
 		}
 		// Build button is enabled only if every required vehicle is possessed, and also when
 		// nothing is required.
-		bool flag2 = true;
+		bool allVehiclesOwned = true;
 		// Hide all first, so labels left over from a project with more requirements stay hidden.
 		for (int m = 0; m < reqTechLabelsPool.Count; m++)
 		{
 			reqTechLabelsPool[m].gameObject.SetActive(false);
 		}
-		int num6 = 0;
+		int techLabelIndex = 0;
 		foreach (KeyValuePair<VehicleType, VehicleObject.VehicleLevel> vehicleType in vehicleTypes)
 		{
-			if (reqTechLabelsPool[num6] != null)
+			if (reqTechLabelsPool[techLabelIndex] != null)
 			{
-				reqTechLabelsPool[num6].gameObject.SetActive(true);
-				UIRequiredTechnology component2 = reqTechLabelsPool[num6].GetComponent<UIRequiredTechnology>();
-				if ((bool)component2)
+				reqTechLabelsPool[techLabelIndex].gameObject.SetActive(true);
+				UIRequiredTechnology component2 = reqTechLabelsPool[techLabelIndex].GetComponent<UIRequiredTechnology>();
+				if (component2)
 				{
 					component2.vehicleType = vehicleType.Key;
 					component2.vehicleLevel = (int)vehicleType.Value;
@@ -325,21 +325,21 @@ public class UIAvailableProjects : UIPanel
 					component2.Build();
 					if (!component2.possess)
 					{
-						flag2 = false;
+						allVehiclesOwned = false;
 					}
 				}
 			}
-			num6++;
+			techLabelIndex++;
 		}
-		if ((bool)buildButton)
+		if (buildButton)
 		{
 			UIButton component3 = buildButton.GetComponent<UIButton>();
-			if ((bool)component3)
+			if (component3)
 			{
-				component3.interactable = flag2;
+				component3.interactable = allVehiclesOwned;
 			}
 			UIBuyButton component4 = buildButton.GetComponent<UIBuyButton>();
-			if ((bool)component4)
+			if (component4)
 			{
 				component4.Build();
 			}
@@ -357,7 +357,7 @@ public class UIAvailableProjects : UIPanel
 		}
 		GameObject model = buildingProject.GetModel();
 		ModelViewerCameraPosition modelViewerCameraPosition = null;
-		if ((bool)model)
+		if (model)
 		{
 			// The preview is placed 100 units below the main camera.
 			Vector3 position = GameController.getInstance().cameraController.transform.position - Vector3.up * 100f;
@@ -382,7 +382,7 @@ public class UIAvailableProjects : UIPanel
 		}
 		projectName.text = buildingProject.missionName;
 		projectShortDescription.text = buildingProject.shortDescription;
-		projectPredictedValueIcon.text = num.ToString();
+		projectPredictedValueIcon.text = predictedValue.ToString();
 		if (requiredProductsContainer != null)
 		{
 			// Old product items are destroyed before new ones are added, but they stay in the
@@ -393,7 +393,7 @@ public class UIAvailableProjects : UIPanel
 				UIProjectProductItem[] array = componentsInChildren;
 				foreach (UIProjectProductItem uIProjectProductItem in array)
 				{
-					if ((bool)uIProjectProductItem)
+					if (uIProjectProductItem)
 					{
 						UnityEngine.Object.Destroy(uIProjectProductItem.gameObject);
 					}
@@ -406,7 +406,7 @@ public class UIAvailableProjects : UIPanel
 			UIAvailableProjectsTab[] array2 = componentsInChildren2;
 			foreach (UIAvailableProjectsTab uIAvailableProjectsTab in array2)
 			{
-				if ((bool)uIAvailableProjectsTab)
+				if (uIAvailableProjectsTab)
 				{
 					// Turns every tab off, then back on only for the STAGE tab, so each new
 					// selection opens on the stages tab.
@@ -420,25 +420,25 @@ public class UIAvailableProjects : UIPanel
 		}
 		if (currentBuildingProject != null && currentBuildingProject.deliveryProducts != null)
 		{
-			for (int num9 = 0; num9 < currentBuildingProject.deliveryProducts.Count; num9++)
+			for (int productIndex = 0; productIndex < currentBuildingProject.deliveryProducts.Count; productIndex++)
 			{
-				Product prod = currentBuildingProject.deliveryProducts[num9].prod;
-				if ((bool)prod)
+				Product prod = currentBuildingProject.deliveryProducts[productIndex].prod;
+				if (prod)
 				{
 					RectTransform rectTransform4 = UnityEngine.Object.Instantiate(productItem);
-					if ((bool)rectTransform4)
+					if (rectTransform4)
 					{
 						rectTransform4.SetParent(requiredProductsContainer);
 						rectTransform4.localScale = Vector3.one;
 						rectTransform4.localPosition = Vector3.zero;
 						UIProjectProductItem component5 = rectTransform4.GetComponent<UIProjectProductItem>();
-						if ((bool)component5)
+						if (component5)
 						{
 							component5.productName.text = prod.productName;
 							component5.icon.sprite = SpritesAtlas.GetInstance().GetSprite(prod.iconAtlasName, prod.iconName);
 							component5.price.text = prod.coinPrice.ToString();
 							Text amount = component5.amount;
-							Mission.RequiredProducts requiredProducts = currentBuildingProject.deliveryProducts[num9];
+							Mission.RequiredProducts requiredProducts = currentBuildingProject.deliveryProducts[productIndex];
 							// Amount and unit are joined with no space, e.g. 5 and "t" give "5t".
 							amount.text = requiredProducts.amount + prod.unit;
 						}
@@ -489,25 +489,25 @@ public class UIAvailableProjects : UIPanel
 				parcel.Init(buildingProject, constructionsStarted, false);
 				// This is still the construction selected before SelectConstruction below: its
 				// choose button is hidden and its details button shown.
-				if ((bool)GameController.getInstance().currentSelectedConsruction)
+				if (GameController.getInstance().currentSelectedConsruction)
 				{
 					GameController.getInstance().currentSelectedConsruction.gameObject.transform.FindChild("IconContainer/NewMapIcon").GetComponent<MapIconPoint>().currentTarget.GetComponent<MeshRenderer>().enabled = false;
 					GameController.getInstance().currentSelectedConsruction.gameObject.transform.FindChild("IconContainer/NewMapIcon").GetComponent<MapIconPoint>().listItem.GetComponent<MapItemLot>().chooseProjectButton.gameObject.SetActive(value: false);
 					GameController.getInstance().currentSelectedConsruction.gameObject.transform.FindChild("IconContainer/NewMapIcon").GetComponent<MapIconPoint>().listItem.GetComponent<MapItemLot>().detailsButton.gameObject.SetActive(value: true);
 				}
 				GameController.getInstance().SelectConstruction(plot);
-				if ((bool)plot.IconPoint)
+				if (plot.IconPoint)
 				{
 					plot.IconPoint.currentTarget.GetComponent<MeshRenderer>().enabled = true;
 				}
 				TutorialManager.GetInstance().TriggerTutorial(27, false, true);
-				if ((bool)plot.building)
+				if (plot.building)
 				{
-					if ((bool)plot.building.questTarget.GetComponentInParent<Plot>())
+					if (plot.building.questTarget.GetComponentInParent<Plot>())
 					{
 						plot.IconPoint.curretnTask.GetComponent<MeshRenderer>().enabled = true;
 					}
-					else if ((bool)plot.building.questTarget.GetComponent<EVP.VehicleController>())
+					else if (plot.building.questTarget.GetComponent<EVP.VehicleController>())
 					{
 						Mesh iconMesh = plot.building.questTarget.GetComponent<Vehicle>().iconMesh;
 						MapIconPoint[] array2 = array;

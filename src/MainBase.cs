@@ -44,17 +44,17 @@ public class MainBase : MonoBehaviour
 
 	public Transform GetProductSpawnPoint()
 	{
-		int num = 0;
-		while (num < this.productsSpawnPoints.Length)
+		int i = 0;
+		while (i < this.productsSpawnPoints.Length)
 		{
 			// A pad counts as free when no vehicle-layer collider is within 1 unit of it. Triggers
 			// are ignored, the first free pad wins, and the result is null when every pad is
 			// occupied.
-			if (!Physics.CheckSphere(this.productsSpawnPoints[num].transform.position, 1f, GameController.getInstance().vehiclesMask, QueryTriggerInteraction.Ignore))
+			if (!Physics.CheckSphere(this.productsSpawnPoints[i].transform.position, 1f, GameController.getInstance().vehiclesMask, QueryTriggerInteraction.Ignore))
 			{
-				return this.productsSpawnPoints[num].transform;
+				return this.productsSpawnPoints[i].transform;
 			}
-			num++;
+			i++;
 		}
 		return null;
 	}
@@ -77,8 +77,8 @@ public class MainBase : MonoBehaviour
 
 	public bool SpawnProduct(Product prod, int amount = 1)
 	{
-		int num = 0;
-		int num2 = 0;
+		int attempts = 0;
+		int spawnedUnits = 0;
 		// Switching through the property sends anything left on the pads back to the warehouse
 		// before the new spawn.
 		this.availableProducts = GameController.getInstance().currentProfile.products;
@@ -99,16 +99,16 @@ public class MainBase : MonoBehaviour
 				{
 					// The number of spawn attempts is capped by the whole pieces the stock covers.
 					// For example, amount 5 with stock 30 and storeSellUnit 10 gives 3 attempts.
-					int num3 = (prod.storeSellUnit > 0) ? (this.availableProducts[i].amount / prod.storeSellUnit) : this.availableProducts[i].amount;
-					if (amount > num3)
+					int wholePieces = (prod.storeSellUnit > 0) ? (this.availableProducts[i].amount / prod.storeSellUnit) : this.availableProducts[i].amount;
+					if (amount > wholePieces)
 					{
-						num = num3;
+						attempts = wholePieces;
 					}
 					else
 					{
-						num = amount;
+						attempts = amount;
 					}
-					for (int j = 0; j < num; j++)
+					for (int j = 0; j < attempts; j++)
 					{
 						Transform productSpawnPoint = this.GetProductSpawnPoint();
 						if (productSpawnPoint == null)
@@ -120,7 +120,7 @@ public class MainBase : MonoBehaviour
 						GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(prod.prefab, productSpawnPoint.position, productSpawnPoint.rotation) as GameObject;
 						// Adds the prefab's own rotation on top of the pad rotation.
 						gameObject.transform.Rotate(prod.prefab.transform.rotation.eulerAngles);
-						num2 += prod.storeSellUnit;
+						spawnedUnits += prod.storeSellUnit;
 						ProductData productData = new ProductData();
 						productData.location = ProductData.ProductLocation.ON_MAP;
 						productData.position = gameObject.transform.position;
@@ -131,7 +131,7 @@ public class MainBase : MonoBehaviour
 					}
 					// Stock drops by storeSellUnit for each piece actually spawned. For example, 2
 					// pieces with storeSellUnit 10 take 20.
-					this.availableProducts[i].amount -= num2;
+					this.availableProducts[i].amount -= spawnedUnits;
 					return true;
 				}
 			}

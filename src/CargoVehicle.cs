@@ -147,10 +147,10 @@ public class CargoVehicle : Vehicle, IResourceContainer
 		{
 			this.ChangeCurrentProduct(this.availableProducts[0]);
 		}
-		float num = this.cargo;
+		float oldCargo = this.cargo;
 		this.cargo += load;
 		// Returns the amount actually taken, which is less than load when clamped and 0 when full.
-		return this.cargo - num;
+		return this.cargo - oldCargo;
 	}
 
 	public float ReceiveLoad(float load, Product prod, int building = -1)
@@ -160,22 +160,22 @@ public class CargoVehicle : Vehicle, IResourceContainer
 		{
 			return 0f;
 		}
-		float num = this.cargo;
+		float taken = this.cargo;
 		this.cargo += load;
-		num = this.cargo - num;
+		taken = this.cargo - taken;
 		// Accepted cargo is tallied per building id. A value of -1 means the load is not tracked.
 		if (building != -1)
 		{
 			if (this.productLocations.ContainsKey(building))
 			{
-				this.productLocations[building] += num;
+				this.productLocations[building] += taken;
 			}
 			else
 			{
-				this.productLocations.Add(building, num);
+				this.productLocations.Add(building, taken);
 			}
 		}
-		return num;
+		return taken;
 	}
 
 	public override void LoadVariables(Dictionary<string, string> variables)
@@ -213,14 +213,14 @@ public class CargoVehicle : Vehicle, IResourceContainer
 		Dictionary<string, string> dictionary = new Dictionary<string, string>();
 		dictionary.Add("cargo", this.cargo.ToString());
 		StringBuilder stringBuilder = new StringBuilder();
-		foreach (int num in this.productLocations.Keys)
+		foreach (int building in this.productLocations.Keys)
 		{
 			// Writes the "id amount;" format that LoadVariables reads back.
 			stringBuilder.Append(string.Concat(new object[]
 			{
-				num,
+				building,
 				" ",
-				this.productLocations[num],
+				this.productLocations[building],
 				";"
 			}));
 		}

@@ -114,7 +114,7 @@ public class ConcreteGround : CementParentGround
 		// least 30 triangle indices.
 		if (this.spaceBetweenVerts == -1f)
 		{
-			this.spaceBetweenVerts = 3.40282347E+38f;
+			this.spaceBetweenVerts = float.MaxValue;
 			int num2 = 30;
 			for (int i = 0; i < num2; i++)
 			{
@@ -326,7 +326,7 @@ public class ConcreteGround : CementParentGround
 	/// </summary>
 	public override float Revers(Vector3 point, Vector3 sourcePosition, float vehilceDropSpeed, ref float radious, Collider hitCollider, float vehilcQuantity = -1f)
 	{
-		if (!IsUnlocked((ushort)65535) || tmpemporaryLock) 
+		if (!IsUnlocked(ushort.MaxValue) || tmpemporaryLock) 
 		{
 			return -1f;
 		}
@@ -345,7 +345,7 @@ public class ConcreteGround : CementParentGround
 		if (vehilcQuantity == -1f)
 		{
 			// -1 means no quantity limit.
-			vehilcQuantity = 3.40282347E+38f;
+			vehilcQuantity = float.MaxValue;
 		}
 		this.usedIndexes.Clear();
 		if (this.vertsToRise == null)
@@ -359,7 +359,7 @@ public class ConcreteGround : CementParentGround
 		Vector2 localPoint2D = new Vector2(localPoint.x, localPoint.y);
 		int vertsInRadius = -1;
 		float storedDistance = 0f;
-		float closestDistance = 3.40282347E+38f;
+		float closestDistance = float.MaxValue;
 		float distance;
 		for (ushort vert = 0; (int)vert < base.verts.Length; vert += 1)
 		{

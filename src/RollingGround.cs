@@ -95,7 +95,7 @@ public class RollingGround : BuildingTask
 
         // Remembers the ground's lock state before this task locks its verts, so Finish can put it
         // back.
-        isGroundInteractable = ground.IsUnlocked(65535);
+        isGroundInteractable = ground.IsUnlocked(ushort.MaxValue);
 
         limitX = ground.boundsExtentX;
         limitY = ground.boundsExtentY;
@@ -420,7 +420,7 @@ public class RollingGround : BuildingTask
             yield return new WaitForEndOfFrame();
         }
 
-        isGroundInteractable = ground.IsUnlocked(65535);
+        isGroundInteractable = ground.IsUnlocked(ushort.MaxValue);
 
         limitX = ground.boundsExtentX;
         limitY = ground.boundsExtentY;

@@ -108,20 +108,20 @@ public class ConcreteGround : CementParentGround
 		{
 			this.vertsToRise = new Queue<ushort>(base.verts.Length);
 		}
-		float num = 0f;
+		float edgeLength = 0f;
 		// -1 marks the spacing as unset. It is estimated as the shortest non-zero edge among the
 		// first 10 triangles (30 indices: pairs 0-1, 1-2, 2-0 and so on), so the mesh needs at
 		// least 30 triangle indices.
 		if (this.spaceBetweenVerts == -1f)
 		{
 			this.spaceBetweenVerts = float.MaxValue;
-			int num2 = 30;
-			for (int i = 0; i < num2; i++)
+			int sampledIndices = 30;
+			for (int i = 0; i < sampledIndices; i++)
 			{
-				num = Vector3.Distance(base.verts[(int)this.triangles[i]], base.verts[(int)this.triangles[((i + 1) % 3 != 0) ? (i + 1) : (i - 2)]]);
-				if (this.spaceBetweenVerts > num && num > 0f)
+				edgeLength = Vector3.Distance(base.verts[(int)this.triangles[i]], base.verts[(int)this.triangles[((i + 1) % 3 != 0) ? (i + 1) : (i - 2)]]);
+				if (this.spaceBetweenVerts > edgeLength && edgeLength > 0f)
 				{
-					this.spaceBetweenVerts = num;
+					this.spaceBetweenVerts = edgeLength;
 				}
 			}
 			this.spaceBetweenVerts *= base.transform.localScale.x;
@@ -133,13 +133,12 @@ public class ConcreteGround : CementParentGround
 		// For example, a spacing of 0.5 gives 4 vertices per square meter.
 		this.vertDensityPerSqMeter = Mathf.Pow(1f / this.spaceBetweenVerts, 2f);
 		// Surface area from the x/y bounds, for example 10 × 8 = 80.
-		float num3 = this.mesh.bounds.size.x * base.transform.lossyScale.x * (this.mesh.bounds.size.y * base.transform.lossyScale.y);
-		float num4 = num3;
+		float area = this.mesh.bounds.size.x * base.transform.lossyScale.x * (this.mesh.bounds.size.y * base.transform.lossyScale.y);
 		// Keeps the relative raise before maxHeapHeight becomes an absolute cap. With a raise of
 		// 0.5 and a base z of 0.2, the cap is 0.7.
 		this.defaultDistToRaise = this.maxHeapHeight;
 		this.maxHeapHeight += base.verts[0].z;
-		this.cementAmountPerVert = num4 * CementParentGround.literToMeterConverter / (float)base.verts.Length;
+		this.cementAmountPerVert = area * CementParentGround.literToMeterConverter / base.verts.Length;
 	}
 
 	/// <summary>
@@ -152,9 +151,9 @@ public class ConcreteGround : CementParentGround
 			if (this.availableVerts == null)
 			{
 				this.availableVerts = new HashSet<ushort>();
-				for (ushort num = 0; (int)num < base.verts.Length; num += 1)
+				for (ushort vert = 0; vert < base.verts.Length; vert += 1)
 				{
-					this.availableVerts.Add(num);
+					this.availableVerts.Add(vert);
 				}
 			}
 			return;
@@ -205,9 +204,9 @@ public class ConcreteGround : CementParentGround
 		// An empty available set counts as every vertex.
 		if (this.availableVerts.Count == 0)
 		{
-			for (ushort num = 0; (int)num < base.verts.Length; num += 1)
+			for (ushort vert = 0; vert < base.verts.Length; vert += 1)
 			{
-				this.availableVerts.Add(num);
+				this.availableVerts.Add(vert);
 			}
 		}
 		for (int i = 0; i < this.triangles.Length; i += 3)
@@ -361,9 +360,9 @@ public class ConcreteGround : CementParentGround
 		float storedDistance = 0f;
 		float closestDistance = float.MaxValue;
 		float distance;
-		for (ushort vert = 0; (int)vert < base.verts.Length; vert += 1)
+		for (ushort vert = 0; vert < base.verts.Length; vert += 1)
 		{
-			distance = Vector2.Distance(VectorUtils.xy(base.verts[(int)vert]), VectorUtils.xy(localPoint)) * radiousFactor;
+			distance = Vector2.Distance(VectorUtils.xy(base.verts[vert]), VectorUtils.xy(localPoint)) * radiousFactor;
 			if (distance <= radious)
 			{
 				vertsInRadius++;
@@ -374,7 +373,7 @@ public class ConcreteGround : CementParentGround
 				if (distance < closestDistance)
 				{
 					closestDistance = distance;
-					peakIndex = (int)vert;
+					peakIndex = vert;
 				}
 			}
 		}
@@ -422,7 +421,7 @@ public class ConcreteGround : CementParentGround
 			}
 			else
 			{
-				distance = Vector2.Distance(VectorUtils.xy(base.verts[(int)nextVert]), localPoint2D);
+				distance = Vector2.Distance(VectorUtils.xy(base.verts[nextVert]), localPoint2D);
 			}
 			distance *= base.transform.localScale.x;
 			if (distance <= this.maxHeapOuterRadious)
@@ -435,7 +434,7 @@ public class ConcreteGround : CementParentGround
 				// Falloff is 1 at the centre and 0 at the radius. Radius 2 and distance 0.5 give
 				// 0.75.
 				float falloff =  (radious - distance) / radious;
-				float newHeight = base.verts[(int)nextVert].z + falloff * riseStep;
+				float newHeight = base.verts[nextVert].z + falloff * riseStep;
 				if (newHeight > maxHeight)
 				{
 					maxHeight = newHeight;
@@ -446,17 +445,17 @@ public class ConcreteGround : CementParentGround
 				}
 				// A vertex rises only while it stays under the cone set by the peak, which keeps
 				// the heap sloped.
-				if (newHeight > base.verts[(int)nextVert].z && newHeight - defaultVertHeight < (base.verts[peakIndex].z - defaultVertHeight) * falloff)
+				if (newHeight > base.verts[nextVert].z && newHeight - defaultVertHeight < (base.verts[peakIndex].z - defaultVertHeight) * falloff)
 				{
-					falloff = newHeight - base.verts[(int)nextVert].z;
-					base.verts[(int)nextVert].z = newHeight;
+					falloff = newHeight - base.verts[nextVert].z;
+					base.verts[nextVert].z = newHeight;
 					usedAmount += this.cementAmountPerVert * falloff;
 					raised = true;
 					// Only vertices raised more than 0.003 above the base pass the spread on, so
 					// tiny raises don't flood the mesh.
-					if (base.verts[(int)nextVert].z - defaultVertHeight > 0.003f)
+					if (base.verts[nextVert].z - defaultVertHeight > 0.003f)
 					{
-						foreach (ushort item2 in this.vertsLinks[(int)nextVert])
+						foreach (ushort item2 in this.vertsLinks[nextVert])
 						{
 							if (!this.usedIndexes.Contains(item2))
 							{
@@ -498,7 +497,7 @@ public class ConcreteGround : CementParentGround
 	/// </summary>
 	public float GetPercentage(bool raport = true)
 	{
-		float num = 0f;
+		float fillSum = 0f;
 		if (this.defaultDistToRaise == 0f)
 		{
 			return 0f;
@@ -507,21 +506,21 @@ public class ConcreteGround : CementParentGround
 		{
 			for (int i = 0; i < base.verts.Length; i++)
 			{
-				num += Mathf.Clamp01((base.verts[i].z - this.defaultVertHeight) / this.defaultDistToRaise);
+				fillSum += Mathf.Clamp01((base.verts[i].z - this.defaultVertHeight) / this.defaultDistToRaise);
 			}
 		}
 		else
 		{
 			foreach (ushort current in this.availableVerts)
 			{
-				num += Mathf.Clamp01((base.verts[(int)current].z - this.defaultVertHeight) / this.defaultDistToRaise);
+				fillSum += Mathf.Clamp01((base.verts[current].z - this.defaultVertHeight) / this.defaultDistToRaise);
 			}
 		}
 		if (this.build != null && raport)
 		{
-			this.JobProgress(Mathf.Clamp01(num / (float)this.availableVerts.Count));
+			this.JobProgress(Mathf.Clamp01(fillSum / this.availableVerts.Count));
 		}
-		return Mathf.Clamp01(num / (float)this.availableVerts.Count);
+		return Mathf.Clamp01(fillSum / this.availableVerts.Count);
 	}
 
 	public override void Finish(bool skippded = false)

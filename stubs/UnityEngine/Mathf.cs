@@ -55,12 +55,7 @@ namespace UnityEngine
 		}
 
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-		public static float LerpAngle(float a, float b, float t)
-		{
-			float delta = Repeat(b - a, 360f);
-			if (delta > 180f) delta -= 360f;
-			return a + delta * Clamp01(t);
-		}
+		public static float LerpAngle(float a, float b, float t) { return a + DeltaAngle(a, b) * Clamp01(t); }
 		public static float DeltaAngle(float current, float target)
 		{
 			float delta = Repeat(target - current, 360f);

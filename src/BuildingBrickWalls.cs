@@ -325,7 +325,6 @@ public class BuildingBrickWalls : BuildingTask
                     }
                     else
                     {
-                        run = false;
                         tmp = Mathf.Clamp01(finishedWallMark - tmp) / finishedWallMark;
                     }
                 }
@@ -450,7 +449,8 @@ public class BuildingBrickWalls : BuildingTask
         
 
         
-        tmp = (finishedWallMark - wallMaterials[0].GetFloat(propertyIndex)) / finishedWallMark;
+        if (!singleMat)
+            tmp = (finishedWallMark - wallMaterials[0].GetFloat(propertyIndex)) / finishedWallMark;
 
         for (byte i = 0; i < loopCountColliders; i++)
         {
@@ -536,7 +536,8 @@ public class BuildingBrickWalls : BuildingTask
 
         for (int i = 0; i < walls.Length; i++)
         {
-            wallMaterials[i].SetFloat(propertyIndex, 0);
+            if (!singleMat)
+                wallMaterials[i].SetFloat(propertyIndex, 0);
 
             if (hideFinishedWalls)
             {

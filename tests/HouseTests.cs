@@ -145,6 +145,43 @@ public class HouseTests
 	}
 
 	[Fact]
+	public void EachWallRisesToItsMarkAndSingleMaterialWallsReloadAndFinish()
+	{
+		using (var game = new Game())
+		{
+			var house = StartHouse(game, "Bricklayers");
+			Skip(game, house);
+			Skip(game, house);
+			var walls = (BuildingBrickWalls)house.currentTask.task;
+			// The first wall starts farther off than the second, which reaches its mark first.
+			var materials = walls.walls.Select(w => w.GetComponentInChildren<Renderer>(true).material).ToArray();
+			materials[0].SetFloat("_Cutoff", 0.95f);
+			materials[1].SetFloat("_Cutoff", 0.65f);
+			walls.BricksDelivered(Piece(Scenes.BricksName));
+			game.Run("wait 3");
+			Assert.Equal(new[] { 0.325f, 0.325f }, materials.Select(m => (float)System.Math.Round(m.GetFloat("_Cutoff"), 3)));
+
+			// Single-material walls (the code's default) are loaded and finished too.
+			game.Run("click Canvas/PauseButton", "click Canvas/Pause/Content/GoToMenu");
+			house = StartHouse(game, "Plasterers");
+			walls = house.GetComponentInChildren<BuildingBrickWalls>(true);
+			walls.singleMat = true;
+			Skip(game, house);
+			Skip(game, house);
+			walls.BricksDelivered(Piece(Scenes.BricksName));
+			game.Run("wait 3", "click Canvas/PauseButton", "click Canvas/Pause/Content/SaveAndExit", "wait 1.5", "click \"Canvas/Profiles/Content/List/Profile Plasterers\"");
+			Object.FindObjectOfType<BuildingBrickWalls>().singleMat = true;
+			game.Run("wait 3");
+			house = Lot.building;
+			Assert.Equal(("BuildWalls", 0.5f), (house.currentTask.scriptableObject.name, house.currentTaskDonePercentage));
+			((BuildingBrickWalls)house.currentTask.task).BricksDelivered(Piece(Scenes.BricksName));
+			game.Run("wait 3");
+			Assert.Equal("Roof", house.currentTask.scriptableObject.name);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void AFinishedSiteDoesNotStartItsLastTaskAgain()
 	{
 		using (var game = new Game())

@@ -445,7 +445,8 @@ public class Excavator : ToolVehicle
 		{
 			chasisRotation += bodyRotation * bodySpeed * Time.deltaTime;
 
-			// This keeps the spring target near ±180. For example, 190 becomes -170.
+			// This keeps the spring target within ±180. For example, 190 becomes -170 and -190
+			// becomes 170.
 			if (chasisRotation > 180.0f)
 			{
 				chasisRotation = -180.0f + (chasisRotation - 180.0f);
@@ -453,7 +454,7 @@ public class Excavator : ToolVehicle
 
 			if (chasisRotation < -180.0f)
 			{
-				chasisRotation = 180.0f - (chasisRotation + 180.0f);
+				chasisRotation = 180.0f + (chasisRotation + 180.0f);
 			}
 
 			// JointSpring is a struct, so it has to be copied, changed and assigned back for the

@@ -1,4 +1,4 @@
-// The earthworks' side of "GameHUD": the Excavator's Working/Bucket lever and its ChangeTool button,
+// The earthworks' side of "GameHUD": the Excavator's Working/Bucket and Rotation levers and its ChangeTool button,
 // the DumpTruck's Tipper lever, in the steering containers BuildSteerings made.
 using UnityEngine;
 
@@ -8,6 +8,7 @@ public static partial class Scenes
 	{
 		var steerings = canvas.Find("SteeringCotainer");
 		EarthLever(steerings.Find("Excavator/Working"), "Bucket", "Bucket");
+		EarthLever(steerings.Find("Excavator/Working"), "Rotation", "Rotation");
 		// A press raises "SteeringEvent" DisconnectTool, which switches the tool (any value does).
 		var change = MakeButton(steerings.Find("Excavator"), "ChangeTool", "Change tool");
 		var input = change.gameObject.AddComponent<ButtonEvents>();

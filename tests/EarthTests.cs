@@ -128,6 +128,11 @@ public class EarthTests
 				Assert.InRange(Turned("-1", 1f), 40f, 44f);
 				Assert.InRange(Turned("1", 2f), 0f, 1f);
 			}
+			// The cab turns on past -180 degrees: its spring target wraps to +180 and goes on down.
+			game.Run("slide Canvas/SteeringCotainer/Excavator/Working/Rotation -1");
+			var targets = Enumerable.Range(0, 100).Select(f => { game.Run("frames 1"); return excavator.chasisJoint.spring.targetPosition; }).ToList();
+			Assert.All(targets, t => Assert.InRange(t, -180f, 180f));
+			Assert.Contains(targets, t => t > 170f);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

@@ -66,9 +66,9 @@ public class UIContractDetails : UIPanel
 		if(stageLabelsPool ==null){
 			stageLabelsPool = new List<RectTransform>();
 		}
-		// Growth is triggered by comparing the pool with the phase count, but the pool is then
-		// filled up to the total task count. New labels start inactive and the pool never shrinks.
-		if(buildingProject.phases!=null && stageLabelsPool.Count < buildingProject.phases.Length)
+		// The pool is filled up to the total task count. New labels start inactive and the pool
+		// never shrinks.
+		if(buildingProject.phases!=null && stageLabelsPool.Count < newSize)
 		{
 			int missing =  newSize - stageLabelsPool.Count;
 			for(int k=0; k<missing; k++){
@@ -91,7 +91,7 @@ public class UIContractDetails : UIPanel
 			{
 				if(j < newSize)
 				{
-					int tasksCount = buildingProject.phases[j].tasks.Count;
+					int tasksCount = buildingProject.phases[j].tasks != null ? buildingProject.phases[j].tasks.Count : 0;
 					// When terrain type is not ignored, a phase counts as hidden if none of its
 					// tasks has an active plot type other than NONE.
 					bool hideProject = true;
@@ -302,7 +302,8 @@ public class UIContractDetails : UIPanel
 		UIMapEvents.GetInstance().ChangeTrackingProject(specBuilding, false);
 
 		temObj = null;
-		temObj = specBuilding.gameObject.transform.FindChild("IconContainer");
+		if(specBuilding != null)
+			temObj = specBuilding.gameObject.transform.FindChild("IconContainer");
 		if(temObj)
 		{
 			var iconController = temObj.GetComponent<MapIconPoint>();

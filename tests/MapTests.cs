@@ -161,8 +161,10 @@ public class MapTests
 		using (var game = new Game())
 		{
 			game.EnterWithNewProfile("Contractors");
-			game.Run("click Canvas/MapButton", "click " + List + "ContractItem(Clone)[2]/Details");
+			// The Depot's two tasks shown first, the Tower lists all four of its own.
+			game.Run("click Canvas/MapButton", "click " + List + "ContractItem(Clone)/Details", "click Canvas/ContractDetails/Content/Back", "click " + List + "ContractItem(Clone)[2]/Details");
 			Assert.Contains("text=\"Tower\"", game.Run("show Canvas/ContractDetails/Content/Name"));
+			Assert.Contains("text=\"Clear the site\"", game.Run("show Canvas/ContractDetails/Content/Tasks"));
 			Assert.Contains("[button, disabled]", game.Run("show Canvas/ContractDetails/Content/TakeJob"));
 
 			game.Run("click Canvas/ContractDetails/Content/Back", "click " + List + "ContractItem(Clone)/Details", "click Canvas/ContractDetails/Content/TakeJob", "wait 2");

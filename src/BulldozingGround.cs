@@ -160,7 +160,7 @@ public class BulldozingGround : PartingGround
                 verts[index].z = Mathf.Clamp(verts[index].z - crushingSpeed, -0.1f, 5f);
 
                 // set collider to be updated
-                collidersToUpdate.Add((ushort)((byte)GetFragmentIndex(verts[index])));
+                collidersToUpdate.Add((ushort)GetFragmentIndex(verts[index]));
 
                 // if was not crushed
                 if (vertColors[index] != Color.red)

@@ -752,22 +752,22 @@ public class PartingGround : Ground {
     }
 
     /// <summary>
-    /// x goes into the high bits and y into the low 4 bits: (2, 5) gives 37. y must stay below 16
-    /// or it spills into x.
+    /// x goes into the high bits and y into the low 8 bits: (2, 5) gives 517. y must stay below
+    /// 256 or it spills into x.
     /// </summary>
     public ushort PartIndexesIntoUshort(int x, int y) {
         int i = 0;
-        i = x << 4;
+        i = x << 8;
         i += y;
         return (ushort)i;
     }
 
     /// <summary>
-    /// Key is y from the low 4 bits, Value is x.
+    /// Key is y from the low 8 bits, Value is x.
     /// </summary>
     public KeyValuePair<ushort, ushort> UshortIntoPartIndexes(ushort x) {
         ushort val = x;
-        KeyValuePair<ushort, ushort> returnKeyVal = new KeyValuePair<ushort, ushort>((ushort)(val & 0xf),(ushort)(val>>4));
+        KeyValuePair<ushort, ushort> returnKeyVal = new KeyValuePair<ushort, ushort>((ushort)(val & 0xff),(ushort)(val>>8));
         return returnKeyVal;
     }
     /// <summary> Get index of every fragment that contains the vertex given by argument as index</summary>

@@ -102,6 +102,9 @@ public class ClearingTests
 			Assert.Equal(crushed, slab.crushedVerts);
 			Assert.Equal(debris, slab.otherGround.verts.Sum(v => v.z));
 			Assert.Equal(0f, slab.verts.Min(v => v.z));
+			// A long ground's 18th row of fragments (y 17) keeps its own index.
+			var part = slab.UshortIntoPartIndexes(slab.PartIndexesIntoUshort(1, 17));
+			Assert.Equal((17, 1), (part.Key, part.Value));
 		}
 	}
 

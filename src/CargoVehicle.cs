@@ -190,9 +190,12 @@ public class CargoVehicle : Vehicle, IResourceContainer
 		}
 		if (variables.ContainsKey("cargo"))
 		{
-			// Cargo is restored through ReceiveLoad so the physics are recomputed. A "products"
-			// entry must exist whenever "cargo" does.
-			this.ReceiveLoad(float.Parse(variables["cargo"]));
+			// Cargo is restored through ReceiveLoad so the physics are recomputed, as the saved
+			// "product" if there is one. A "products" entry must exist whenever "cargo" does.
+			if (variables.ContainsKey("product"))
+				this.ReceiveLoad(float.Parse(variables["cargo"]), Resources.Load<Product>("Products/" + variables["product"]));
+			else
+				this.ReceiveLoad(float.Parse(variables["cargo"]));
 			string text = variables["products"];
 			string[] array = text.Split(";".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
 			this.productLocations = new Dictionary<int, float>();
@@ -212,6 +215,8 @@ public class CargoVehicle : Vehicle, IResourceContainer
 	{
 		Dictionary<string, string> dictionary = new Dictionary<string, string>();
 		dictionary.Add("cargo", this.cargo.ToString());
+		if (this.currentProductType != null)
+			dictionary.Add("product", this.currentProductType.name);
 		StringBuilder stringBuilder = new StringBuilder();
 		foreach (int building in this.productLocations.Keys)
 		{

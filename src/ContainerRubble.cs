@@ -173,14 +173,18 @@ public class ContainerRubble : MonoBehaviour, IResourceContainer
 
     /// <summary>
     /// Expects "products" whenever "cargo" is present, in the SaveVariables format. Entries of one
-    /// character or fewer are skipped.
+    /// character or fewer are skipped. A saved "product" (its asset name) takes the cargo; without
+    /// it the cargo goes in as the first available product.
     /// </summary>
     public void LoadVariables(Dictionary<string, string> variables)
     {
         if(!variables.ContainsKey("cargo")){
             return;
         }
-        this.ReceiveLoad(float.Parse(variables["cargo"]));
+        if (variables.ContainsKey("product"))
+            this.ReceiveLoad(float.Parse(variables["cargo"]), Resources.Load<Product>("Products/" + variables["product"]));
+        else
+            this.ReceiveLoad(float.Parse(variables["cargo"]));
         string products = variables["products"];
 
         string[] buildingLoadTable = products.Split(";".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
@@ -203,6 +207,8 @@ public class ContainerRubble : MonoBehaviour, IResourceContainer
     {
         var variables = new Dictionary<string, string>();
         variables.Add("cargo", cargo.ToString());
+        if (currentProductType != null)
+            variables.Add("product", currentProductType.name);
         var cargoList = new StringBuilder();
         foreach (var key in productLocations.Keys)
         {

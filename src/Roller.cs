@@ -123,8 +123,10 @@ public class Roller : MonoBehaviour
         if (col != null && lastCollision == null)
         {
             build = col.collider.GetComponentInParent<BuildingGround>();
-            if (build != null)
+            // The ground's rolling task registered last (the latest one started) is the one rolled.
+            if (build != null && build.rollingGround.Count > 0)
             {
+                lastRollingGround = build.rollingGround[build.rollingGround.Count - 1];
                 lastCollision = col;
             }
         }
@@ -138,8 +140,9 @@ public class Roller : MonoBehaviour
         {
             build = col.GetComponentInParent<BuildingGround>();
             // Trigger contacts also require the ground to be unlocked and not temporarily locked.
-            if (build != null && build.IsUnlocked() && !build.tmpemporaryLock)
+            if (build != null && build.IsUnlocked() && !build.tmpemporaryLock && build.rollingGround.Count > 0)
             {
+                lastRollingGround = build.rollingGround[build.rollingGround.Count - 1];
                 lastCollider = col;
             }
         }

@@ -1642,6 +1642,9 @@ public class Building : MonoBehaviour
                 if (stats.moneySpent == null)
                     stats.moneySpent = new Dictionary<string, int>();
 
+                if (stats.tasksIncome == null)
+                    stats.tasksIncome = new Dictionary<string, int>();
+
                 if (EventsManager.GetInstance() != null)
                 {
                     if (CanSkip(false))

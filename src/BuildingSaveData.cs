@@ -137,6 +137,10 @@ public class BuildingSaveData:MonoBehaviour
                     buildingGroundAmountDug = (buildGround as BuildingGround).currentDugAmount;
                 }
             }
+            if (building.currentTask is DirtDeliveryMonoTask)
+            {
+                buildingGroundAmountDelivered = (building.currentTask as DirtDeliveryMonoTask).deliveredDirtAmount;
+            }
             //Concrete Layer data
             if (building.currentTask != null && building.currentTask.task != null && building.currentTask.task is CementParentGround)
             {
